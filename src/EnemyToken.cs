@@ -1,0 +1,39 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the enemy's saved data. Placed enemies without data build their own from the transform.
+/// </summary>
+public class EnemyToken : Token
+{
+	public EnemyData data;
+
+    protected override void Start()
+    {
+        base.Start();
+
+        if (data != null)
+        {
+			transform.localScale = VectorBuilder.BuildV3(data.scale);
+			rigid.mass = data.mass;
+        }
+        else
+        {
+            SetObjectData();
+        }
+    }
+
+	public void SetObjectData()
+	{
+		if (data == null) {
+			data = new EnemyData ();
+		}
+		// Prefab model name is the object name up to the first space.
+		data.model = gameObject.name.Split(' ')[0];
+		data.position = VectorBuilder.ToString(gameObject.transform.localPosition);
+		data.euler = VectorBuilder.ToString(gameObject.transform.localRotation.eulerAngles);
+		data.scale = VectorBuilder.ToString(gameObject.transform.localScale);
+		if (rigid != null) {
+			data.mass = Mathf.RoundToInt(rigid.mass);
+		}
+	}
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+/// <summary>
+/// Horizontal scrolling list of stage rows, built from a prefab.
+/// </summary>
+public class StageListView : MonoBehaviour
+{
+    [SerializeField] private GameObject content;
+    [SerializeField] private RectTransform prefab;
+    [SerializeField] private Sprite onSprite;
+    private ScrollRect scrollRect;
+    private List<StageRow> rows = new List<StageRow>();
+
+    void Start()
+    {
+        scrollRect = GetComponent<ScrollRect>();
+    }
+
+    public void CreateRows(int rowSize, UnityAction callback = null)
+    {
+        for (int i = 0; i < rowSize; i++)
+        {
+            RectTransform row = Instantiate(prefab);
+            // Passing false keeps the prefab's layout values, so the layout group sizes the row
+            // instead of keeping its world position.
+            row.SetParent(content.transform, false);
+
+            StageRow drow = row.GetComponent<StageRow>();
+
+            rows.Add(drow);
+        }
+    }
+
+    public void SetRows(List<StageData> datas)
+    {
+        // This expects CreateRows to have made at least datas.Count rows. Extra rows are left
+        // unchanged.
+        for (int i = 0; i < datas.Count; i++)
+        {
+            StageData data = datas[i];
+
+            StageRow row = rows[i];
+
+            row.data = data;
+            row.SetUI();
+        }
+
+        // Scroll back to the left end after filling the rows.
+        scrollRect.horizontalNormalizedPosition = 0;
+    }
+}
