@@ -95,7 +95,7 @@ public class DoubleTouch: MyTouch{
         }
     }
 
-    public bool Begin(int index){
+    public bool Begin(int index = 1){
         // Touch input checks the second finger's phase, while the mouse checks button index. Begin
         // stores baselines so that the first Move measures from this point.
         if((!this.isMouse && Input.touchCount > 1 && Input.touches[1].phase == TouchPhase.Began) || Input.GetMouseButtonDown(index)){
@@ -108,7 +108,7 @@ public class DoubleTouch: MyTouch{
         return false;
     }
 
-    public bool Move(int index){
+    public bool Move(int index = 1){
         if((!this.isMouse && Input.touchCount > 1 && Input.touches[1].phase == TouchPhase.Moved) || (this.isMouse && Input.GetMouseButton(index))){
             this.diffPos = this.pos - this.beforePos;
 
@@ -157,7 +157,7 @@ public class DoubleTouch: MyTouch{
         return false;
     }
 
-    public bool Up(int index){
+    public bool Up(int index = 1){
 
         if((!this.isMouse && Input.touchCount > 1 && Input.touches[1].phase == TouchPhase.Ended) || (this.isMouse && Input.GetMouseButtonUp(index))){
             // Clearing both points makes the next gesture capture a fresh centre and start
@@ -172,6 +172,9 @@ public class DoubleTouch: MyTouch{
 }
 
 public class MyTouch{
+	// The mouse button that stands in for one finger.
+	public const int SINGLE_TOUCH = 0;
+
 	public MyTouch(){
 
 	}
