@@ -1,0 +1,6 @@
+/// <summary>
+/// Android API levels (Build.VERSION_CODES).
+/// </summary>
+public enum APIVersionCode {
+    MARSHMALLOW = 23,
+}

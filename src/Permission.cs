@@ -1,0 +1,6 @@
+/// <summary>
+/// Results of checkSelfPermission (PackageManager).
+/// </summary>
+public enum Permission {
+    PERMISSION_GRANTED = 0,
+}
