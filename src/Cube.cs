@@ -35,6 +35,7 @@ public class Cube : StageObject
         active,
         enclose,
         drop,
+        none = nomal, wait = nomal,
     }
 
     public enum Type
@@ -44,6 +45,7 @@ public class Cube : StageObject
         cantDrop,
         skull,
         hint,
+        material = nomal,
     }
 
     [HideInInspector]

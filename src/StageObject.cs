@@ -8,7 +8,7 @@ using System.Collections;
 /// </summary>
 public class StageObject : StageUser {
 
-	public enum State { nomal, clear, miss, hit, bull };
+	public enum State { nomal, clear, miss, hit, bull, none = nomal };
 	[HideInInspector]
 	public State state;
 	protected bool isExplosion;								// 起爆実行

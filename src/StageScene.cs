@@ -23,11 +23,13 @@ public class StageScene : PunBehaviour
 		pouse,		// ポーズ時
         clear,		// 終了
         gameOver,	// 失敗
+        timeOver,	// 時間切れ
         win,		// 対戦で勝利
         lose,		// 対戦で敗北
         roundWin,	// 対戦でラウンド勝利
         roundLose,	// 対戦でラウンド敗北
         enemyHit,
+        intro = ready, none = ready, nomal = ready, wait = ready,	// 開始前のカウントダウン
     }
     
     public enum GameMode
