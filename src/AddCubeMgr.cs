@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TypeExts;
 
 public class AddCubeMgr : StageUser
 {

@@ -1,4 +1,3 @@
-using GooglePlayGames.BasicApi;
 using LitJson;
 using SmartLocalization;
 using UnityEngine;
@@ -6,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System;
-using ConfirmDialog;
 
 
 /// <summary>

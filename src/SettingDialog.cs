@@ -1,4 +1,3 @@
-using GeoTetra;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
