@@ -325,7 +325,7 @@ public class CanvasMgr : StageUser
 		Enable(messageText, true, isFilter);
 	}
 
-	public IEnumerator ShowMessageText(string text, Color color, bool isFilter, float time)
+	public IEnumerator ShowMessageText(string text, Color color, bool isFilter = true, float time = 0.6f)
 	{
 		// Same as the full overload with no pause, one showing, and the text hidden at the end.
 		yield return StartCoroutine(ShowMessageText(text, color, isFilter, time , false , 0 , false));

@@ -276,16 +276,16 @@ public class CubeCreator : Creator<CubeData>
         GameObject[] objs = GameObject.FindGameObjectsWithTag("Wall");
         if (objs != null && objs.Length > 0)
         {
-            foreach (GameObject obj in objs)
+            foreach (GameObject wall in objs)
             {
                 // Existing walls under the holder are destroyed in the editor or on wall-less
                 // stages; otherwise their presence means walls were already built, so this returns
                 // early.
-                if (obj.transform.parent.gameObject.Equals(cubeHolder)) {
+                if (wall.transform.parent.gameObject.Equals(cubeHolder)) {
                     if (isStageMaker || isStageNoWall)
                     {
-                        Debug.Log(obj.name + "を削除します");
-                        Destroy(obj);
+                        Debug.Log(wall.name + "を削除します");
+                        Destroy(wall);
                     }else{
                         Debug.Log("壁、もうあるから作りません");
                         return;

@@ -619,7 +619,7 @@ public class CubeMgr : StageUser
 							if (adjacentMatchCube != null
 								&& adjacentMatchCube.IsCanTouch()
 								&& adjacentMatchCube.cubeState == Cube.CubeState.none
-								&& adjacentMatchCube.type == Cube.CubeType.normal)
+								&& adjacentMatchCube.type == Cube.Type.nomal)
 							{
                 if (!isSuport)
 								{
@@ -656,7 +656,7 @@ public class CubeMgr : StageUser
           && adjacentCube.IsCanTouch()
           && adjacentCube.playerId == this.stageScene.currentPlayer.data.id
           && adjacentCube.cubeState == Cube.CubeState.none
-          && adjacentCube.type == Cube.CubeType.normal)
+          && adjacentCube.type == Cube.Type.nomal)
         {
 					// オフセットが自分のキューブ
 					return adjacentCube;
@@ -718,7 +718,7 @@ public class CubeMgr : StageUser
 						&& this.creator.cubes[holoowCubeIndex].playerId == 0
 						&& this.creator.cubes[holoowCubeIndex].IsCanTouch()
 						&& this.creator.cubes[holoowCubeIndex].cubeState == Cube.CubeState.none
-						&& this.creator.cubes[holoowCubeIndex].type == Cube.CubeType.normal)
+						&& this.creator.cubes[holoowCubeIndex].type == Cube.Type.nomal)
 					{
 						// 隣接したキューブを作る
 						List<int> checkCubes = CheckAdjacentCube(new List<Cube> { this.creator.cubes[holoowCubeIndex] }, true, false);

@@ -152,7 +152,7 @@ public class DemoEdit : MonoBehaviour
 
                 // Once a path has started, a new press must land on a green cube. The first press
                 // of a path may hit any normal cube.
-                if (hitCube.cubeState != Cube.State.green && touchCubes.Count > 0) return;
+                if (hitCube.cubeState != Cube.CubeState.nomal && touchCubes.Count > 0) return;
                 if (hitCube.type != Cube.Type.nomal) return;
 
                 firstTouchCube = hitCube;
@@ -187,7 +187,7 @@ public class DemoEdit : MonoBehaviour
                 GameObject hitObj = hit.collider.gameObject;
                 Cube hitCube = hitObj.GetComponent<Cube>();
 
-                if (hitCube.cubeState != Cube.State.green) return;
+                if (hitCube.cubeState != Cube.CubeState.nomal) return;
                 if (hitCube.type != Cube.Type.nomal) return;
 
                 // Dragging over the same cube must not add it twice in a row.

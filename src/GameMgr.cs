@@ -95,7 +95,7 @@ public class GameMgr : MonoBehaviour
 			{
                 PhotonView view = GetComponent<PhotonView>();
                 // Non-master clients ask the master client by RPC to reload.
-                view.RPC("reloadScene", PhotonTargets.MasterClient);
+                view.RPC("reloadStage", PhotonTargets.MasterClient);
             }
 		} else {
 			// Outside chapter mode a reload costs one life; with none left the player goes to the

@@ -32,10 +32,13 @@ public class MissionHand : StageUser
 
     public UnityAction callback;
 
+    /// <summary>StartMove の指の動き</summary>
+    public enum Pattern { single, double_, doubleS, swipe }
+
     /**
 	* ミッション開始
 	*/
-    public void StartMove(int type)
+    public void StartMove(Pattern type)
     {
         // 初期化
         gameObject.SetActive(true);
@@ -45,7 +48,7 @@ public class MissionHand : StageUser
         iTween.Stop(gameObject);
 
         // ミッションタイプによって移動
-        switch (type)
+        switch ((int)type)
         {
             case 0:
                 // 移動準備

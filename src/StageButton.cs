@@ -236,7 +236,7 @@ public class StageButton : MonoBehaviour {
 			// An uncleared out_content stage whose first content model names a figure has its
 			// model image tinted black; other uncleared stages keep their previous tint.
 			if(stageData.mission.Equals("out_content") && stageData.contents != null && stageData.contents.Count > 0){
-				for (int i = 0; i < Const.FIGURE_NAMES.Length; i++) {
+				for (int i = 0; i < Const.FIGURE_NAMES.Count; i++) {
 					if(stageData.contents[0].model.Contains(Const.FIGURE_NAMES[i])){
 						this.modelImage.color = Color.black;
 						this.modelImageLarge.color = Color.black;
@@ -273,7 +273,7 @@ public class StageButton : MonoBehaviour {
 				case "out_content":
 					if(stageData.contents != null && stageData.contents.Count > 0){
 						jugdeData = stageData.contents[0].model;
-						for (int i = 0; i < Const.FIGURE_NAMES.Length; i++) {
+						for (int i = 0; i < Const.FIGURE_NAMES.Count; i++) {
 							if(stageData.contents[0].model.Contains(Const.FIGURE_NAMES[i])){
 								// Figure models add the pose to the key, e.g. model plus "_" plus
 								// pose.

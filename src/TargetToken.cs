@@ -1,18 +1,4 @@
-using System;
 using UnityEngine;
-
-[Serializable]
-public class TargetData {
-	public string model = string.Empty;
-	public string type = string.Empty;
-	public float speed = 0;
-	public string size = string.Empty;
-	public string changeObj = string.Empty;
-	public string position = string.Empty;
-	public string euler = string.Empty;
-	public string scale = string.Empty;
-	public int mass = 0;
-}
 
 public class TargetToken : Token {
 	public TargetData data;

@@ -20,7 +20,7 @@ public class Toast : MonoBehaviour {
     /// </summary>
     public static List<Toast> toasts = new List<Toast>();
 
-    public static Toast Create(string message, float time)
+    public static Toast Create(string message, float time = 2.0f)
     {
         GameObject obj = Resources.Load("Prefabs/UI/Dialog/Toast") as GameObject;
         obj = Instantiate(obj) as GameObject;
