@@ -220,3 +220,24 @@ namespace UnityEngine
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     [Serializable] public class RectOffset { public int left, right, top, bottom; }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Immediate-mode GUI: OnGUI is never called here, so these draw nothing.</summary>
+    public class GUIStyleState { public Color textColor; public Texture2D background; }
+    public class GUIStyle
+    {
+        public int fontSize;
+        public TextAnchor alignment;
+        public GUIStyleState normal = new GUIStyleState();
+        public bool wordWrap;
+    }
+    public static class GUI
+    {
+        public static void Box(Rect position, string text) { }
+        public static void Box(Rect position, string text, GUIStyle style) { }
+        public static void Label(Rect position, string text) { }
+        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static bool Button(Rect position, string text) => false;
+    }
+}

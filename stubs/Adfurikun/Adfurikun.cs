@@ -1,0 +1,39 @@
+// Stand-in for the Adfurikun ad SDK (an ad service is not rebuilt): interstitials, banners and
+// custom-size ads show nothing; a rewarded video "plays": on the next frames its source object
+// gets MovieRewardCallback with PLAYING (2), FINISHED_PLAYING (3) and CLOSED (5).
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class AdfurikunUtility : MonoBehaviour
+{
+    /// <summary>The scene object of the interstitial on show; nothing shows here, so it stays null.</summary>
+    public GameObject intersSrcObject;
+    public void showIntersAd(GameObject src, int index = 0) => Debug.Log("Adfurikun: interstitial " + index + " asked for by " + src?.name);
+    public void cancelIntersAd() => intersSrcObject = null;
+    public void showBannerAd(int index = 0) { }
+    public void hideBannerAd(int index = 0) { }
+    public void showCustomSizeAd(int index = 0) { }
+    public void hideCustomSizeAd(int index = 0) { }
+}
+
+public class AdfurikunMovieRewardUtility : MonoBehaviour
+{
+    GameObject srcObject;
+    readonly Queue<int> pending = new Queue<int>();
+
+    public void setMovieRewardSrcObject(GameObject obj) => srcObject = obj;
+    public bool isPreparedMovieReward() => true;
+    public void playMovieReward()
+    {
+        Debug.Log("Adfurikun: rewarded video played");
+        foreach (var status in new[] { 2, 3, 5 }) pending.Enqueue(status);
+    }
+
+    void Update()
+    {
+        if (pending.Count == 0) return;
+        int status = pending.Dequeue();
+        if (srcObject) srcObject.SendMessage("MovieRewardCallback", new ArrayList { status, "StandIn", "" }, SendMessageOptions.DontRequireReceiver);
+    }
+}
