@@ -7,6 +7,9 @@ using UnityEngine;
 
 public class AdfurikunUtility : MonoBehaviour
 {
+    /// <summary>The SDK's object lives on across scenes; a second one (the first scene loaded again) goes.</summary>
+    void Awake() { if (FindObjectsOfType<AdfurikunUtility>().Length > 1) Destroy(gameObject); else DontDestroyOnLoad(gameObject); }
+
     /// <summary>The scene object of the interstitial on show; nothing shows here, so it stays null.</summary>
     public GameObject intersSrcObject;
     public void showIntersAd(GameObject src, int index = 0) => Debug.Log("Adfurikun: interstitial " + index + " asked for by " + src?.name);
@@ -20,6 +23,7 @@ public class AdfurikunUtility : MonoBehaviour
 public class AdfurikunMovieRewardUtility : MonoBehaviour
 {
     GameObject srcObject;
+    void Awake() { if (FindObjectsOfType<AdfurikunMovieRewardUtility>().Length > 1) Destroy(gameObject); else DontDestroyOnLoad(gameObject); }
     readonly Queue<int> pending = new Queue<int>();
 
     public void setMovieRewardSrcObject(GameObject obj) => srcObject = obj;

@@ -288,6 +288,8 @@ namespace DG.Tweening
         public static Tweener DOPunchScale(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1) => Punch(t, () => t.localScale, v => t.localScale = v, punch, duration, vibrato, elasticity);
         public static Tweener DOPunchPosition(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1, bool snapping = false) => Punch(t, () => t.localPosition, v => t.localPosition = v, punch, duration, vibrato, elasticity);
         public static Tweener DOPunchRotation(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1) => Punch(t, () => t.localEulerAngles, v => t.localEulerAngles = v, punch, duration, vibrato, elasticity);
+        public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration, bool snapping = false) =>
+            new Tweener(t, () => new Vector4(t.anchoredPosition.x, t.anchoredPosition.y, 0, 0), v => t.anchoredPosition = new Vector2(v.x, v.y), new Vector4(end.x, end.y, 0, 0), duration);
         public static int DOKill(this Component c, bool complete = false) => DOTween.Kill(c, complete);
         public static int DOPause(this Component c) => DOTween.Pause(c);
         public static int DOPlay(this Component c) => DOTween.Play(c);

@@ -129,7 +129,10 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1, pitch = 1, time;
+        float vol = 1;
+        /// <summary>Clamped to 0..1.</summary>
+        public float volume { get => vol; set => vol = Mathf.Clamp01(value); }
+        public float pitch = 1, time;
         public bool mute, loop, playOnAwake = true;
         public readonly List<string> Played = new List<string>();
         public bool isPlaying { get; private set; }
@@ -162,6 +165,21 @@ namespace UnityEngine
         public int particleCount => 0;
         public SubEmittersModule subEmitters => new SubEmittersModule(this);
         public MainModule main => new MainModule(this);
+        public RotationOverLifetimeModule rotationOverLifetime => new RotationOverLifetimeModule(this);
+        internal MinMaxCurve rotationZ;
+        public struct MinMaxCurve
+        {
+            public float constantMin, constantMax;
+            public MinMaxCurve(float constant) { constantMin = constantMax = constant; }
+            public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
+        }
+        public struct RotationOverLifetimeModule
+        {
+            readonly ParticleSystem owner;
+            internal RotationOverLifetimeModule(ParticleSystem owner) { this.owner = owner; }
+            public bool enabled { get => true; set { } }
+            public MinMaxCurve z { get => owner.rotationZ; set => owner.rotationZ = value; }
+        }
         public void Play() => Play(true);
         public void Play(bool withChildren) { isPlaying = true; isPaused = false; }
         public void Stop() => Stop(true);

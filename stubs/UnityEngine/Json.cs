@@ -18,7 +18,7 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return null;
             using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true });
             if (doc.RootElement.ValueKind != JsonValueKind.Object) throw new ArgumentException("JSON must represent an object type.");
-            return Read(doc.RootElement, type, Activator.CreateInstance(type, true));
+            return Read(doc.RootElement, type, Prefabs.New(type));
         }
         public static void FromJsonOverwrite(string json, object target)
         {
@@ -42,7 +42,7 @@ namespace UnityEngine
             {
                 var list = (IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(element));
                 if (e.ValueKind == JsonValueKind.Array)
-                    foreach (var item in e.EnumerateArray()) list.Add(Read(item, element, Prefabs.IsPlainSerializable(element) ? Activator.CreateInstance(element, true) : null));
+                    foreach (var item in e.EnumerateArray()) list.Add(Read(item, element, Prefabs.IsPlainSerializable(element) ? Prefabs.New(element) : null));
                 if (!type.IsArray) return list;
                 var arr = Array.CreateInstance(element, list.Count);
                 list.CopyTo(arr, 0);
@@ -50,10 +50,10 @@ namespace UnityEngine
             }
             if (typeof(Object).IsAssignableFrom(type)) return existing;
             if (e.ValueKind != JsonValueKind.Object) return existing;
-            object target = existing ?? Activator.CreateInstance(type, true);
+            object target = existing ?? Prefabs.New(type);
             foreach (var fi in Prefabs.SerializedFields(type))
                 if (e.TryGetProperty(fi.Name, out var v))
-                    fi.SetValue(target, Read(v, fi.FieldType, fi.GetValue(target) ?? (Prefabs.IsPlainSerializable(fi.FieldType) ? Activator.CreateInstance(fi.FieldType, true) : null)));
+                    fi.SetValue(target, Read(v, fi.FieldType, fi.GetValue(target) ?? (Prefabs.IsPlainSerializable(fi.FieldType) ? Prefabs.New(fi.FieldType) : null)));
             return target;
         }
 
@@ -84,7 +84,7 @@ namespace UnityEngine
                 return;
             }
             if (typeof(Object).IsAssignableFrom(type)) { w.WriteStartObject(); w.WriteNumber("instanceID", value is Object o && o ? o.GetInstanceID() : 0); w.WriteEndObject(); return; }
-            value ??= Activator.CreateInstance(type, true);
+            value ??= Prefabs.New(type);
             w.WriteStartObject();
             foreach (var fi in Prefabs.SerializedFields(type))
             {

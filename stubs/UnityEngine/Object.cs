@@ -29,6 +29,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Destroy(obj, 0);
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Player.Destroy(obj, t); }
+        public static void DestroyObject(Object obj, float t = 0) => Destroy(obj, t);
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Player.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {

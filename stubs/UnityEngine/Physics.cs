@@ -16,7 +16,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool isKinematic, useGravity = true, freezeRotation, detectCollisions = true;
+        public bool isKinematic, useGravity = true, freezeRotation, detectCollisions = true, useConeFriction;
         public float mass = 1, drag, angularDrag = 0.05f, maxAngularVelocity = 7;
         public Vector3 velocity, angularVelocity;
         public RigidbodyConstraints constraints;

@@ -21,13 +21,17 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (var fi in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (fi.IsInitOnly || fi.IsNotSerialized || fi.Name.Contains('<')) continue;
+                    if (fi.IsInitOnly || fi.GetCustomAttribute<NonSerializedAttribute>() != null || fi.Name.Contains('<')) continue;
                     if (!fi.IsPublic && fi.GetCustomAttribute<SerializeField>() == null) continue;
                     if (!Serializable(fi.FieldType)) continue;
                     list.Add(fi);
                 }
             return fieldCache[type] = list.ToArray();
         }
+
+        /// <summary>A new instance as Unity's serializer makes one: by the parameterless constructor, else with no constructor run.</summary>
+        public static object New(Type t) => t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+            ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 
         public static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
         public static bool IsPlainSerializable(Type t) => !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
@@ -62,7 +66,7 @@ namespace UnityEngine
             if (value.GetType().IsPrimitive || value is string || value is Enum) return value;
             if (IsPlainSerializable(value.GetType()))
             {
-                var copy = value.GetType().IsValueType ? value : Activator.CreateInstance(value.GetType(), true);
+                var copy = value.GetType().IsValueType ? value : New(value.GetType());
                 foreach (var fi in SerializedFields(value.GetType())) fi.SetValue(copy, Copy(fi.GetValue(value), fi.FieldType, map));
                 return copy;
             }

@@ -226,7 +226,9 @@ namespace UnityEngine
         public float length => 1f;
     }
 
-    public class RuntimeAnimatorController : Object { }
+    public class AnimationClip : Object { public float length = 1; }
+    /// <summary>An animator controller asset; its clips are those the asset names (none for a blank one).</summary>
+    public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips = new AnimationClip[0]; }
     public class Mesh : Object { }
     public class Font : Object { }
 }

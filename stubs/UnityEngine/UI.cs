@@ -86,6 +86,7 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public Graphic targetGraphic;
+        public ColorBlock colors = ColorBlock.defaultColorBlock;
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         public bool IsInteractable() => interactable;
         public virtual void Select() => EventSystem.current.SetSelectedGameObject(gameObject);
@@ -97,6 +98,18 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
         /// <summary>A tap on the button: its onClick listeners run when it is active and interactable.</summary>
         public void OnPointerClick(PointerEventData eventData) { if (IsActive() && interactable) onClick.Invoke(); }
+    }
+
+    [Serializable]
+    public struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor, disabledColor;
+        public float colorMultiplier, fadeDuration;
+        public static ColorBlock defaultColorBlock => new ColorBlock
+        {
+            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
+            disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1, fadeDuration = 0.1f
+        };
     }
 
     public class ToggleGroup : UIBehaviour { public bool allowSwitchOff; }
@@ -130,6 +143,7 @@ namespace UnityEngine.UI
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         public List<OptionData> options = new List<OptionData>();
         public Text captionText;
+        public RectTransform template;
         public Image captionImage;
         public DropdownEvent onValueChanged = new DropdownEvent();
         [SerializeField] int m_Value;

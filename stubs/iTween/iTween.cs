@@ -53,6 +53,7 @@ public class iTween : MonoBehaviour
     public static void ShakeScale(GameObject target, Hashtable args) => Launch(target, args, "shake", "scale");
     public static void ValueTo(GameObject target, Hashtable args) => Launch(target, args, "value", "to");
     public static void LookTo(GameObject target, Hashtable args) => Launch(target, args, "look", "to");
+    public static void LookTo(GameObject target, Vector3 looktarget, float time) => LookTo(target, Hash("looktarget", looktarget, "time", time));
 
     static Hashtable Lower(Hashtable args)
     {
