@@ -18,7 +18,7 @@ public class Host
 {
     const float CommandSeconds = 0.1f;
     int logSeen;
-    string scene = "";
+    int loads;
     Dictionary<string, string> texts = new Dictionary<string, string>();
     public bool Ended => Player.QuitRequested;
 
@@ -85,7 +85,7 @@ public class Host
             .OrderBy(m => m.GetParameters().Count(p => !p.HasDefaultValue) == (arg == null ? 0 : 1) ? 0 : 1)
             .FirstOrDefault() ?? throw new Exception($"no method {typeName}.{methodName}");
         var ps = method.GetParameters();
-        var args = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
+        var args = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : p.ParameterType == typeof(string) ? "" : null).ToArray();
         object result = method.Invoke(method.IsStatic ? null : target, args);
         if (result is IEnumerator routine) target.StartCoroutine(routine);
     }
@@ -119,8 +119,7 @@ public class Host
     string Report()
     {
         var sb = new StringBuilder();
-        string now = SceneManager.GetActiveScene().name;
-        if (now != scene) { sb.Append($"scene: {now}\n"); scene = now; }
+        if (Player.SceneLoads != loads) { sb.Append($"scene: {SceneManager.GetActiveScene().name}\n"); loads = Player.SceneLoads; }
         lock (Player.Log)
         {
             for (; logSeen < Player.Log.Count; logSeen++) sb.Append($"log: {Short(Player.Log[logSeen])}\n");

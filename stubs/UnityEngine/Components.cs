@@ -125,7 +125,7 @@ namespace UnityEngine
         internal override void CloneFrom(Component source, Dictionary<Object, Object> map) { foreach (var p in ((Animator)source).parameters) parameters[p.Key] = p.Value; }
     }
 
-    /// <summary>Plays nothing aloud; records each clip it is asked to play (Played).</summary>
+    /// <summary>Plays nothing aloud; records each clip it is asked to play (Played) and logs it ("sound: name").</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
@@ -136,9 +136,10 @@ namespace UnityEngine
         public bool mute, loop, playOnAwake = true;
         public readonly List<string> Played = new List<string>();
         public bool isPlaying { get; private set; }
-        public void Play() { if (clip != null) { Played.Add(clip.name); isPlaying = true; } }
+        public void Play() { if (clip != null) { Record(clip); isPlaying = true; } }
+        void Record(AudioClip c) { Played.Add(c.name); if (!mute) Debug.Log("sound: " + c.name); }
         public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1);
-        public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Played.Add(c.name); }
+        public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Record(c); }
         public void Stop() => isPlaying = false;
         public void Pause() => isPlaying = false;
         public void UnPause() => isPlaying = clip != null;

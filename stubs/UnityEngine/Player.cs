@@ -32,6 +32,8 @@ namespace UnityEngine
         /// <summary>Runs when everything is cleared for a new start (stand-ins drop their statics).</summary>
         public static event Action Cleared;
         public static bool QuitRequested;
+        /// <summary>How many scenes have loaded (a scene loaded again counts too).</summary>
+        public static int SceneLoads { get; private set; }
 
         internal class InvokeEntry { public MonoBehaviour target; public string method; public float time, repeat; }
 
@@ -54,7 +56,7 @@ namespace UnityEngine
         {
             objects.Clear(); toDestroy.Clear(); invokes.Clear(); Coroutines.All.Clear();
             Log.Clear(); Errors.Clear();
-            pendingScene = null; fixedAccumulator = 0; QuitRequested = false;
+            pendingScene = null; fixedAccumulator = 0; QuitRequested = false; SceneLoads = 0;
             Time.Reset();
             Input.Reset();
             Resources.Clear();
@@ -217,6 +219,7 @@ namespace UnityEngine
                 foreach (var root in Roots().ToArray()) if (!root.keepOnLoad) DestroyNow(root);
                 toDestroy.RemoveAll(d => !d.obj);
                 SceneManager.activeSceneName = name;
+                SceneLoads++;
                 Time.timeSinceLevelLoadStart = Time.time;
                 SceneFile.LoadScene(System.IO.Path.Combine(ScenesDir, name + ".scene"));
             }

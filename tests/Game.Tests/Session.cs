@@ -52,6 +52,13 @@ public sealed class Session
     /// <summary>What the host printed after the n-th command that starts with this text (first by default).</summary>
     public string After(string command, int nth = 0) => Steps.Where(s => s.command.StartsWith(command)).Skip(nth).First().output;
 
+    /// <summary>Starts from these PlayerPrefs (the stand-in's file: a JSON object of keys).</summary>
+    public Session WithPrefs(string json)
+    {
+        File.WriteAllText(Path.Combine(DataDir, "PlayerPrefs.json"), json);
+        return this;
+    }
+
     /// <summary>The PlayerPrefs file the game saved.</summary>
     public string Prefs => File.Exists(Path.Combine(DataDir, "PlayerPrefs.json")) ? File.ReadAllText(Path.Combine(DataDir, "PlayerPrefs.json")) : "";
 }
