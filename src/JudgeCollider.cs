@@ -3,10 +3,10 @@ using UnityEngine;
 public class JudgeCollider : MonoBehaviour
 {
 	[HideInInspector]
-	public bool isInCollider = true;
+	public bool isInCollider = false;
 
 	/// <summary>
-	/// Reports whether this object currently overlaps a "CollisionBox"; starts true.
+	/// Reports whether this object currently overlaps a "CollisionBox".
 	/// </summary>
 	void OnTriggerEnter(Collider other) {
 		if( other.gameObject.tag.Equals( "CollisionBox" ) )

@@ -142,6 +142,25 @@ public class Host
 
     static string Escape(string s) => (s ?? "").Replace("\n", "\\n");
 
+    /// <summary>Where a tap reaches the object: the first of its centre, its box's face centres and corners that a ray from the camera hits first (none when hidden); its centre when it has no collider.</summary>
+    static Vector3 AimPoint(Camera cam, GameObject go)
+    {
+        var col = go.GetComponent<Collider>();
+        if (col != null)
+        {
+            var b = col.bounds;
+            var offsets = new[] { Vector3.zero, Vector3.up, Vector3.back, Vector3.left, Vector3.right, Vector3.forward, Vector3.down }
+                .Concat(Enumerable.Range(0, 8).Select(i => new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1) * 0.8f));
+            foreach (var offset in offsets)
+            {
+                var p = cam.WorldToScreenPoint(b.center + Vector3.Scale(offset, b.extents * 0.9f));
+                if (p.z > 0 && Physics.Raycast(cam.ScreenPointToRay(p), out var hit) && hit.transform.IsChildOf(go.transform)) return p;
+            }
+            return -Vector3.forward;
+        }
+        return cam.WorldToScreenPoint(go.transform.position);
+    }
+
     /// <summary>The active scene and every active object, with its text and, for tagged 3D objects, its screen point.</summary>
     static string Show()
     {
@@ -153,9 +172,9 @@ public class Host
             if (go.tag != "Untagged") sb.Append(" #" + go.tag);
             var text = go.GetComponent<Text>();
             if (text != null) sb.Append($" \"{Escape(text.text)}\"");
-            if (cam != null && go.tag != "Untagged" && !(go.transform is RectTransform) && go.GetComponent<Camera>() == null)
+            if (cam != null && go.tag != "Untagged" && (go.GetComponent<Collider>() != null || go.GetComponent<Renderer>() != null))
             {
-                var p = cam.WorldToScreenPoint(go.transform.position);
+                var p = AimPoint(cam, go);
                 if (p.z > 0) sb.Append($" @ {p.x:F0} {p.y:F0}");
             }
             sb.Append('\n');

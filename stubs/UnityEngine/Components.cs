@@ -73,7 +73,7 @@ namespace UnityEngine
         public Material material
         {
             get => materials.FirstOrDefault();
-            set { if (m_Materials.Length == 0) { m_Materials = new Material[1]; owned = new bool[1]; } m_Materials[0] = value; owned[0] = true; }
+            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; if (owned.Length != m_Materials.Length) Array.Resize(ref owned, m_Materials.Length); m_Materials[0] = value; owned[0] = true; }
         }
         public Material[] materials
         {

@@ -112,7 +112,7 @@ namespace UnityEngine
                 components[0] = rt;
                 return rt;
             }
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = (Component)Prefabs.New(type);
             c.gameObject = this;
             components.Add(c);
             if (awake && !isAsset) Player.Awaken(c);

@@ -55,17 +55,17 @@ namespace UnityEngine
         public bool isTrigger;
         PhysicMaterial shared, instance;
         public PhysicMaterial sharedMaterial { get => shared; set { shared = value; instance = null; } }
-        /// <summary>The collider's own material: the first read makes an instance of the shared one.</summary>
+        /// <summary>The collider's own material: the first read makes an instance of the shared one (of the default one when none is set).</summary>
         public PhysicMaterial material
         {
             get
             {
-                if (instance == null && shared != null) instance = new PhysicMaterial(shared.name + " (Instance)") { bounciness = shared.bounciness, dynamicFriction = shared.dynamicFriction, staticFriction = shared.staticFriction };
-                return instance ?? shared;
+                if (instance == null) instance = shared == null ? new PhysicMaterial("Default (Instance)") : new PhysicMaterial(shared.name + " (Instance)") { bounciness = shared.bounciness, dynamicFriction = shared.dynamicFriction, staticFriction = shared.staticFriction };
+                return instance;
             }
             set { shared = value; instance = value; }
         }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        public Rigidbody attachedRigidbody { get { for (var t = transform; t != null; t = t.parent) { var r = t.gameObject.GetComponent<Rigidbody>(); if (r != null) return r; } return null; } }
         internal virtual Vector3 LocalCenter => Vector3.zero;
         internal virtual Vector3 LocalSize => Vector3.one;
         public Bounds bounds
@@ -159,11 +159,19 @@ namespace UnityEngine
 
         internal static Vector3[] Corners(Collider c)
         {
-            var m = c.transform.localToWorldMatrix;
+            // The world place, rotation and scale, gathered once up the hierarchy.
+            Vector3 pos = Vector3.zero, scale = Vector3.one;
+            Quaternion rot = Quaternion.identity;
+            for (var t = c.transform; t != null; t = t.parent)
+            {
+                pos = t.localPosition + t.localRotation * Vector3.Scale(t.localScale, pos);
+                rot = t.localRotation * rot;
+                scale = Vector3.Scale(t.localScale, scale);
+            }
             Vector3 h = c.LocalSize / 2, o = c.LocalCenter;
             var list = new Vector3[8];
             for (int i = 0; i < 8; i++)
-                list[i] = m.MultiplyPoint(o + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z));
+                list[i] = pos + rot * Vector3.Scale(scale, o + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z));
             return list;
         }
 
@@ -240,7 +248,8 @@ namespace UnityEngine
                 foreach (var p in cb) { float v = Vector3.Dot(p, axis); bmin = Math.Min(bmin, v); bmax = Math.Max(bmax, v); }
                 float depth = Math.Min(amax - bmin, bmax - amin);
                 if (depth < -0.005f) return false;
-                if (depth < best) { best = depth; push = axis * (amax - bmin < bmax - amin ? depth : -depth); }
+                // Boxes only touching (within the tolerance) need no push.
+                if (depth < best) { best = depth; push = axis * (amax - bmin < bmax - amin ? 1 : -1) * Math.Max(depth, 0); }
             }
             return true;
         }
@@ -249,6 +258,9 @@ namespace UnityEngine
         {
             float dt = Time.fixedDeltaTime;
             var colliders = Active().ToList();
+            // Each collider's body and world box, found once a step (the broad phase).
+            var bodies = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+            var boxes = colliders.ToDictionary(c => c, c => c.bounds);
             foreach (var rb in Object.FindObjectsOfType<Rigidbody>())
             {
                 if (rb.isKinematic || rb.sleeping) continue;
@@ -263,41 +275,50 @@ namespace UnityEngine
                     rb.transform.rotation = Quaternion.AngleAxis(rb.angularVelocity.magnitude * Mathf.Rad2Deg * dt, rb.angularVelocity) * rb.transform.rotation;
                 // The mover comes to rest on what it lands on.
                 foreach (var mine in rb.GetComponentsInChildren<Collider>().Where(x => x.enabledValue && !x.isTrigger))
+                {
+                    var mineBox = mine.bounds;
                     foreach (var other in colliders)
                     {
-                        if (other.isTrigger || other.attachedRigidbody == rb || other == mine) continue;
-                        var orb = other.attachedRigidbody;
-                        if (orb != null && !orb.isKinematic && orb.GetInstanceID() > rb.GetInstanceID() && !orb.sleeping) { }
+                        if (!mineBox.Intersects(boxes[other]) || other.isTrigger || ReferenceEquals(bodies[other], rb) || other == mine) continue;
                         if (Overlap(other, mine, out var push) && push.magnitude > 0.001f)
                         {
                             rb.transform.position += push;
+                            mineBox.center += push;
                             var n = push.normalized;
                             float vn = Vector3.Dot(rb.velocity, n);
                             if (vn < 0) rb.velocity -= n * vn;
                         }
                     }
+                }
+                foreach (var mine in rb.GetComponentsInChildren<Collider>().Where(x => boxes.ContainsKey(x))) boxes[mine] = mine.bounds;
             }
-            Contacts(colliders);
+            Contacts(colliders, bodies, boxes);
         }
 
-        static void Contacts(List<Collider> colliders)
+        static void Contacts(List<Collider> colliders, Dictionary<Collider, Rigidbody> bodies, Dictionary<Collider, Bounds> boxes)
         {
             var now = new HashSet<(Collider, Collider)>();
-            var boxes = colliders.Select(c => (c, b: c.bounds)).ToList();
-            for (int i = 0; i < boxes.Count; i++)
-                for (int j = i + 1; j < boxes.Count; j++)
+            // Only pairs with a collider whose scripts listen are tested.
+            foreach (var a in colliders)
+            {
+                var ra = bodies[a];
+                bool onTrigger = Listens(a, ra, true), onCollision = Listens(a, ra, false);
+                if (!onTrigger && !onCollision) continue;
+                var ba = boxes[a];
+                ba.extents += Vector3.one * 0.01f;
+                foreach (var b in colliders)
                 {
-                    var (a, ba) = boxes[i]; var (b, bb) = boxes[j];
-                    var ra = a.attachedRigidbody; var rb = b.attachedRigidbody;
-                    if (ra == null && rb == null) continue;
-                    if (ra != null && ra == rb) continue;
+                    if (b == a || !ba.Intersects(boxes[b])) continue;
+                    var rb = bodies[b];
+                    if (ra == null && rb == null || ReferenceEquals(ra, rb)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
+                    if (!(trigger ? onTrigger : onCollision)) continue;
                     if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
-                    ba.extents += Vector3.one * 0.01f;
-                    if (!ba.Intersects(bb) || !Overlap(a, b, out _)) continue;
-                    now.Add((a, b));
+                    if (!Overlap(a, b, out _)) continue;
+                    now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
                 }
-            foreach (var pair in touching.Where(p => !now.Contains(p) && !p.Item1.isTrigger && !p.Item2.isTrigger || !now.Contains(p)).ToArray())
+            }
+            foreach (var pair in touching.Where(p => !now.Contains(p)).ToArray())
             {
                 touching.Remove(pair);
                 Notify(pair.Item1, pair.Item2, "Exit");
@@ -307,6 +328,24 @@ namespace UnityEngine
                 bool isNew = touching.Add(pair);
                 Notify(pair.Item1, pair.Item2, isNew ? "Enter" : "Stay");
             }
+        }
+
+        static readonly Dictionary<(Type, bool), bool> listening = new Dictionary<(Type, bool), bool>();
+        /// <summary>Whether a script on the collider's object or its body's takes trigger (or collision) messages.</summary>
+        static bool Listens(Collider c, Rigidbody body, bool trigger) => Has(c.gameObject, trigger) || body != null && Has(body.gameObject, trigger);
+        static bool Has(GameObject go, bool trigger)
+        {
+            foreach (var comp in go.components)
+            {
+                if (!(comp is MonoBehaviour mb)) continue;
+                if (!listening.TryGetValue((mb.GetType(), trigger), out bool has))
+                {
+                    string prefix = trigger ? "OnTrigger" : "OnCollision";
+                    listening[(mb.GetType(), trigger)] = has = Messages.Has(mb, prefix + "Enter") || Messages.Has(mb, prefix + "Stay") || Messages.Has(mb, prefix + "Exit");
+                }
+                if (has) return true;
+            }
+            return false;
         }
 
         static void Notify(Collider a, Collider b, string phase)

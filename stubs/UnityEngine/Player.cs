@@ -63,6 +63,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             SceneManager.activeSceneName = "";
             Cleared?.Invoke();
+            Physics.Init();
         }
 
         /// <summary>Loads the first scene now, as the player does at launch.</summary>

@@ -110,7 +110,7 @@ namespace UnityEngine
             foreach (var c in source.components)
             {
                 if (c is Transform || !c) continue;
-                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                var copy = (Component)New(c.GetType());
                 copy.gameObject = go;
                 go.components.Add(copy);
                 if (c is Behaviour b) ((Behaviour)copy).enabledValue = b.enabledValue;
