@@ -133,7 +133,7 @@ public class GameData {
                         string playingAreaStage = PlayerPrefs.GetString(SaveData.Final_Playing_Area_Stage);
                         string[] playingAreaStageArray = playingAreaStage.Split(',');
                         area = appData.areas[int.Parse(playingAreaStageArray[0]) - 1];
-                        selectAreaNumber = int.Parse(playingAreaStageArray[0]);
+                        selectAreaNumber = areaNum = int.Parse(playingAreaStageArray[0]);
                     } else {
                         area = appData.areas[0];
                         areaNum = 1;
