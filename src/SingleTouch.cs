@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// One-finger drag, with the mouse button of the same index standing in for the finger. pos
-/// carries the touch offset the player sets in Settings (TouchAdjustView).
+/// carries the touch offset the player sets in Settings, except while TouchAdjustView is open: it
+/// measures the bare touch to find that offset.
 /// </summary>
 public class SingleTouch : MyTouch {
     private const string ADJUST_POS_X = "TOUCH_ADJUST_POS_X";
@@ -33,7 +34,8 @@ public class SingleTouch : MyTouch {
     /// </summary>
     public void Set() {
         Vector2 touchPos = Input.touchCount > 0 ? Input.touches[0].position : (Vector2)Input.mousePosition;
-        this.pos = touchPos + new Vector2(PlayerPrefs.GetFloat(ADJUST_POS_X), PlayerPrefs.GetFloat(ADJUST_POS_Y));
+        bool adjusting = Object.FindObjectOfType<TouchAdjustView>() != null;
+        this.pos = adjusting ? touchPos : touchPos + new Vector2(PlayerPrefs.GetFloat(ADJUST_POS_X), PlayerPrefs.GetFloat(ADJUST_POS_Y));
     }
 
     public bool Begin(int index = 0) {

@@ -60,7 +60,7 @@ public class Host
         }
         catch (Exception e) when (!(e is OutOfMemoryException))
         {
-            return Report() + $"error: {e.Message}\n";
+            return Report() + $"error: {(e is TargetInvocationException t ? t.InnerException : e).Message}\n";
         }
         return Report();
     }
@@ -78,8 +78,11 @@ public class Host
         int dot = parts[0].LastIndexOf('.');
         string typeName = parts[0].Substring(0, dot), methodName = parts[0].Substring(dot + 1);
         string arg = parts.Length > 1 ? parts[1] : null;
-        var type = SceneFile.FindType(typeName) ?? throw new Exception($"no type {typeName}");
-        var target = UnityEngine.Object.FindObjectOfType(type) as MonoBehaviour ?? throw new Exception($"no active {typeName}");
+        var type = SceneFile.FindType(typeName) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
+            ?? throw new Exception($"no type {typeName}");
+        // A plain class (a plug-in's manager, e.g. SmartLocalization.LanguageManager) is reached through its static Instance.
+        object target = !typeof(Component).IsAssignableFrom(type) ? type.GetProperty("Instance")?.GetValue(null)
+            : UnityEngine.Object.FindObjectOfType(type) as MonoBehaviour ?? throw new Exception($"no active {typeName}");
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .Where(m => m.Name == methodName)
             .OrderBy(m => m.GetParameters().Count(p => !p.HasDefaultValue) == (arg == null ? 0 : 1) ? 0 : 1)
@@ -87,7 +90,7 @@ public class Host
         var ps = method.GetParameters();
         var args = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : p.ParameterType == typeof(string) ? "" : null).ToArray();
         object result = method.Invoke(method.IsStatic ? null : target, args);
-        if (result is IEnumerator routine) target.StartCoroutine(routine);
+        if (result is IEnumerator routine) ((MonoBehaviour)target).StartCoroutine(routine);
     }
 
     static object Convert(string text, Type type)

@@ -12,6 +12,8 @@ public sealed class Session
 {
     public readonly string DataDir;
     public readonly List<(string command, string output)> Steps = new List<(string, string)>();
+    /// <summary>Runs the host as a development build (Debug.isDebugBuild).</summary>
+    public bool DebugBuild;
 
     public Session(string dataDir = null)
     {
@@ -30,6 +32,7 @@ public sealed class Session
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
         };
         psi.Environment["GAME_DATA_DIR"] = DataDir;
+        psi.Environment["GAME_DEBUG_BUILD"] = DebugBuild ? "1" : null;
         using var p = Process.Start(psi);
         var stderr = p.StandardError.ReadToEndAsync();
         foreach (var c in commands) p.StandardInput.WriteLine(c);
