@@ -1,4 +1,4 @@
-// The host's commands, one a line (see README): wait S, call Type.Method [arg], click Path,
+// The host's commands, one a line (see README): wait S, call Type.Method [arg], click Path [N],
 // down X Y, move X Y, up, key Name, show, prefs, quit. After each command it runs frames and
 // reports what changed: the scene, new log lines, and texts that appeared or changed.
 using System;
@@ -98,10 +98,14 @@ public class Host
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>A tap on a UI object the code wires: its Button (or Toggle) handles the click.</summary>
+    /// <summary>A tap on a UI object the code wires: its Button (or Toggle) handles the click.
+    /// "Path N" taps the N-th (from 0) of the active objects that share that path.</summary>
     static void Click(string path)
     {
-        var go = GameObject.Find(path) ?? throw new Exception($"no active object {path}");
+        int sp = path.LastIndexOf(' ');
+        var go = (sp > 0 && int.TryParse(path.Substring(sp + 1), out int n)
+            ? Active().Where(g => PathOf(g.transform) == path.Substring(0, sp)).ElementAtOrDefault(n)
+            : GameObject.Find(path)) ?? throw new Exception($"no active object {path}");
         var handlers = go.GetComponents<IPointerClickHandler>();
         if (handlers.Length == 0) throw new Exception($"{path} has nothing to click");
         foreach (var h in handlers) h.OnPointerClick(new PointerEventData { position = Input.mousePosition });
@@ -128,6 +132,8 @@ public class Host
         foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
         {
             string path = PathOf(text.transform);
+            // Texts that share a path: the first keeps it, the next are "Path 1", "Path 2" (as `click` counts).
+            for (int i = 1; current.ContainsKey(path); i++) path = PathOf(text.transform) + " " + i;
             current[path] = text.text;
             if (!texts.TryGetValue(path, out var old) || old != text.text) sb.Append($"text: {path} \"{Escape(text.text)}\"\n");
         }

@@ -102,8 +102,9 @@ namespace UnityEngine
         public Component AddComponent(Type type) => AddComponentCore(type, true);
         internal Component AddComponentCore(Type type, bool awake)
         {
-            if (type == typeof(RectTransform) && components.Count > 0 && !(components[0] is RectTransform))
+            if (type == typeof(RectTransform) && components.Count > 0)
             {
+                if (components[0] is RectTransform existing) return existing;
                 // A RectTransform replaces the plain Transform, as in Unity.
                 var old = transform;
                 var rt = new RectTransform();
