@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Versus: the online matching (V2) and the player panel (V3).</summary>
+/// <summary>Versus: the online matching (V2; no drinks -> MovieDialog) and the player panel (V3).</summary>
 public class VersusTests
 {
     const string ToMultiSelect = "call GameMgr.loadScene MultiSelect";
@@ -11,7 +11,7 @@ public class VersusTests
     {
         var s = new Session().WithPrefs("{\"USER_LIFE\": 1}");
         s.Run(ToMultiSelect, "call MultiSelect.GameStart", Enter, "show", "prefs", "call InputField.set_text Taro", Enter,
-            "call MultiSelect.GameStart", "prefs", "call RandomMatchingScene.Exit");
+            "call MultiSelect.GameStart", "prefs", "call RandomMatchingScene.Exit", "call MultiSelect.GameStart");
         Assert.Contains("UserRegistrationDialog/nameField", s.After("show"));
         Assert.DoesNotContain("USER =", s.After("prefs"));
         Assert.Contains("名前: Taro", s.After(Enter, 1));
@@ -21,6 +21,8 @@ public class VersusTests
         Assert.Contains("対戦相手を探しています", matching);
         Assert.Contains("USER_LIFE = 0", s.After("prefs", 1));
         Assert.Contains("scene: MultiSelect", s.After("call RandomMatchingScene.Exit"));
+        Assert.Contains("MovieDialog", s.After("call MultiSelect.GameStart", 2));
+        Assert.DoesNotContain("scene:", s.After("call MultiSelect.GameStart", 2));
     }
 
     [Fact]
