@@ -1,4 +1,4 @@
-// The host's commands, one a line (see README): wait S, call Type.Method [arg], click Path,
+// The host's commands, one a line (see README): wait S, call Type.Method [arg], click Path [N],
 // down X Y, move X Y, up, key Name, show, prefs, quit. After each command it runs frames and
 // reports what changed: the scene, new log lines, and texts that appeared or changed.
 using System;
@@ -60,7 +60,7 @@ public class Host
         }
         catch (Exception e) when (!(e is OutOfMemoryException))
         {
-            return Report() + $"error: {e.Message}\n";
+            return Report() + $"error: {(e is TargetInvocationException t ? t.InnerException : e).Message}\n";
         }
         return Report();
     }
@@ -78,8 +78,11 @@ public class Host
         int dot = parts[0].LastIndexOf('.');
         string typeName = parts[0].Substring(0, dot), methodName = parts[0].Substring(dot + 1);
         string arg = parts.Length > 1 ? parts[1] : null;
-        var type = SceneFile.FindType(typeName) ?? throw new Exception($"no type {typeName}");
-        var target = UnityEngine.Object.FindObjectOfType(type) as MonoBehaviour ?? throw new Exception($"no active {typeName}");
+        var type = SceneFile.FindType(typeName) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
+            ?? throw new Exception($"no type {typeName}");
+        // A plain class (a plug-in's manager, e.g. SmartLocalization.LanguageManager) is reached through its static Instance.
+        object target = !typeof(Component).IsAssignableFrom(type) ? type.GetProperty("Instance")?.GetValue(null)
+            : UnityEngine.Object.FindObjectOfType(type) as MonoBehaviour ?? throw new Exception($"no active {typeName}");
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .Where(m => m.Name == methodName)
             .OrderBy(m => m.GetParameters().Count(p => !p.HasDefaultValue) == (arg == null ? 0 : 1) ? 0 : 1)
@@ -87,7 +90,7 @@ public class Host
         var ps = method.GetParameters();
         var args = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : p.ParameterType == typeof(string) ? "" : null).ToArray();
         object result = method.Invoke(method.IsStatic ? null : target, args);
-        if (result is IEnumerator routine) target.StartCoroutine(routine);
+        if (result is IEnumerator routine) ((MonoBehaviour)target).StartCoroutine(routine);
     }
 
     static object Convert(string text, Type type)
@@ -98,10 +101,14 @@ public class Host
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>A tap on a UI object the code wires: its Button (or Toggle) handles the click.</summary>
+    /// <summary>A tap on a UI object the code wires: its Button (or Toggle) handles the click.
+    /// "Path N" taps the N-th (from 0) of the active objects that share that path.</summary>
     static void Click(string path)
     {
-        var go = GameObject.Find(path) ?? throw new Exception($"no active object {path}");
+        int sp = path.LastIndexOf(' ');
+        var go = (sp > 0 && int.TryParse(path.Substring(sp + 1), out int n)
+            ? Active().Where(g => PathOf(g.transform) == path.Substring(0, sp)).ElementAtOrDefault(n)
+            : GameObject.Find(path)) ?? throw new Exception($"no active object {path}");
         var handlers = go.GetComponents<IPointerClickHandler>();
         if (handlers.Length == 0) throw new Exception($"{path} has nothing to click");
         foreach (var h in handlers) h.OnPointerClick(new PointerEventData { position = Input.mousePosition });
@@ -128,6 +135,8 @@ public class Host
         foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
         {
             string path = PathOf(text.transform);
+            // Texts that share a path: the first keeps it, the next are "Path 1", "Path 2" (as `click` counts).
+            for (int i = 1; current.ContainsKey(path); i++) path = PathOf(text.transform) + " " + i;
             current[path] = text.text;
             if (!texts.TryGetValue(path, out var old) || old != text.text) sb.Append($"text: {path} \"{Escape(text.text)}\"\n");
         }
