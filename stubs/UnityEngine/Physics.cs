@@ -1,8 +1,8 @@
 // Stand-in for Unity's physics (no physics engine is rebuilt): non-kinematic Rigidbodies with
 // gravity fall; colliders have world boxes (oriented, from position, rotation and scale); when two
 // boxes start or stop overlapping the scripts get OnCollisionEnter/Stay/Exit (the mover comes to
-// rest on the other) or OnTriggerEnter/Stay/Exit; Physics.Raycast tests rays against the boxes with
-// a layer mask.
+// rest on the other) or OnTriggerEnter/Stay/Exit (only pairs a script listens to are tested);
+// Physics.Raycast tests rays against the boxes with a layer mask.
 using System;
 using System.Collections.Generic;
 using System.Linq;
