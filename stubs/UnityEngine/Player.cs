@@ -1,7 +1,7 @@
 // Stand-in for the Unity player: keeps the scene's objects and runs the frame loop on a simulated
 // clock (fixed 1/60 s frames). Per frame: pending Starts, FixedUpdate with the physics step every
-// 0.02 s of scaled time, Update, coroutines, Invoke, LateUpdate, tweens, end-of-frame coroutines,
-// destroys, then a pending scene load. OnGUI is not called.
+// 0.02 s of scaled time, OnMouseDown, Update, coroutines, Invoke, LateUpdate, tweens, end-of-frame
+// coroutines, destroys, then a pending scene load. OnGUI is not called.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -95,6 +95,9 @@ namespace UnityEngine
                 CallStarts();
             }
             CallStarts();
+            // A press over a collider (the first the main camera's ray hits) sends it OnMouseDown, before Update.
+            if (Input.GetMouseButtonDown(0) && Camera.main != null && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var pressed))
+                foreach (var mb in pressed.collider.gameObject.GetComponents<MonoBehaviour>()) Messages.Send(mb, "OnMouseDown", null, true);
             foreach (var mb in Running()) Messages.Send(mb, "Update", null, false);
             Coroutines.Resume(false);
             RunInvokes();

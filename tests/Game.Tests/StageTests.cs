@@ -7,14 +7,14 @@ public class StageTests
 {
     // Screen points of cubes as `show` prints them (camera of Stage.scene): the top face of the
     // 5x5x5 cube, and the 5x1x5 board of the out_content and (seen from lower) target stages.
-    const string TopRing = "269 1059,404 1059,540 1059,540 1169,540 1216,419 1216,299 1216,282 1169";
+    internal const string TopRing = "269 1059,404 1059,540 1059,540 1169,540 1216,419 1216,299 1216,282 1169";
     const string UnderBall = "540 1216,661 1216,691 1262,500 1262";
     const string BoardMiddle = "540 1004,653 1004,646 1055,540 1055";
-    const string BoardMiddleSeenLower = "540 1341,653 1341,646 1374,540 1374";
+    internal const string BoardMiddleSeenLower = "540 1341,653 1341,646 1374,540 1374";
     const string GameTime = "wait 70";
 
     /// <summary>A drag over these points after the countdown: down, a moment held, the moves, up; then time to fall.</summary>
-    static string[] Drag(string points, params string[] after)
+    internal static string[] Drag(string points, params string[] after)
     {
         var p = points.Split(',');
         return new[] { "wait 5", "down " + p[0], "wait 0.1" }.Concat(p.Skip(1).Select(x => "move " + x)).Concat(new[] { "up", "wait 3" }).Concat(after).ToArray();
