@@ -29,9 +29,17 @@ namespace UnityEngine
             return fieldCache[type] = list.ToArray();
         }
 
-        /// <summary>A new instance as Unity's serializer makes one: by the parameterless constructor, else with no constructor run.</summary>
-        public static object New(Type t) => t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-            ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+        /// <summary>A new instance as Unity's serializer makes one: by the parameterless constructor, else with none of
+        /// the class's own constructors run but the nearest base's (so an engine object is still set up, enabled).</summary>
+        public static object New(Type t)
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (t.IsValueType || t.GetConstructor(any, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(t, true);
+            var o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            for (var b = t.BaseType; b != null; b = b.BaseType)
+                if (b.GetConstructor(any, null, Type.EmptyTypes, null) is ConstructorInfo c) { c.Invoke(o, null); break; }
+            return o;
+        }
 
         public static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
         public static bool IsPlainSerializable(Type t) => !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)

@@ -1,8 +1,50 @@
+using System.Linq;
 using Xunit;
 
-/// <summary>Versus: the online matching (V2; no drinks -> MovieDialog) and the player panel (V3).</summary>
+/// <summary>Versus: the local match (V1), the online matching (V2; no drinks -> MovieDialog) and the player panel (V3).</summary>
 public class VersusTests
 {
+    // Screen points of the 4x4 board of the multi stages (as `show` prints them): three 2x2 rings.
+    // The first, the opposite corner, then the first one's neighbour: 25 %, 25 %, then 50 % for the first player.
+    static readonly string[] Rings = { "358 869,479 869,482 976,366 976", "595 1030,704 1030,695 1078,592 1078", "601 869,722 869,714 976,598 976" };
+
+    /// <summary>A round: the countdown, then the three rings in turn (a drag, then a second for the turn to pass).</summary>
+    static string[] Round(params string[] first) => new[] { "wait 4" }.Concat(first).Concat(Rings.SelectMany(r =>
+    {
+        var p = r.Split(',');
+        return new[] { "down " + p[0], "wait 0.1" }.Concat(p.Skip(1).Select(x => "move " + x)).Concat(new[] { "up", "wait 1" });
+    })).Concat(new[] { "wait 2.5" }).ToArray();
+
+    [Fact]
+    public void LocalMatchTakesTurnsAndTheFirstToTwoRoundsAtHalfTheCubesWins()
+    {
+        var user = "{\\\"id\\\":7,\\\"name\\\":\\\"Taro\\\"}";
+        var s = new Session().WithPrefs("{\"USER\": \"" + user + "\"}");
+        s.RunFrom("MultiSelect", new[] { "call MultiSelect.offlineButtle" }.Concat(Round()).Concat(Round()).Concat(Round("wait 8.2", "wait 1"))
+            .Concat(new[] { "click MainCanvas/NextButton", "click Canvas/exitButton" }).ToArray());
+        Assert.Contains("messageText \"Taro's turn!\"", s.After("call MultiSelect.offlineButtle"));
+        Assert.Contains("messageText \"Player2's turn!\"", s.After("wait 1"));
+        Assert.Contains("Player1/rateText \"25%\"", s.After("wait 1"));
+        Assert.Contains("messageText \"Taro's turn!\"", s.After("wait 1", 1));
+        Assert.Contains("Player2/rateText \"25%\"", s.After("wait 1", 1));
+        Assert.Contains("messageText \"You Win!!\"", s.After("wait 1", 2));
+        Assert.Contains("Player1/rateText \"50%\"", s.After("wait 1", 2));
+        Assert.Contains("Board/Player1/round1 \"8\"", s.After("up", 2));
+        // Round 2 starts with the other player, who takes it.
+        Assert.Contains("CountText \"Round2\"", s.After("wait 2.5"));
+        Assert.Contains("messageText \"Player2's turn!\"", s.After("wait 2.5"));
+        Assert.Contains("messageText \"You Lose...\"", s.After("wait 1", 5));
+        Assert.Contains("Board/Player2/round2 \"8\"", s.After("up", 5));
+        // Round 3: the first player lets the turn time run out; the second takes round and match.
+        Assert.Contains("messageText \"Time limit!\"", s.After("wait 8.2"));
+        Assert.Contains("messageText \"Player2's turn!\"", s.After("wait 1", 6));
+        Assert.Contains("messageText \"You Lose...\"", s.After("wait 1", 9));
+        Assert.Contains("NextButton/Text \"Next\"", s.After("wait 1", 9));
+        Assert.Contains("scene: Result", s.After("click MainCanvas/NextButton"));
+        Assert.Contains("scene: MultiSelect", s.After("click Canvas/exitButton"));
+        Assert.Contains("勝敗: 0勝1敗", s.After("click Canvas/exitButton"));
+    }
+
     const string ToMultiSelect = "call GameMgr.loadScene MultiSelect";
     const string Enter = "click UserRegistrationDialog/enterButton";
 
