@@ -180,7 +180,7 @@ public class Host
             sb.Append(PathOf(go.transform));
             if (go.tag != "Untagged") sb.Append(" #" + go.tag);
             var text = go.GetComponent<Text>();
-            if (text != null) sb.Append($" \"{Escape(text.text)}\"");
+            if (text != null && text.enabled) sb.Append($" \"{Escape(text.text)}\"");
             if (cam != null && go.tag != "Untagged" && (go.GetComponent<Collider>() != null || go.GetComponent<Renderer>() != null))
             {
                 var p = AimPoint(cam, go);

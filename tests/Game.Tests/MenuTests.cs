@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>Menu's jobs (M1-M8, M10), entered from Title as a player does.</summary>
+/// <summary>Menu's jobs (M1-M10), entered from Title as a player does.</summary>
 public class MenuTests
 {
     const string AreaButton = "click Canvas/AreaScrollView/content/AreaButton(Clone)";
@@ -170,5 +170,34 @@ public class MenuTests
         Assert.Contains("FullSizeDialog/window/titleText \"全ステージクリア", s.After("call MenuScene"));
         Assert.Contains("IS_CLEAR_ALL_STAGE = 1", s.After("prefs"));
         Assert.Contains("AREA_COMPLETE_3 = 1", s.After("prefs"));
+    }
+
+    [Fact]
+    public void AfterAClearThePresentBoxOffersItsVideo()
+    {
+        var s = new Session().WithPrefs("""{"LOOK_TUTORIAL": 1, "OPEN_PRESENT_BOX": 3, "USER_LIFE": 2}""");
+        s.Run("call GameMgr.loadStage 3", "wait 5", "down 540 1341", "wait 0.1", "move 653 1341", "move 646 1374", "move 540 1374", "up", "wait 6",
+            "click MainCanvas/NextButton", "click Canvas/BonusDialog/bonusButton", "wait 2", "click MovieDialog(Clone)/box2/button", "wait 6", "prefs");
+        Assert.Contains("scene: Menu", s.After("click MainCanvas/NextButton"));
+        Assert.Contains("MovieDialog(Clone)", s.After("click Canvas/BonusDialog/bonusButton"));
+        Assert.Contains("rewarded video played", s.After("wait 6", 1));
+        Assert.Contains("USER_LIFE = 6", s.After("prefs"));
+        Assert.Contains("OPEN_PRESENT_BOX = 0", s.After("prefs"));
+    }
+
+    [Fact]
+    public void CollectionMenuShowsTheCardsOrNoDataAndItsZooButtonLoadsTheZoo()
+    {
+        const string list = "Canvas/CollectionMenuDialog/windowRectTF/CollectionListView/";
+        var s = Menu("""{"LOOK_TUTORIAL": 1, "AREA_RELEASE_2": 2, "GET_ITEM": 2}""",
+            "show", "click Canvas/CollectionMenuDialog/openButton", "wait 1", "click Canvas/CollectionMenuDialog/zooButton");
+        Assert.Equal(2, s.After("show").Split('\n').Count(l => l == list + "content/CollectionCard(Clone)/Card"));
+        Assert.Contains(list + "noDataText\n", s.After("show"));
+        Assert.Contains("spriteにセット: 2", s.After("call TitleScene.TapToStart"));
+        Assert.Contains("scene: ZooMap", s.After("click Canvas/CollectionMenuDialog/zooButton"));
+
+        s = Menu("""{"LOOK_TUTORIAL": 1, "AREA_RELEASE_2": 2}""", "show");
+        Assert.Contains(list + "noDataText \"まだカードがありません\"", s.After("show"));
+        Assert.DoesNotContain("CollectionCard", s.After("show"));
     }
 }
