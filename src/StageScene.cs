@@ -436,7 +436,6 @@ public class StageScene : PunBehaviour
                     if (GameData.stage != null)
 					{
 						gameMgr.StageClear(GameData.stage);
-						MenuScene.isClearedOneBeforeStage = !DemoMgr.IsDemo();
                         Analytics.CustomEvent("Stage Clear " + GameData.StageName, new Dictionary<string, object>
                         {
                             { "ClearTime", timeMgr.GetPlayTime() },

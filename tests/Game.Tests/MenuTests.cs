@@ -175,13 +175,13 @@ public class MenuTests
     [Fact]
     public void AfterAClearThePresentBoxOffersItsVideo()
     {
-        var s = new Session().WithPrefs("""{"LOOK_TUTORIAL": 1, "OPEN_PRESENT_BOX": 3, "USER_LIFE": 2}""");
+        var s = new Session().WithPrefs("""{"LOOK_TUTORIAL": 1, "OPEN_PRESENT_BOX": 3, "USER_LIFE": 2, "Final_Playing_Area_Stage": "2,1"}""");
         s.Run("call GameMgr.loadStage 3", "wait 5", "down 540 1341", "wait 0.1", "move 653 1341", "move 646 1374", "move 540 1374", "up", "wait 6",
             "click MainCanvas/NextButton", "click Canvas/BonusDialog/bonusButton", "wait 2", "click MovieDialog(Clone)/box2/button", "wait 6", "prefs");
         Assert.Contains("scene: Menu", s.After("click MainCanvas/NextButton"));
         Assert.Contains("MovieDialog(Clone)", s.After("click Canvas/BonusDialog/bonusButton"));
         Assert.Contains("rewarded video played", s.After("wait 6", 1));
-        Assert.Contains("USER_LIFE = 6", s.After("prefs"));
+        Assert.Contains("USER_LIFE = 7", s.After("prefs"));
         Assert.Contains("OPEN_PRESENT_BOX = 0", s.After("prefs"));
     }
 
