@@ -521,8 +521,9 @@ public class StageScene : PunBehaviour
     IEnumerator nextRound()
     {
         // Only the master, or an offline client, reloads after 2 s. The other clients only update
-        // GameData.stage here.
-        GameData.stage = GameData.appData.multiStages[RoundData.roundNum - 1];
+        // GameData.stage here. roundNum is still the round just played, so it indexes the next
+        // round's stage, wrapping as Init wraps the round number.
+        GameData.stage = GameData.appData.multiStages[RoundData.roundNum % RoundData.datas[0].Length];
 
         if (!PhotonNetwork.inRoom || PhotonNetwork.isMasterClient)
         {

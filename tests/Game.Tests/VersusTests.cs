@@ -32,6 +32,7 @@ public class VersusTests
         Assert.Contains("Board/Player1/round1 \"8\"", s.After("up", 2));
         // Round 2 starts with the other player, who takes it.
         Assert.Contains("CountText \"Round2\"", s.After("wait 2.5"));
+        Assert.Contains("対戦2", s.After("wait 2.5"));
         Assert.Contains("messageText \"Player2's turn!\"", s.After("wait 2.5"));
         Assert.Contains("messageText \"You Lose...\"", s.After("wait 1", 5));
         Assert.Contains("Board/Player2/round2 \"8\"", s.After("up", 5));
