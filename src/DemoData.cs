@@ -6,6 +6,9 @@ public class DemoData : KeyValueData{
     public float time;
     public float delay;
 
+    /// <summary>The parameterless constructor a JSON reader (LitJson) creates steps with.</summary>
+    public DemoData() : this(string.Empty) { }
+
     /// <summary>
     /// Defaults allow construction with no arguments.
     /// </summary>

@@ -71,18 +71,21 @@ public class Host
         return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
     }
 
-    /// <summary>What a Button bound in the Unity scene would call: the method on the active object of that type.</summary>
+    /// <summary>What a Button bound in the Unity scene would call: the method on the active object of that type (or on the object at Path in "Path:Type").</summary>
     static void Call(string text)
     {
         var parts = text.Split(' ', 2);
         int dot = parts[0].LastIndexOf('.');
         string typeName = parts[0].Substring(0, dot), methodName = parts[0].Substring(dot + 1);
+        // "Path:Type" names the object when several of that type are active.
+        string path = typeName.Contains(':') ? typeName.Substring(0, typeName.IndexOf(':')) : null;
+        typeName = typeName.Substring(typeName.IndexOf(':') + 1);
         string arg = parts.Length > 1 ? parts[1] : null;
         var type = SceneFile.FindType(typeName) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
             ?? throw new Exception($"no type {typeName}");
         // A plain class (a plug-in's manager, e.g. SmartLocalization.LanguageManager) is reached through its static Instance.
         object target = !typeof(Component).IsAssignableFrom(type) ? type.GetProperty("Instance")?.GetValue(null)
-            : UnityEngine.Object.FindObjectOfType(type) as MonoBehaviour ?? throw new Exception($"no active {typeName}");
+            : (path != null ? GameObject.Find(path)?.GetComponent(type) : UnityEngine.Object.FindObjectOfType(type)) as MonoBehaviour ?? throw new Exception($"no active {typeName}");
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .Where(m => m.Name == methodName)
             .OrderBy(m => m.GetParameters().Count(p => !p.HasDefaultValue) == (arg == null ? 0 : 1) ? 0 : 1)

@@ -14,6 +14,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -33,6 +34,8 @@ async System.Threading.Tasks.Task<IResult> Regist(HttpRequest request, bool all)
 {
     var form = await request.ReadFormAsync();
     string user = form["user_name"].ToString().Trim(), data = form["data"].ToString();
+    // The game unescapes its JSON before posting it, so its strings may hold raw line breaks: escape them again.
+    data = Regex.Replace(data, "\"(?:[^\"\\\\]|\\\\.)*\"", s => Regex.Replace(s.Value, "[\\x00-\\x1f]", c => $"\\u{(int)c.Value[0]:x4}"));
     var errors = new List<string>();
     if (user.Length == 0) errors.Add("user_name がありません");
     List<JsonObject> stages = null;
@@ -55,7 +58,7 @@ async System.Threading.Tasks.Task<IResult> Regist(HttpRequest request, bool all)
             if (old != null) stored.Remove(old);
             stored.Add(entry);
         }
-        File.WriteAllText(file, stored.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+        File.WriteAllText(file, stored.ToJsonString(new JsonSerializerOptions(Readable) { WriteIndented = true }));
     }
     return Answer("OK", $"{user} のステージを{stages.Count}件登録しました", new string[0]);
 }

@@ -14,6 +14,8 @@ public sealed class Session
     public readonly List<(string command, string output)> Steps = new List<(string, string)>();
     /// <summary>Runs the host as a development build (Debug.isDebugBuild).</summary>
     public bool DebugBuild;
+    /// <summary>The host's http_proxy: where the game's stage server address goes (a StageApiServer's Url).</summary>
+    public string Proxy;
 
     public Session(string dataDir = null)
     {
@@ -33,6 +35,7 @@ public sealed class Session
         };
         psi.Environment["GAME_DATA_DIR"] = DataDir;
         psi.Environment["GAME_DEBUG_BUILD"] = DebugBuild ? "1" : null;
+        psi.Environment["http_proxy"] = Proxy;
         using var p = Process.Start(psi);
         var stderr = p.StandardError.ReadToEndAsync();
         foreach (var c in commands) p.StandardInput.WriteLine(c);

@@ -1,0 +1,72 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using Xunit;
+
+/// <summary>The in-game stage tools: StageBuilder (E1), StageMaker and its panels (E2), StageListEditor (E3).</summary>
+public class StageToolTests
+{
+    [Fact]
+    public void TheBuilderEditsTheStageListAndBuildWritesTheDataTheGameThenPlays()
+    {
+        var s = new Session();
+        string output = s.Run("call GameMgr.loadScene StageBuilder", "call GameController/cubeWidthDD:Dropdown.set_value 5", "call StageBuilder.OnClickButton DefaultMessage",
+            "call StageBuilder.OnClickChangeStageBtn BackStage", "call StageBuilder.OnClickButton StageDelete", "call StageBuilder.OnClickButton StageCopy",
+            "call GameController/missionDD:Dropdown.set_value 2", "call StageBuilder.OnClickButton Build", "click Dialog/window/positiveButton",
+            "call StageBuilder.OnClickButton Stage", "wait 1");
+        Assert.Contains("numberDD/Label \"9\"", s.After("call StageBuilder.OnClickChangeStageBtn BackStage"));
+        Assert.Contains("Toast(Clone)/messageText \"削除しました\"", s.After("call StageBuilder.OnClickButton StageDelete"));
+        var stages = JsonDocument.Parse(JsonDocument.Parse(s.Prefs).RootElement.GetProperty("APP_DATA").GetString()).RootElement.GetProperty("stages");
+        Assert.Equal(19, stages.GetArrayLength());
+        var copy = stages[18];
+        Assert.Equal((3, 9, "target", "Satomi"), (copy.GetProperty("areaNum").GetInt32(), copy.GetProperty("number").GetInt32(),
+            copy.GetProperty("mission").GetString(), copy.GetProperty("contents")[0].GetProperty("model").GetString()));
+        // The default message names the stage's ball once built; the game plays the stage 7 cubes wide.
+        Assert.Contains("mTitleText \" キューブを崩してキューブの中にサッカーボールを入れよう！\"", output);
+        Assert.Contains("countText \"130/130\"", s.After("wait 1"));
+    }
+
+    [Fact]
+    public void TheMakerPanelsEditModelsCubesAndDemosAndTheStagePlaysAsEdited()
+    {
+        var s = new Session();
+        s.Run("call GameMgr.loadScene StageMaker", "wait 1", "call StageMaker.OnClickButton EditModel", "down 600 1300", "up",
+            "call ModelEdit.OnClickMoveButton X", "call ModelEdit.OnClickRotateButton Y", "call ModelEdit.OnClickButton AddModel", "show",
+            "call ModelEdit.OnClickButton Delete", "call ModelEdit.OnClickButton Close",
+            "call StageMaker.OnClickButton EditCube", "down 540 1216", "up", "call CubeEdit.OnClickRotateButton Y", "call CubeEdit.OnClickButton Close",
+            "call StageMaker.OnClickButton EditDemo", "call DemoEdit.OnClickButton Add", "call DemoEdit.OnClickRotateButton U", "call DemoEdit.OnClickButton EditConfirm",
+            "call DemoEdit.OnClickButton Add", "call Canvas/DemoEdit/editTimeField:InputField.set_text 2", "call DemoEdit.OnClickButton EditConfirm",
+            "call DemoEdit.OnClickButton Remove", "call DemoEdit.OnClickButton Close", "call StageMaker.OnClickButton StagePlay", "wait 1", "show",
+            "call CanvasMgr.OnClickButton StageMaker", "wait 1", "call StageMaker.OnClickButton DemoPlay");
+        var show = s.After("show");
+        Assert.Contains("Field/Stage/SoccerBall #Ball @ 719 1300", show);
+        Assert.Equal(2, show.Split('\n').Count(l => l.StartsWith("Field/Stage/SoccerBall")));
+        Assert.Contains("rotateText \"rotate 0,90,0\"", s.After("call CubeEdit.OnClickRotateButton Y"));
+        Assert.Contains("dataText \"工程番号：1　操作内容：回転\"", s.After("call DemoEdit.OnClickButton Add"));
+        Assert.Contains("data2Text \"時間：2　遅延：0\"", s.After("call DemoEdit.OnClickButton EditConfirm", 1));
+        Assert.Contains("data2Text \"時間：1　遅延：0\"", s.After("call DemoEdit.OnClickButton Remove"));
+        // In play: the moved ball is gone, the added one stays, and the cant-drop cube is not counted.
+        var play = s.After("show", 1);
+        Assert.Contains("Field/Stage/SoccerBall0 #Ball\n", play);
+        Assert.DoesNotContain("SoccerBall1", play);
+        Assert.Contains("countText \"97/97\"", s.After("wait 1", 1));
+        Assert.Contains("scene: StageMaker", s.After("call CanvasMgr.OnClickButton StageMaker"));
+        Assert.Contains("scene: Stage", s.After("call StageMaker.OnClickButton DemoPlay"));
+    }
+
+    [Fact]
+    public void TheListPagesNineStagesAndChaptureWritesEveryThumbnail()
+    {
+        var s = new Session();
+        s.Run("call GameMgr.loadScene StageListEditor", "call StageListEditor.OnClickBottom NextArea", "call StageListEditor.OnClickBottom NextArea",
+            "call StageListEditor.OnClickBottom BackArea", "call StageListEditor.OnClickBottom Chapture", "wait 10");
+        Assert.Contains("StageRow(Clone)/areaNameText 8 \"B\"", s.After("call GameMgr.loadScene StageListEditor"));
+        Assert.Contains("StageRow(Clone)/areaNameText 8 \"C\"", s.After("call StageListEditor.OnClickBottom NextArea"));
+        Assert.DoesNotContain("text:", s.After("call StageListEditor.OnClickBottom NextArea", 1));
+        Assert.Contains("StageRow(Clone)/areaNameText 8 \"B\"", s.After("call StageListEditor.OnClickBottom BackArea"));
+        Assert.Contains("scene: Stage", s.After("call StageListEditor.OnClickBottom Chapture"));
+        Assert.Contains("scene: StageListEditor", s.After("wait 10"));
+        Assert.Equal(19, Directory.GetFiles(s.DataDir, "*.png").Length);
+        Assert.True(File.Exists(Path.Combine(s.DataDir, "C_9.png")));
+    }
+}
