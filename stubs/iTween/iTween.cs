@@ -223,52 +223,10 @@ public class iTween : MonoBehaviour
     public static int Count(GameObject target) => target ? On(target, false).Count() : 0;
     public static int Count(GameObject target, string type) => target ? On(target, false).Count(t => t.Matches(type)) : 0;
 
-    static float Ease(EaseType e, float t)
-    {
-        const float s = 1.70158f, PI = (float)Math.PI;
-        switch (e)
-        {
-            case EaseType.linear: return t;
-            case EaseType.easeInQuad: return t * t;
-            case EaseType.easeOutQuad: return 1 - (1 - t) * (1 - t);
-            case EaseType.easeInOutQuad: return t < 0.5f ? 2 * t * t : 1 - (float)Math.Pow(-2 * t + 2, 2) / 2;
-            case EaseType.easeInCubic: return t * t * t;
-            case EaseType.easeOutCubic: return 1 - (float)Math.Pow(1 - t, 3);
-            case EaseType.easeInOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - (float)Math.Pow(-2 * t + 2, 3) / 2;
-            case EaseType.easeInQuart: return (float)Math.Pow(t, 4);
-            case EaseType.easeOutQuart: return 1 - (float)Math.Pow(1 - t, 4);
-            case EaseType.easeInOutQuart: return t < 0.5f ? 8 * (float)Math.Pow(t, 4) : 1 - (float)Math.Pow(-2 * t + 2, 4) / 2;
-            case EaseType.easeInQuint: return (float)Math.Pow(t, 5);
-            case EaseType.easeOutQuint: return 1 - (float)Math.Pow(1 - t, 5);
-            case EaseType.easeInOutQuint: return t < 0.5f ? 16 * (float)Math.Pow(t, 5) : 1 - (float)Math.Pow(-2 * t + 2, 5) / 2;
-            case EaseType.easeInSine: return 1 - (float)Math.Cos(t * PI / 2);
-            case EaseType.easeOutSine: return (float)Math.Sin(t * PI / 2);
-            case EaseType.easeInOutSine: return -((float)Math.Cos(PI * t) - 1) / 2;
-            case EaseType.easeInExpo: return t == 0 ? 0 : (float)Math.Pow(2, 10 * t - 10);
-            case EaseType.easeOutExpo: return t >= 1 ? 1 : 1 - (float)Math.Pow(2, -10 * t);
-            case EaseType.easeInOutExpo: return t == 0 || t >= 1 ? t : t < 0.5f ? (float)Math.Pow(2, 20 * t - 10) / 2 : (2 - (float)Math.Pow(2, -20 * t + 10)) / 2;
-            case EaseType.easeInCirc: return 1 - (float)Math.Sqrt(1 - t * t);
-            case EaseType.easeOutCirc: return (float)Math.Sqrt(1 - (t - 1) * (t - 1));
-            case EaseType.easeInOutCirc: return t < 0.5f ? (1 - (float)Math.Sqrt(1 - 4 * t * t)) / 2 : ((float)Math.Sqrt(1 - Math.Pow(-2 * t + 2, 2)) + 1) / 2;
-            case EaseType.easeInBack: return (s + 1) * t * t * t - s * t * t;
-            case EaseType.easeOutBack: return 1 + (s + 1) * (float)Math.Pow(t - 1, 3) + s * (float)Math.Pow(t - 1, 2);
-            case EaseType.easeInOutBack: { float c = s * 1.525f; return t < 0.5f ? (float)(Math.Pow(2 * t, 2) * ((c + 1) * 2 * t - c)) / 2 : (float)(Math.Pow(2 * t - 2, 2) * ((c + 1) * (t * 2 - 2) + c) + 2) / 2; }
-            case EaseType.easeOutBounce:
-                {
-                    const float n = 7.5625f, d = 2.75f;
-                    if (t < 1 / d) return n * t * t;
-                    if (t < 2 / d) { t -= 1.5f / d; return n * t * t + 0.75f; }
-                    if (t < 2.5f / d) { t -= 2.25f / d; return n * t * t + 0.9375f; }
-                    t -= 2.625f / d; return n * t * t + 0.984375f;
-                }
-            case EaseType.easeInBounce: return 1 - Ease(EaseType.easeOutBounce, 1 - t);
-            case EaseType.easeInOutBounce: return t < 0.5f ? (1 - Ease(EaseType.easeOutBounce, 1 - 2 * t)) / 2 : (1 + Ease(EaseType.easeOutBounce, 2 * t - 1)) / 2;
-            case EaseType.easeInElastic: return t == 0 || t >= 1 ? t : -(float)(Math.Pow(2, 10 * t - 10) * Math.Sin((t * 10 - 10.75) * (2 * PI / 3)));
-            case EaseType.easeOutElastic: case EaseType.spring: return t == 0 || t >= 1 ? t : (float)(Math.Pow(2, -10 * t) * Math.Sin((t * 10 - 0.75) * (2 * PI / 3)) + 1);
-            case EaseType.easeInOutElastic: return t < 0.5f ? Ease(EaseType.easeInElastic, t * 2) / 2 : 0.5f + Ease(EaseType.easeOutElastic, t * 2 - 1) / 2;
-            default: return t;
-        }
-    }
+    /// <summary>The same curves as DOTween's: easeInQuad is InQuad, spring the elastic ease out, linear and punch straight.</summary>
+    static float Ease(EaseType e, float t) => DG.Tweening.Tween.Evaluate(
+        e == EaseType.spring ? DG.Tweening.Ease.OutElastic : e == EaseType.punch ? DG.Tweening.Ease.Linear
+        : (DG.Tweening.Ease)Enum.Parse(typeof(DG.Tweening.Ease), e.ToString().Replace("ease", ""), true), t);
 }
 
 /// <summary>
