@@ -6,8 +6,8 @@ using static StageTests;
 /// items and characters (S11), trivia (S12), debug buttons (S13), interstitials (X1), recording (X2).</summary>
 public class StageExtrasTests
 {
-    // Area F (6) holds the stages of these jobs: 1 in_ball, 2 enemies, 3 a balloon, 4 a walking dog
-    // over a truck, 5 a skull and a drop limit of 1. Area B: 2 a board, 4 time extension, 5 demos.
+    // Area F (6) holds the in_ball and target stages of these jobs: 1 enemies, 2 a balloon, 3 a walking
+    // dog over a truck, 4 a skull and a drop limit of 1. Area B: 2 a board, 4 time extension, 5 demos.
     static Session InArea(int area, string prefs = "") =>
         new Session().WithPrefs("{\"Final_Playing_Area_Stage\": \"" + area + ",1\", \"USER_LIFE\": 3" + prefs + "}");
 
@@ -67,8 +67,7 @@ public class StageExtrasTests
     public void AnEnemyOnEnclosedCubesFallsAwayAndOneThatMeetsAnActiveCubeEndsTheGame()
     {
         var s = InArea(6);
-        s.RunFrom("Stage", new[] { "call GameMgr.loadStage 2" }.Concat(Drag(TopRing,
-            "show", "down 811 1059", "wait 0.1", "move 676 1059", "up", "wait 3")).ToArray());
+        s.RunFrom("Stage", Drag(TopRing, "show", "down 811 1059", "wait 0.1", "move 676 1059", "up", "wait 3"));
         Assert.Contains("Field/Drops/BulletEnemy1 #Enemy", s.After("show"));
         Assert.Contains("Field/Stage/BoxEnemy0 #Enemy", s.After("show"));
         Assert.DoesNotContain("SE_stage_miss", s.After("up", 1));
@@ -79,7 +78,7 @@ public class StageExtrasTests
     public void TappingTheBalloonFreesItAndTappingAgainPopsItForMoreTime()
     {
         var s = InArea(6);
-        s.RunFrom("Stage", "call GameMgr.loadStage 3", "wait 5", "down 540 1280", "up", "down 540 1280", "up");
+        s.RunFrom("Stage", "call GameMgr.loadStage 2", "wait 5", "down 540 1280", "up", "down 540 1280", "up");
         Assert.DoesNotContain("timerText", s.After("down"));
         Assert.Contains("timerText \"27\"", s.After("down", 1));
     }
@@ -88,7 +87,7 @@ public class StageExtrasTests
     public void AWalkingDogFallsOntoTheMovingTruckAndTheRescueShowsATrivia()
     {
         var s = InArea(6, ", \"AREA_RELEASE_2\": 2");
-        s.RunFrom("Stage", "call GameMgr.loadStage 4", "wait 4", "show", "wait 2", "show", "down 540 1341", "wait 0.1",
+        s.RunFrom("Stage", "call GameMgr.loadStage 3", "wait 4", "show", "wait 2", "show", "down 540 1341", "wait 0.1",
             "move 653 1341", "move 646 1374", "move 540 1374", "up", "wait 3", "wait 8", "prefs");
         string Line(string show, string name) => show.Split('\n').First(l => l.Contains(name));
         Assert.NotEqual(Line(s.After("show"), "Dog0 "), Line(s.After("show", 1), "Dog0 "));
@@ -96,7 +95,7 @@ public class StageExtrasTests
         Assert.Contains("sound: SE_target_Dog_fall", s.After("wait 3"));
         Assert.Contains("sound: SE_clear_single", s.After("wait 8"));
         Assert.Contains("Mamechishiki/Text \"【豆知識】", s.After("wait 8"));
-        Assert.Contains("STAGE_CLEAR_6_4 = 1", s.After("prefs"));
+        Assert.Contains("STAGE_CLEAR_6_3 = 1", s.After("prefs"));
         Assert.Contains("\\u0022name\\u0022: \\u0022Dog\\u0022", s.After("prefs"));
     }
 
@@ -116,7 +115,7 @@ public class StageExtrasTests
     public void AfterManyPlaysAGameOverAtTheDropLimitAsksForAnInterstitialEachTime()
     {
         var s = InArea(6, ", \"GAME_PLAY_COUNT\": 100");
-        s.RunFrom("Stage", new[] { "call GameMgr.loadStage 5" }.Concat(Drag(TopRing, "prefs")).ToArray());
+        s.RunFrom("Stage", new[] { "call GameMgr.loadStage 4" }.Concat(Drag(TopRing, "prefs")).ToArray());
         Assert.Contains("sound: SE_stage_miss", s.After("up"));
         Assert.Contains("Adfurikun: interstitial 0 asked for", s.After("wait 3"));
         Assert.Contains("INTERSTITIAL_FREQUENCY = 0", s.After("prefs"));
@@ -127,7 +126,7 @@ public class StageExtrasTests
     public void AnActiveCubeTheSkullSpreadsToEndsTheGame()
     {
         var s = InArea(6);
-        s.RunFrom("Stage", "call GameMgr.loadStage 5", "wait 5", "down 683 1298", "wait 0.1", "move 691 1262", "up", "wait 10", "wait 8");
+        s.RunFrom("Stage", "call GameMgr.loadStage 4", "wait 5", "down 683 1298", "wait 0.1", "move 691 1262", "up", "wait 10", "wait 8");
         Assert.DoesNotContain("SE_stage_miss", s.After("wait 10"));
         Assert.Contains("sound: SE_stage_miss", s.After("wait 8"));
     }

@@ -14,13 +14,13 @@ public class StageToolTests
             "call StageBuilder.OnClickChangeStageBtn BackStage", "call StageBuilder.OnClickButton StageDelete", "call StageBuilder.OnClickButton StageCopy",
             "call GameController/missionDD:Dropdown.set_value 2", "call StageBuilder.OnClickButton Build", "click Dialog/window/positiveButton",
             "call StageBuilder.OnClickButton Stage", "wait 1");
-        Assert.Contains("numberDD/Label \"9\"", s.After("call StageBuilder.OnClickChangeStageBtn BackStage"));
+        Assert.Contains("numberDD/Label \"4\"", s.After("call StageBuilder.OnClickChangeStageBtn BackStage"));
         Assert.Contains("Toast(Clone)/messageText \"削除しました\"", s.After("call StageBuilder.OnClickButton StageDelete"));
         var stages = JsonDocument.Parse(JsonDocument.Parse(s.Prefs).RootElement.GetProperty("APP_DATA").GetString()).RootElement.GetProperty("stages");
-        Assert.Equal(19, stages.GetArrayLength());
-        var copy = stages[18];
-        Assert.Equal((3, 9, "target", "Satomi"), (copy.GetProperty("areaNum").GetInt32(), copy.GetProperty("number").GetInt32(),
-            copy.GetProperty("mission").GetString(), copy.GetProperty("contents")[0].GetProperty("model").GetString()));
+        Assert.Equal(23, stages.GetArrayLength());
+        var copy = stages[22];
+        Assert.Equal((6, 4, "target", "Dog"), (copy.GetProperty("areaNum").GetInt32(), copy.GetProperty("number").GetInt32(),
+            copy.GetProperty("mission").GetString(), copy.GetProperty("charactors")[0].GetProperty("model").GetString()));
         // The default message names the stage's ball once built; the game plays the stage 7 cubes wide.
         Assert.Contains("mTitleText \" キューブを崩してキューブの中にサッカーボールを入れよう！\"", output);
         Assert.Contains("countText \"130/130\"", s.After("wait 1"));
@@ -59,14 +59,14 @@ public class StageToolTests
     {
         var s = new Session();
         s.Run("call GameMgr.loadScene StageListEditor", "call StageListEditor.OnClickBottom NextArea", "call StageListEditor.OnClickBottom NextArea",
-            "call StageListEditor.OnClickBottom BackArea", "call StageListEditor.OnClickBottom Chapture", "wait 10");
+            "call StageListEditor.OnClickBottom BackArea", "call StageListEditor.OnClickBottom Chapture", "wait 13");
         Assert.Contains("StageRow(Clone)/areaNameText 8 \"B\"", s.After("call GameMgr.loadScene StageListEditor"));
         Assert.Contains("StageRow(Clone)/areaNameText 8 \"C\"", s.After("call StageListEditor.OnClickBottom NextArea"));
         Assert.DoesNotContain("text:", s.After("call StageListEditor.OnClickBottom NextArea", 1));
         Assert.Contains("StageRow(Clone)/areaNameText 8 \"B\"", s.After("call StageListEditor.OnClickBottom BackArea"));
         Assert.Contains("scene: Stage", s.After("call StageListEditor.OnClickBottom Chapture"));
-        Assert.Contains("scene: StageListEditor", s.After("wait 10"));
-        Assert.Equal(19, Directory.GetFiles(s.DataDir, "*.png").Length);
+        Assert.Contains("scene: StageListEditor", s.After("wait 13"));
+        Assert.Equal(23, Directory.GetFiles(s.DataDir, "*.png").Length);
         Assert.True(File.Exists(Path.Combine(s.DataDir, "C_9.png")));
     }
 }
