@@ -92,6 +92,7 @@ public class StageExtrasTests
         string Line(string show, string name) => show.Split('\n').First(l => l.Contains(name));
         Assert.NotEqual(Line(s.After("show"), "Dog0 "), Line(s.After("show", 1), "Dog0 "));
         Assert.NotEqual(Line(s.After("show"), "Truck0 "), Line(s.After("show", 1), "Truck0 "));
+        Assert.NotEqual(Line(s.After("show"), "IceFloeTarget1 "), Line(s.After("show", 1), "IceFloeTarget1 "));
         Assert.Contains("sound: SE_target_Dog_fall", s.After("wait 3"));
         Assert.Contains("sound: SE_clear_single", s.After("wait 8"));
         Assert.Contains("Mamechishiki/Text \"【豆知識】", s.After("wait 8"));
