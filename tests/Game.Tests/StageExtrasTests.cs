@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 using static StageTests;
 
@@ -72,6 +75,23 @@ public class StageExtrasTests
         Assert.Contains("Field/Stage/BoxEnemy0 #Enemy", s.After("show"));
         Assert.DoesNotContain("SE_stage_miss", s.After("up", 1));
         Assert.Contains("sound: SE_stage_miss", s.After("wait 3", 1));
+    }
+
+    [Fact]
+    public void WipingOutTheEnemiesClearsAnEnemyStage()
+    {
+        // The stage data names no "enemy" stage (Const.MISSION_NAMES has no such mission, so the HUD
+        // logs a missing key), so F1 is played as one through APP_DATA, which the game reads first.
+        var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Text/StageData/stageData.json")));
+        var f1 = data["stages"].AsArray().First(x => (int)x["areaNum"] == 6 && (int)x["number"] == 1);
+        f1["mission"] = "enemy";
+        f1["balls"] = new JsonArray();
+        f1["enemies"] = new JsonArray(f1["enemies"].AsArray().Where(e => (string)e["model"] == "BulletEnemy").Select(e => e.DeepClone()).ToArray());
+        var prefs = new JsonObject { ["Final_Playing_Area_Stage"] = "6,1", ["APP_DATA"] = data.ToJsonString() };
+        var s = new Session().WithPrefs(prefs.ToJsonString());
+        s.RunFrom("Stage", Drag(TopRing, "prefs"));
+        Assert.Contains("sound: SE_clear_single", s.After("wait 3"));
+        Assert.Contains("STAGE_CLEAR_COUNT_6 = 1", s.After("prefs"));
     }
 
     [Fact]
