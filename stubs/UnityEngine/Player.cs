@@ -47,7 +47,7 @@ namespace UnityEngine
                 if (includeInactive || g.activeInHierarchy)
                 {
                     if (type.IsInstanceOfType(g)) yield return g;
-                    foreach (var c in g.components.ToArray()) if (type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || true)) yield return c;
+                    foreach (var c in g.components.ToArray()) if (type.IsInstanceOfType(c)) yield return c;
                 }
         }
 
