@@ -39,7 +39,7 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static bool isMobilePlatform => false;
         public static bool isPlaying => true;
-        public static string bundleIdentifier => "com.example.Cubedrop";
+        public static string bundleIdentifier => "com.example.game";
         public static string version => "1.0.0";
         public static int targetFrameRate = 60;
         public static bool runInBackground;

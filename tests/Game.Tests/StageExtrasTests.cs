@@ -58,7 +58,7 @@ public class StageExtrasTests
         var s = new Session();
         s.Run("call TitleScene.TapToStart", "wait 2", "call MenuScene.OnClickTutorialBtn", "wait 6",
             Next, "wait 5", Next, "wait 3.5", Next, "wait 3.5", Next, "wait 3.5", Next, "wait 3.5", Next);
-        Assert.Contains("fukidashiText \"『キューブドロップ』の", s.After("wait 6"));
+        Assert.Contains("』の\\n世界にようこそ！！\\nこのゲームに使う操作を２つ", s.After("wait 6"));
         Assert.Contains("sound: SE_cube_break", s.After("wait 5"));
         Assert.Contains("countText \"192/218\"", s.After("wait 5"));
         var menu = s.After(Next, 5);

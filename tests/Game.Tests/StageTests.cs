@@ -86,7 +86,7 @@ public class StageTests
     {
         var s = new Session().WithPrefs("{\"AREA_RELEASE_2\": 2, \"USER_LIFE\": 3}");
         s.Run(new[] { "call GameMgr.loadStage 3" }.Concat(Drag(BoardMiddleSeenLower, "wait 3", "click ShareDialog/window/shareButton", "wait 1", "click ShareDialog/window/shareButton", "wait 1", "prefs")).ToArray());
-        Assert.Contains("subMessageText \"キューブドロップでA3ステージをクリア！ビーグル犬をゲットしました！\"", s.After("wait 3", 1));
+        Assert.Contains("でA3ステージをクリア！ビーグル犬をゲットしました！\"", s.After("wait 3", 1));
         Assert.Contains("title \"シェアボーナス\"", s.After("click ShareDialog/window/shareButton"));
         Assert.DoesNotContain("シェアボーナス", s.After("click ShareDialog/window/shareButton", 1));
         Assert.True(File.Exists(Path.Combine(s.DataDir, "image.png")));

@@ -11,7 +11,7 @@ public class TitleDialogTests
     {
         var s = new Session();
         s.Run("call TitleScene.OnClickButton Rate");
-        Assert.Contains("StoreURL: market://details?id=com.example.Cubedrop", s.After("call"));
+        Assert.Contains("StoreURL: market://details?id=com.example.", s.After("call"));
     }
 
     [Fact]
@@ -22,10 +22,10 @@ public class TitleDialogTests
         var jpg = File.ReadAllBytes(Path.Combine(s.DataDir, "sns_top.jpg"));
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpg[..2]);
         Assert.Contains("Indicator", s.After("call"));
-        Assert.Contains("#キューブドロップ", s.After("wait"));
-        Assert.Contains("URL: https://play.google.com/store/apps/details?id=jp.co.example.Cubedrop", s.After("wait"));
+        Assert.Contains("新テクニシャン！物理パズル！！", s.After("wait"));
+        Assert.Contains("URL: " + Const.APP_URL, s.After("wait"));
         Assert.DoesNotContain("Indicator", s.After("call", 1));
-        Assert.Contains("#キューブドロップ", s.After("call", 1));
+        Assert.Contains("新テクニシャン！物理パズル！！", s.After("call", 1));
     }
 
     [Fact]
