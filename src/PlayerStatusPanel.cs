@@ -52,6 +52,7 @@ public class PlayerStatusPanel : MonoBehaviour
             isReset = false;
 
             PlayerData playerData = PlayerData.GetData();
+            if (playerData == null) return;
             user_name.text = "名前: " + playerData.name;
 
             title.text = "称号: " + playerData.Title();

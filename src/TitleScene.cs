@@ -21,6 +21,7 @@ public class TitleScene : SceneBase {
         base.Start ();
 
         GameData.isDev = isShowFunctionDuringDevelopment;
+        GameData.stage = null;
 
 		// Both BGM and SE mute are read from the single "BGM" key, where 1 means muted.
 		SoundMgr.muteBGM (PlayerPrefs.GetInt ("BGM") == 1);

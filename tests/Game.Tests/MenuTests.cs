@@ -30,7 +30,9 @@ public class MenuTests
     [Fact]
     public void TappingAStageEnlargesItsCard()
     {
-        var s = Menu("""{"LOOK_TUTORIAL": 1, "STAGE_CLEAR_1_3": 3}""", "click Canvas/StageButtonPanel/StageButton3", "wait 2");
+        // A visit to the versus menu first: the wheel still holds the single stages.
+        var s = new Session().WithPrefs("""{"LOOK_TUTORIAL": 1, "STAGE_CLEAR_1_3": 3}""");
+        s.Run("call GameMgr.loadScene MultiSelect", "call GameMgr.backScene", "call TitleScene.TapToStart", "wait 2", "click Canvas/StageButtonPanel/StageButton3", "wait 2");
         var card = s.After("wait", 1);
         Assert.Contains("StageButton3/largeLayout/stageNumTextLarge \"A3\"", card);
         Assert.Contains("missionTitleTextLarge \"レスキュー\"", card);
