@@ -21,7 +21,8 @@ public class TitleScene : SceneBase {
         base.Start ();
 
         GameData.isDev = isShowFunctionDuringDevelopment;
-        GameData.stage = null;
+        // A versus visit leaves a multi stage current; the menu then starts again from the single stages.
+        if (GameData.stage != null && GameData.stage.type == "multi") GameData.stage = null;
 
 		// Both BGM and SE mute are read from the single "BGM" key, where 1 means muted.
 		SoundMgr.muteBGM (PlayerPrefs.GetInt ("BGM") == 1);
