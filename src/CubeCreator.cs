@@ -647,7 +647,7 @@ public class CubeCreator : Creator<CubeData>
     {
         yield return new WaitForEndOfFrame();
         GameObject obj = GameObject.FindGameObjectWithTag(TAG);
-        if(obj != null){
+        if(obj != null && data.prefabName.Length > 0){
             cubeHolder = obj;
             data.prefabName = cubeHolder.name.Split('(')[0];
             ChangeCubeSizeData();

@@ -99,8 +99,8 @@ public class DemoEdit : MonoBehaviour
 
         if (active)
         {
-            // This assigns the list by reference, so Add, Remove and Save change the stage's demos
-            // directly. AllRemove is the exception, since it replaces the list.
+            // This assigns the list by reference, so Add, Remove, AllRemove and Save change the
+            // stage's demos directly.
             datas = GameData.stage.demos;
             Reset();
             SetData();
@@ -263,7 +263,7 @@ public class DemoEdit : MonoBehaviour
                 SetData();
                 break;
             case "AllRemove":
-                datas = new List<DemoData>();
+                datas.Clear();
                 Reset();
                 break;
             case "EditConfirm":

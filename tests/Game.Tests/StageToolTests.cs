@@ -33,11 +33,16 @@ public class StageToolTests
         s.Run("call GameMgr.loadScene StageMaker", "wait 1", "call StageMaker.OnClickButton EditModel", "down 600 1300", "up",
             "call ModelEdit.OnClickMoveButton X", "call ModelEdit.OnClickRotateButton Y", "call ModelEdit.OnClickButton AddModel", "show",
             "call ModelEdit.OnClickButton Delete", "call ModelEdit.OnClickButton Close",
-            "call StageMaker.OnClickButton EditCube", "down 540 1216", "up", "call CubeEdit.OnClickRotateButton Y", "call CubeEdit.OnClickButton Close",
+            "call StageMaker.OnClickButton EditCube", "down 540 1216", "up", "call CubeEdit.OnClickRotateButton Y",
+            "call CubeEdit.OnClickButton CantDropCubesNextMaterial", "call CubeEdit.OnClickButton Close",
             "call StageMaker.OnClickButton EditDemo", "call DemoEdit.OnClickButton Add", "call DemoEdit.OnClickRotateButton U", "call DemoEdit.OnClickButton EditConfirm",
             "call DemoEdit.OnClickButton Add", "call Canvas/DemoEdit/editTimeField:InputField.set_text 2", "call DemoEdit.OnClickButton EditConfirm",
             "call DemoEdit.OnClickButton Remove", "call DemoEdit.OnClickButton Close", "call StageMaker.OnClickButton StagePlay", "wait 1", "show",
-            "call CanvasMgr.OnClickButton StageMaker", "wait 1", "call StageMaker.OnClickButton DemoPlay");
+            "call CanvasMgr.OnClickButton StageMaker", "wait 1", "call StageMaker.OnClickButton DemoPlay",
+            "call CanvasMgr.OnClickButton StageMaker", "wait 1", "call StageMaker.OnClickButton EditDemo", "call DemoEdit.OnClickButton AllRemove",
+            "call DemoEdit.OnClickButton Close", "call StageMaker.OnClickChangeStageBtn NextStage", "wait 1", "call StageMaker.OnClickButton EditModel",
+            "call ModelEdit.OnClickButton ChangePose", "wait 1", "call StageMaker.OnClickButton Editor", "call StageBuilder.OnClickButton Build",
+            "click Dialog/window/positiveButton");
         var show = s.After("show");
         Assert.Contains("Field/Stage/SoccerBall #Ball @ 719 1300", show);
         Assert.Equal(2, show.Split('\n').Count(l => l.StartsWith("Field/Stage/SoccerBall")));
@@ -52,6 +57,12 @@ public class StageToolTests
         Assert.Contains("countText \"97/97\"", s.After("wait 1", 1));
         Assert.Contains("scene: StageMaker", s.After("call CanvasMgr.OnClickButton StageMaker"));
         Assert.Contains("scene: Stage", s.After("call StageMaker.OnClickButton DemoPlay"));
+        // Built: A1 keeps its 5x5x5 size and cube ids with the next cant-drop material and has no demo steps; A2's figure took the next pose.
+        var stages = JsonDocument.Parse(JsonDocument.Parse(s.Prefs).RootElement.GetProperty("APP_DATA").GetString()).RootElement.GetProperty("stages");
+        var cube = stages[0].GetProperty("cube");
+        Assert.Equal((5, "112", "CantDrop_Clear", 0), (cube.GetProperty("width").GetInt32(), cube.GetProperty("cantDrop").GetString(),
+            cube.GetProperty("cantDropMat").GetString(), stages[0].GetProperty("demos").GetArrayLength()));
+        Assert.Equal(1, stages[1].GetProperty("contents")[0].GetProperty("pose").GetInt32());
     }
 
     [Fact]
