@@ -406,7 +406,6 @@ public class CubeCreator : Creator<CubeData>
         total = objs.Length;
         //キューブの生成ができるまでOK出さん
         StageScene stageScene = GameObject.FindGameObjectWithTag("GameController").GetComponent<StageScene>();
-        if(PhotonNetwork.inRoom && stageScene != null)stageScene.network.photonObjs.Clear();
 
         //触れれないキューブ
         List<string> canttoughts = new List<string>(data.cantTouch.Split(','));

@@ -1,6 +1,7 @@
 // Stand-in for Photon PUN classic (1.6x names). A game's server is not rebuilt: connecting and the
 // lobby succeed, a random join fails and the room is created with this player alone, so matching
-// waits for an opponent who never comes. Joining a named room fails. RPCs and scene-object
+// waits for an opponent until the host lets one join (RaisePlayerConnected); the opponent sends
+// nothing and plays no moves. Joining a named room fails. RPCs and scene-object
 // instantiation for this client run locally. Callbacks reach the scripts on a later frame, as PUN
 // sends them (to every active MonoBehaviour, by method name).
 using System;
@@ -230,6 +231,16 @@ public static class PhotonNetwork
             Callback("OnJoinedRoom");
         });
         return true;
+    }
+    /// <summary>What the server does when another device joins the open room: a player with the name (and a
+    /// "user_id", as that device's RandomMatchingScene sets one) enters, and OnPhotonPlayerConnected follows.</summary>
+    public static void RaisePlayerConnected(string name)
+    {
+        if (!inRoom || room.maxPlayers != 0 && room.playerCount >= room.maxPlayers) return;
+        var other = new PhotonPlayer { ID = room.players.Max(p => p.ID) + 1, name = name };
+        other.customProperties["user_id"] = other.ID;
+        room.players.Add(other);
+        Later(() => Callback("OnPhotonPlayerConnected", other));
     }
     public static bool LeaveRoom()
     {

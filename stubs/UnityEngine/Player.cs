@@ -1,7 +1,7 @@
 // Stand-in for the Unity player: keeps the scene's objects and runs the frame loop on a simulated
 // clock (fixed 1/60 s frames). Per frame: pending Starts, FixedUpdate with the physics step every
-// 0.02 s of scaled time, OnMouseDown, Update, coroutines, Invoke, LateUpdate, tweens, end-of-frame
-// coroutines, destroys, then a pending scene load. OnGUI is not called.
+// 0.02 s of scaled time, OnMouseDown, Update, coroutines, Invoke, LateUpdate, tweens, OnGUI (once; GUI
+// draws nothing), end-of-frame coroutines, destroys, then a pending scene load.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -103,6 +103,7 @@ namespace UnityEngine
             RunInvokes();
             foreach (var mb in Running()) Messages.Send(mb, "LateUpdate", null, false);
             Tick?.Invoke();
+            foreach (var mb in Running()) Messages.Send(mb, "OnGUI", null, false);
             Coroutines.Resume(true);
             DestroyDue();
             LoadPendingScene();

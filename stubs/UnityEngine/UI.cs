@@ -237,7 +237,7 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    /// <summary>Immediate-mode GUI: OnGUI is never called here, so these draw nothing.</summary>
+    /// <summary>Immediate-mode GUI: these draw nothing.</summary>
     public class GUIStyleState { public Color textColor; public Texture2D background; }
     public class GUIStyle
     {

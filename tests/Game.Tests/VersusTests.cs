@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>Versus: the local match (V1), the online matching (V2; no drinks -> MovieDialog) and the player panel (V3).</summary>
+/// <summary>Versus: the local match (V1), the online matching (V2; no drinks -> MovieDialog; an opponent joins) and the player panel (V3).</summary>
 public class VersusTests
 {
     // Screen points of the 4x4 board of the multi stages (as `show` prints them): three 2x2 rings.
@@ -66,6 +66,26 @@ public class VersusTests
         Assert.Contains("scene: MultiSelect", s.After("call RandomMatchingScene.Exit"));
         Assert.Contains("MovieDialog", s.After("call MultiSelect.GameStart", 2));
         Assert.DoesNotContain("scene:", s.After("call MultiSelect.GameStart", 2));
+    }
+
+    [Fact]
+    public void OnlineOpponentJoinsAndTheMastersFirstTurnEnclosesCubesThenTheTurnPasses()
+    {
+        var s = new Session().WithPrefs("{\"USER_LIFE\": 2}");
+        string[] Drag(string ring) { var p = ring.Split(','); return new[] { "down " + p[0], "wait 0.1" }.Concat(p.Skip(1).Select(x => "move " + x)).Concat(new[] { "up", "wait 1" }).ToArray(); }
+        s.Run(new[] { ToMultiSelect, "call MultiSelect.GameStart", "call InputField.set_text Taro", Enter, "call MultiSelect.GameStart", "wait 3",
+            "call PhotonNetwork.RaisePlayerConnected Jiro", "wait 5.5", "prefs", "call TimeMgr.PunGo", "wait 4" }.Concat(Drag(Rings[0])).Concat(Drag(Rings[1])).ToArray());
+        Assert.Contains("titleText \"対戦相手が見つかりました !!\"", s.After("call PhotonNetwork.RaisePlayerConnected"));
+        Assert.Contains("messageText \"Jiro\"", s.After("call PhotonNetwork.RaisePlayerConnected"));
+        Assert.Contains("scene: Stage", s.After("wait 5.5"));
+        Assert.Contains("Player2/nameText \"Jiro\"", s.After("wait 5.5"));
+        Assert.Contains("USER_LIFE = 0", s.After("prefs"));
+        Assert.Contains("CountText \"Fight!!\"", s.After("wait 4"));
+        Assert.Contains("UpdateTurnCount", s.After("wait 1"));
+        Assert.Contains("Player1/rateText \"25%\"", s.After("wait 1"));
+        Assert.Contains("messageText \"Jiro's turn!\"", s.After("wait 1"));
+        // The opponent's turn: the stage is Jiro's now, so this client's drag encloses nothing.
+        Assert.DoesNotContain("SE_cube", s.After("wait 0.1", 1) + s.After("up", 1) + s.After("wait 1", 1));
     }
 
     [Fact]
