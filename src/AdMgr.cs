@@ -55,11 +55,11 @@ public class AdMgr
           frequency = 0;
           PlayerPrefs.SetInt("INTERSTITIAL_FREQUENCY", frequency);
         }
-        else if (count > 50 && frequency != 1) {
+        else if (count > 50 && count <= 100 && frequency != 1) {
           frequency = 1;
           PlayerPrefs.SetInt("INTERSTITIAL_FREQUENCY", frequency);
         }
-        else if (count > 25 && frequency != 2) {
+        else if (count > 25 && count <= 50 && frequency != 2) {
           frequency = 2;
           PlayerPrefs.SetInt("INTERSTITIAL_FREQUENCY", frequency);
         }

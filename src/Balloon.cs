@@ -53,8 +53,8 @@ public class Balloon : Item
     			if (scene != null) {
     				StageScene s = scene.GetComponent<StageScene>();
     				if (s != null) {
-    					// Tapping after cnt has run below zero adds a negative value.
-    					s.timeMgr.timer += cnt;
+    					// cnt runs to -1 once the balloon frees itself; a late tap adds nothing.
+    					s.timeMgr.timer += Mathf.Max(cnt, 0);
     				}
     			}
     			iTween.ScaleAdd(gameObject, iTween.Hash("amount", new Vector3(2f, 2f, 2f), "time", 0.5f, "easeType", iTween.EaseType.linear, "oncomplete", "CompleteHandler",

@@ -1,6 +1,7 @@
 // Stand-in for the Adfurikun ad SDK (an ad service is not rebuilt): interstitials, banners and
-// custom-size ads show nothing; a rewarded video "plays": on the next frames its source object
-// gets MovieRewardCallback with PLAYING (2), FINISHED_PLAYING (3) and CLOSED (5).
+// custom-size ads show nothing; a rewarded video "plays": its source object gets MovieRewardCallback
+// with PLAYING (2) on the next frame, then FINISHED_PLAYING (3) and CLOSED (5) once the video has
+// run its length in unscaled time (a video plays on while the game's time is stopped).
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,17 +26,22 @@ public class AdfurikunMovieRewardUtility : MonoBehaviour
     GameObject srcObject;
     void Awake() { if (FindObjectsOfType<AdfurikunMovieRewardUtility>().Length > 1) Destroy(gameObject); else DontDestroyOnLoad(gameObject); }
     readonly Queue<int> pending = new Queue<int>();
+    /// <summary>Simulated seconds a rewarded video plays; playedFor is below 0 when none plays.</summary>
+    const float Length = 3f;
+    float playedFor = -1;
 
     public void setMovieRewardSrcObject(GameObject obj) => srcObject = obj;
     public bool isPreparedMovieReward() => true;
     public void playMovieReward()
     {
         Debug.Log("Adfurikun: rewarded video played");
-        foreach (var status in new[] { 2, 3, 5 }) pending.Enqueue(status);
+        pending.Enqueue(2);
+        playedFor = 0;
     }
 
     void Update()
     {
+        if (playedFor >= 0 && (playedFor += Time.unscaledDeltaTime) >= Length) { playedFor = -1; pending.Enqueue(3); pending.Enqueue(5); }
         if (pending.Count == 0) return;
         int status = pending.Dequeue();
         if (srcObject) srcObject.SendMessage("MovieRewardCallback", new ArrayList { status, "StandIn", "" }, SendMessageOptions.DontRequireReceiver);

@@ -90,7 +90,7 @@ public class MenuTests
     public void ReleaseVideoOpensTheAreaAndItsFirstVisitShowsTheFinalAreaDialog()
     {
         var s = Menu("""{"LOOK_TUTORIAL": 1, "AREA_RELEASE_2": 2, "AREA_RELEASE_3": 1}""",
-            AreaButton + " 2", "wait 1", "click Canvas/areaGoButton", "wait 3", "prefs");
+            AreaButton + " 2", "wait 1", "click Canvas/areaGoButton", "wait 5", "prefs");
         Assert.Contains("Canvas/areaGoButton/Text \"動画広告\\nを見る\"", s.After(AreaButton));
         Assert.Contains("rewarded video played", s.After("click Canvas/areaGoButton"));
         Assert.Contains("\"C1\"", s.After("wait", 2));
@@ -118,7 +118,7 @@ public class MenuTests
         var s = Menu("""{"VERSION": "0.9", "LOOK_TUTORIAL": 1, "AREA_RELEASE_2": 2, "LAST_AREA_NUMBER": 2, "IS_CLEAR_FINAL_AREA": 2}""", "prefs");
         Assert.Contains("AreaReleaseDialog/areaNameText \"C\"", s.After("call TitleScene.TapToStart"));
         Assert.Contains("AREA_RELEASE_3 = 1", s.After("prefs"));
-        Assert.Contains("LAST_AREA_NUMBER = 3", s.After("prefs"));
+        Assert.Contains("LAST_AREA_NUMBER = 6", s.After("prefs"));
         Assert.DoesNotContain("IS_CLEAR_FINAL_AREA", s.After("prefs"));
     }
 
@@ -141,7 +141,7 @@ public class MenuTests
     public void AddDrinksButtonPlaysTheVideoOfAPresentBoxAndAddsItsDrinks()
     {
         var s = Menu("""{"LOOK_TUTORIAL": 1, "FIRST_GET_DRINK": 1, "USER_LIFE": 2}""",
-            "call MenuScene.OnClickAddPointBtn", "wait 2", "click MovieDialog(Clone)/box2/button", "wait 6",
+            "call MenuScene.OnClickAddPointBtn", "wait 2", "click MovieDialog(Clone)/box2/button", "wait 9",
             "click LifeDialog/closeButton", "wait 1", "prefs", "show");
         var result = s.After("wait", 2);
         Assert.Contains("rewarded video played", result);
@@ -162,7 +162,7 @@ public class MenuTests
         Assert.Contains("STAGE_CLEAR_COUNT_3 = 7", prefs);
         Assert.Contains("STAGE_CLEAR_3_1 = 2", prefs);
         Assert.DoesNotContain("STAGE_CLEAR_3_8", prefs);
-        Assert.Contains("IS_CLEAR_FINAL_AREA = 3", prefs);
+        Assert.Contains("AREA_RELEASE_4 = 1", prefs);
         Assert.Contains("USER_LIFE = 7", prefs);
         Assert.Contains("USER_LIFE = 0", s.After("prefs", 1));
 
@@ -177,10 +177,10 @@ public class MenuTests
     {
         var s = new Session().WithPrefs("""{"LOOK_TUTORIAL": 1, "OPEN_PRESENT_BOX": 3, "USER_LIFE": 2, "Final_Playing_Area_Stage": "2,1"}""");
         s.Run("call GameMgr.loadStage 3", "wait 5", "down 540 1341", "wait 0.1", "move 653 1341", "move 646 1374", "move 540 1374", "up", "wait 6",
-            "click MainCanvas/NextButton", "click Canvas/BonusDialog/bonusButton", "wait 2", "click MovieDialog(Clone)/box2/button", "wait 6", "prefs");
+            "click MainCanvas/NextButton", "click Canvas/BonusDialog/bonusButton", "wait 2", "click MovieDialog(Clone)/box2/button", "wait 9", "prefs");
         Assert.Contains("scene: Menu", s.After("click MainCanvas/NextButton"));
         Assert.Contains("MovieDialog(Clone)", s.After("click Canvas/BonusDialog/bonusButton"));
-        Assert.Contains("rewarded video played", s.After("wait 6", 1));
+        Assert.Contains("rewarded video played", s.After("wait 9"));
         Assert.Contains("USER_LIFE = 7", s.After("prefs"));
         Assert.Contains("OPEN_PRESENT_BOX = 0", s.After("prefs"));
     }

@@ -20,10 +20,11 @@ public class StageExtrasTests
     public void TimeUpOffersAVideoForTwentySecondsMoreAndClosingTheNextOneEndsTheGame()
     {
         var s = InArea(2);
-        s.RunFrom("Stage", "call GameMgr.loadStage 4", "wait 16", Play, "wait 23", Close);
-        Assert.Contains("TimeUpDialog(Clone)/window/messageText", s.After("wait 16"));
+        // Watched within a second of the dialog opening: the video (3 s) outlasts the game's own 1 s end wait.
+        s.RunFrom("Stage", "call GameMgr.loadStage 4", "wait 14.8", Play, "wait 3", "wait 23", Close);
+        Assert.Contains("TimeUpDialog(Clone)/window/messageText", s.After("wait 14.8"));
         Assert.Contains("rewarded video played", s.After(Play));
-        Assert.Contains("timerText \"20\"", s.After(Play));
+        Assert.Contains("timerText \"20\"", s.After("wait 3"));
         Assert.Contains("TimeUpDialog(Clone)/window/messageText", s.After("wait 23"));
         Assert.Contains("sound: SE_stage_miss", s.After(Close));
     }
@@ -95,12 +96,14 @@ public class StageExtrasTests
     }
 
     [Fact]
-    public void TappingTheBalloonFreesItAndTappingAgainPopsItForMoreTime()
+    public void TappingTheBalloonFreesItAndTappingAgainPopsItForMoreTimeButALateTapTakesNone()
     {
         var s = InArea(6);
-        s.RunFrom("Stage", "call GameMgr.loadStage 2", "wait 5", "down 540 1280", "up", "down 540 1280", "up");
+        s.RunFrom("Stage", "call GameMgr.loadStage 2", "wait 5", "down 540 1280", "up", "down 540 1280", "up",
+            "call GameMgr.loadStage 2", "wait 13.8", "down 540 1290");
         Assert.DoesNotContain("timerText", s.After("down"));
         Assert.Contains("timerText \"27\"", s.After("down", 1));
+        Assert.Contains("timerText \"9.<size=120>68</size>\"", s.After("down", 2));
     }
 
     [Fact]
@@ -136,11 +139,14 @@ public class StageExtrasTests
     public void AfterManyPlaysAGameOverAtTheDropLimitAsksForAnInterstitialEachTime()
     {
         var s = InArea(6, ", \"GAME_PLAY_COUNT\": 100");
-        s.RunFrom("Stage", new[] { "call GameMgr.loadStage 4" }.Concat(Drag(TopRing, "prefs")).ToArray());
+        s.RunFrom("Stage", new[] { "call GameMgr.loadStage 4" }.Concat(Drag(TopRing, "prefs", "call CanvasMgr.OnClickButton Retry"))
+            .Concat(Drag(TopRing, "prefs")).ToArray());
         Assert.Contains("sound: SE_stage_miss", s.After("up"));
         Assert.Contains("Adfurikun: interstitial 0 asked for", s.After("wait 3"));
         Assert.Contains("INTERSTITIAL_FREQUENCY = 0", s.After("prefs"));
         Assert.Contains("INTERSTITIAL_SHOW_COUNT = 0", s.After("prefs"));
+        Assert.Contains("Adfurikun: interstitial 0 asked for", s.After("wait 3", 1));
+        Assert.Contains("INTERSTITIAL_FREQUENCY = 0", s.After("prefs", 1));
     }
 
     [Fact]

@@ -79,6 +79,12 @@ public class StageTests
         Assert.Contains("STAGE_CLEAR_2_1 = 1", prefs);
         Assert.Contains("AREA_RELEASE_3 = 1", prefs);
         Assert.Contains("scene: Menu", s.After("click MainCanvas/NextButton"));
+
+        // Area E's one stage completes it and so releases F outright.
+        s = new Session().WithPrefs("{\"Final_Playing_Area_Stage\": \"5,1\", \"USER_LIFE\": 3}");
+        s.RunFrom("Stage", Drag(UnderBall, "wait 3", "prefs", "click MainCanvas/NextButton"));
+        Assert.Contains("AREA_RELEASE_6 = 2", s.After("prefs"));
+        Assert.Contains("AreaReleaseDialog/areaNameText \"F\"", s.After("click MainCanvas/NextButton"));
     }
 
     [Fact]

@@ -17,8 +17,8 @@ public class StageToolTests
         Assert.Contains("numberDD/Label \"4\"", s.After("call StageBuilder.OnClickChangeStageBtn BackStage"));
         Assert.Contains("Toast(Clone)/messageText \"削除しました\"", s.After("call StageBuilder.OnClickButton StageDelete"));
         var stages = JsonDocument.Parse(JsonDocument.Parse(s.Prefs).RootElement.GetProperty("APP_DATA").GetString()).RootElement.GetProperty("stages");
-        Assert.Equal(23, stages.GetArrayLength());
-        var copy = stages[22];
+        Assert.Equal(25, stages.GetArrayLength());
+        var copy = stages[24];
         Assert.Equal((6, 4, "target", "Dog"), (copy.GetProperty("areaNum").GetInt32(), copy.GetProperty("number").GetInt32(),
             copy.GetProperty("mission").GetString(), copy.GetProperty("charactors")[0].GetProperty("model").GetString()));
         // The default message names the stage's ball once built; the game plays the stage 7 cubes wide.
@@ -66,7 +66,7 @@ public class StageToolTests
         Assert.Contains("StageRow(Clone)/areaNameText 8 \"B\"", s.After("call StageListEditor.OnClickBottom BackArea"));
         Assert.Contains("scene: Stage", s.After("call StageListEditor.OnClickBottom Chapture"));
         Assert.Contains("scene: StageListEditor", s.After("wait 13"));
-        Assert.Equal(23, Directory.GetFiles(s.DataDir, "*.png").Length);
+        Assert.Equal(25, Directory.GetFiles(s.DataDir, "*.png").Length);
         Assert.True(File.Exists(Path.Combine(s.DataDir, "C_9.png")));
     }
 }

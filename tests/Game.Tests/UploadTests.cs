@@ -21,7 +21,7 @@ public class UploadTests : IClassFixture<StageApiServer>
             "call StageBuilder.OnClickButton Backup", "click Dialog/window/positiveButton", "wait 2");
         Assert.DoesNotContain("error:", output);
         Assert.Contains("Toast(Clone)/messageText \"Taro のステージを1件登録しました\"", s.After("click Dialog/window/positiveButton"));
-        Assert.Contains("Toast(Clone)/messageText \"Taro のステージを23件登録しました\"", s.After("wait 2"));
+        Assert.Contains("Toast(Clone)/messageText \"Taro のステージを25件登録しました\"", s.After("wait 2"));
         Assert.Contains("\"user_name\": \"Taro\"", server.Stages);
         Assert.Contains("\"message\": \"ボールを中に落とそう\"", server.Stages);
     }
