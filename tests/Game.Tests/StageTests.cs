@@ -50,9 +50,10 @@ public class StageTests
     public void TheFigureLeavingTheBoxClearsOutContent()
     {
         var s = new Session();
-        s.Run(new[] { "call GameMgr.loadStage 2" }.Concat(Drag(BoardMiddle, "prefs")).ToArray());
+        s.Run(new[] { "call GameMgr.loadStage 2" }.Concat(Drag(BoardMiddle, "wait 6", "prefs")).ToArray());
         Assert.Contains("missionText \"トリダシ\"", s.After("call GameMgr.loadStage"));
         Assert.Contains("sound: SE_clear_single", s.After("wait 3"));
+        Assert.Contains("A2ステージをクリア！JKフィギュアをゲットしました！", s.After("wait 6"));
         Assert.Contains("STAGE_CLEAR_1_2 = 1", s.After("prefs"));
     }
 
