@@ -83,15 +83,17 @@ public class StageTests
     }
 
     [Fact]
-    public void TheRescueShareWritesTheImageAndGivesADrinkOnce()
+    public void TheRescueShareWaitsForTheClearBonusThenWritesTheImageAndGivesADrinkOnce()
     {
-        var s = new Session().WithPrefs("{\"AREA_RELEASE_2\": 2, \"USER_LIFE\": 3}");
-        s.Run(new[] { "call GameMgr.loadStage 3" }.Concat(Drag(BoardMiddleSeenLower, "wait 3", "click ShareDialog/window/shareButton", "wait 1", "click ShareDialog/window/shareButton", "wait 1", "prefs")).ToArray());
-        Assert.Contains("subMessageText \"キューブドロップでA3ステージをクリア！ビーグル犬をゲットしました！\"", s.After("wait 3", 1));
+        var s = new Session().WithPrefs("{\"Final_Playing_Area_Stage\": \"2,1\", \"AREA_RELEASE_2\": 2, \"USER_LIFE\": 3}");
+        s.Run(new[] { "call GameMgr.loadStage 3" }.Concat(Drag(BoardMiddleSeenLower, "wait 1.5", "show", "wait 2", "click ShareDialog/window/shareButton", "wait 1", "click ShareDialog/window/shareButton", "wait 1", "prefs")).ToArray());
+        Assert.Contains("LifeDialog/title \"クリアボーナス\"", s.After("show"));
+        Assert.DoesNotContain("ShareDialog", s.After("show"));
+        Assert.Contains("B3ステージをクリア！ビーグル犬をゲットしました！\"", s.After("wait 2"));
         Assert.Contains("title \"シェアボーナス\"", s.After("click ShareDialog/window/shareButton"));
         Assert.DoesNotContain("シェアボーナス", s.After("click ShareDialog/window/shareButton", 1));
         Assert.True(File.Exists(Path.Combine(s.DataDir, "image.png")));
-        Assert.Contains("USER_LIFE = 4", s.After("prefs"));
+        Assert.Contains("USER_LIFE = 5", s.After("prefs"));
     }
 
     [Fact]
@@ -132,5 +134,11 @@ public class StageTests
         Assert.Contains("INTERSTITIAL_SHOW_COUNT = 1", s.After("prefs"));
         Assert.Contains("scene: Result", s.After("call ResultScene.OnClickButton Reload"));
         Assert.Contains("scene: Menu", s.After("click Canvas/exitButton"));
+        // Leaving a stage mid-play without drinks: Result offers the video; back skips it and exits once.
+        s = new Session().WithPrefs("{\"Final_Playing_Area_Stage\": \"2,1\", \"USER_LIFE\": 0}");
+        s.RunFrom("Stage", "wait 5", "call CanvasMgr.OnClickButton Retry", "wait 3", "key Escape");
+        Assert.Contains("MovieDialog(Clone)/titleText", s.After("call CanvasMgr.OnClickButton Retry"));
+        Assert.Contains("scene: Menu", s.After("key Escape"));
+        Assert.Single(s.After("key Escape").Split('\n'), l => l == "log: SceneFade is nothing");
     }
 }

@@ -39,8 +39,9 @@ public class TitleTests
     public void BackOnTitleAsksThenQuits()
     {
         var s = new Session();
-        s.Run("key Escape", "click Dialog/window/positiveButton");
+        s.Run("key Escape", "key Escape", "show", "key Escape", "click Dialog/window/positiveButton");
         Assert.Contains("アプリ終了確認", s.After("key Escape"));
+        Assert.DoesNotContain("Dialog/window", s.After("show"));
         Assert.Contains("quit", s.After("click Dialog/window/positiveButton"));
     }
 
