@@ -56,9 +56,12 @@ public class StageExtrasTests
     {
         const string Next = "click MainCanvas/tutorial/button";
         var s = new Session();
-        s.Run("call TitleScene.TapToStart", "wait 2", "call MenuScene.OnClickTutorialBtn", "wait 6",
-            Next, "wait 5", Next, "wait 3.5", Next, "wait 3.5", Next, "wait 3.5", Next, "wait 3.5", Next);
+        s.Run("call TitleScene.TapToStart", "wait 2", "call MenuScene.OnClickTutorialBtn", "wait 6", "show",
+            Next, "wait 5", Next, "wait 3.5", Next, "show", "wait 3.5", Next, "wait 3.5", Next, "wait 3.5", Next);
         Assert.Contains("fukidashiText \"『キューブドロップ』の", s.After("wait 6"));
+        Assert.DoesNotContain("tutorial/hand", s.After("show"));
+        Assert.DoesNotContain("tutorial/arrow", s.After("show"));
+        Assert.Contains("tutorial/arrow", s.After("show", 1));
         Assert.Contains("sound: SE_cube_break", s.After("wait 5"));
         Assert.Contains("countText \"192/218\"", s.After("wait 5"));
         var menu = s.After(Next, 5);
