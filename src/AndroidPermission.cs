@@ -53,29 +53,31 @@ public class AndroidPermission : MonoBehaviour {
             AppUtil.permitFilePath = AppUtil.AndroidSdCardFilePath;
         }
 
+        // Clears the state before the callback runs, so a late or repeated result cannot fire it
+        // twice and a further request made from the callback keeps its own callbacks.
+        UnityAction callBack = permitCallBack;
+        ResetCallBack();
+
         // 結果を返す
-        if (permitCallBack != null) {
-            // Runs before the reset, so the callback can still read requestPermission and the
-            // stored path.
-            permitCallBack();
+        if (callBack != null) {
+            // The stored path stays set after the reset.
+            callBack();
         }
 
         Debug.Log("AppUtil.permitFilePath: " + AppUtil.permitFilePath);
-
-        // Clears the state so a late or repeated result cannot fire the same callback twice.
-        ResetCallBack();
     }
 
     // AndroidPermission Call
     public void NotPermit () {
         Debug.Log("OnNotPermit");
 
-        // 結果を返す
-        if (notPermitCallBack != null) {
-            notPermitCallBack();
-        }
-
+        UnityAction callBack = notPermitCallBack;
         ResetCallBack();
+
+        // 結果を返す
+        if (callBack != null) {
+            callBack();
+        }
     }
 
     public void ResetCallBack () {
