@@ -49,7 +49,12 @@ public class JsonMapper<Model>{
         //アンダースコアが消えるので
 		string s = JsonMapper.ToJson(obj);
         if(unescape){
-		    s = Regex.Unescape(s);
+            // Only the \uXXXX escapes of non-ASCII characters are turned back; quotes, backslashes
+            // and control characters stay escaped, so the JSON stays valid.
+		    s = Regex.Replace(s, @"\\\\|\\u([0-9A-Fa-f]{4})", m => {
+                int c = m.Groups[1].Success ? System.Convert.ToInt32(m.Groups[1].Value, 16) : 0;
+                return c >= 0x80 ? ((char)c).ToString() : m.Value;
+            });
         }
 		return s;
 	}

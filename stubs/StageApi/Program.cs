@@ -14,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -34,8 +33,6 @@ async System.Threading.Tasks.Task<IResult> Regist(HttpRequest request, bool all)
 {
     var form = await request.ReadFormAsync();
     string user = form["user_name"].ToString().Trim(), data = form["data"].ToString();
-    // The game unescapes its JSON before posting it, so its strings may hold raw line breaks: escape them again.
-    data = Regex.Replace(data, "\"(?:[^\"\\\\]|\\\\.)*\"", s => Regex.Replace(s.Value, "[\\x00-\\x1f]", c => $"\\u{(int)c.Value[0]:x4}"));
     var errors = new List<string>();
     if (user.Length == 0) errors.Add("user_name がありません");
     List<JsonObject> stages = null;

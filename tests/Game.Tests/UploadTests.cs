@@ -27,6 +27,19 @@ public class UploadTests : IClassFixture<StageApiServer>
     }
 
     [Fact]
+    public void ANameWithABackslashAndMessagesWithQuotesOrLineBreaksAreSavedAndPostedAsTyped()
+    {
+        var s = new Session { Proxy = server.Url };
+        s.Run("call GameMgr.loadScene StageBuilder", "call GameController/messageIF:InputField.set_text ボールを\"中\"に落とそう", "call StageBuilder.OnClickChangeStageBtn NextStage",
+            "call StageBuilder.OnClickButton DefaultMessage", "call StageBuilder.OnClickChangeStageBtn NextStage", "call StageBuilder.OnClickButton Backup",
+            "call UserRegistrationDialog/nameField:InputField.set_text \\(^o^)/", "click UserRegistrationDialog/enterButton", "call StageBuilder.OnClickButton Backup",
+            "click Dialog/window/positiveButton");
+        Assert.Contains("Toast(Clone)/messageText \"\\(^o^)/ のステージを25件登録しました\"", s.After("click Dialog/window/positiveButton"));
+        Assert.Contains("\"message\": \"ボールを\\\"中\\\"に落とそう\"", server.Stages);
+        Assert.Contains("\"message\": \"キューブを崩して\\ncontentを取り出そう！\"", server.Stages);
+    }
+
+    [Fact]
     public void WithTheServerDownTheErrorDialogShows()
     {
         var s = new Session { Proxy = "http://127.0.0.1:" + StageApiServer.FreePort() }.WithPrefs("""{"USER": "{\"id\": 1, \"name\": \"Taro\"}"}""");
