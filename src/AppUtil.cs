@@ -155,7 +155,9 @@ public class AppUtil {
         File.WriteAllBytes(fileName, pngData);
     }
     public static void WritePNGtoRect (Rect? rect = null) {
-        WritePNG(WriteTexture(rect));
+        Texture2D tex = WriteTexture(rect);
+        WritePNG(tex);
+        Object.Destroy(tex);
     }
     public static void WriteTexture(string imageName, string format = "png") {
         // Throws if no texture exists under Resources/Textures with that name; the texture also
@@ -238,7 +240,7 @@ public class AppUtil {
 
         byte[] fileData = LoadBin(fileName);
         // A missing file gives null data, and then null is returned.
-        if (tex.LoadImage(fileData)) {
+        if (fileData != null && tex.LoadImage(fileData)) {
             return tex;
         }
         return null;

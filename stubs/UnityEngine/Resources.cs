@@ -143,9 +143,10 @@ namespace UnityEngine
             else writer.WritePng(rgba, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
             return stream.ToArray();
         }
-        /// <summary>Decoding is handed on to StbImageSharp; the texture takes the image's size.</summary>
+        /// <summary>Decoding is handed on to StbImageSharp; the texture takes the image's size. Null data throws, as in Unity.</summary>
         public bool LoadImage(byte[] data)
         {
+            if (data == null) throw new ArgumentNullException(nameof(data));
             try
             {
                 var img = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
