@@ -5,8 +5,9 @@ using UnityEngine.UI;
 public class TextureEditor{
 	
 	/// <summary>
-	/// Pixelates texture into square blocks. Each block takes the colour at its lower-left pixel
-	/// and is painted right and up from there. Degree 0 or below just shows texture unchanged.
+	/// Pixelates texture into square blocks, from the top row down. Each block takes the colour at
+	/// its upper-left pixel and is painted right and down from there. Degree 0 or below just shows
+	/// texture unchanged.
 	/// </summary>
 	public static IEnumerator Gradient(RawImage rawImage, Texture texture, int degree = 0, bool isDivide = true){
 		if (degree > 0) {
@@ -30,7 +31,7 @@ public class TextureEditor{
                     p = tex.GetPixel (w, h);
                     for (int kl = 0; kl < degree; kl++) {
                         for (int l = degree-1; l >= 0; l--) {
-                            copyTex.SetPixel(w+kl, h+l, p);
+                            copyTex.SetPixel(w+kl, h-l, p);
                         }
                     }
                     w += degree-1;
