@@ -5,9 +5,11 @@ using System.Collections.Generic;
 
 public class WWWApi {
     public static IEnumerator Request(string url, Dictionary<string, string> dic, UnityAction<string, string> callback, bool useIndicator = false){
-        // Shown before the form is built and hidden only after the request completes, whether it
-        // succeeded or failed.
-        IndicatorDialog.Show(string.Empty);
+        // With useIndicator, shown before the form is built and hidden only after the request
+        // completes, whether it succeeded or failed.
+        if (useIndicator) {
+            IndicatorDialog.Show(string.Empty);
+        }
 
         WWWForm form = new WWWForm();
         if (dic != null){
@@ -23,7 +25,9 @@ public class WWWApi {
         using(WWW www = new WWW(url, form))
         {
             yield return www;
-            IndicatorDialog.Hide();
+            if (useIndicator) {
+                IndicatorDialog.Hide();
+            }
             // error is null on success, and then text holds the reply body.
             callback(www.text, www.error);
         }
