@@ -10,6 +10,7 @@ public class PlayerNameScript : MonoBehaviour
 	void Start () {
 		// プレイヤーネームを初期化
 		PlayerData playerData = PlayerData.GetData();
+		if (playerData == null) return;
 		// Shows the name saved at scene start; later changes are not reflected.
 		playerNameText.text = playerData.name;
 	}

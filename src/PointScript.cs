@@ -13,7 +13,7 @@ public class PointScript : MonoBehaviour
 	// Use this for initialization
 	void Start () {
 		// ポイントを初期化
-		pd = PlayerData.GetData ();
+		pd = PlayerData.GetData () ?? new PlayerData ();
 		pointText.text = pd.point + " pt";
 		beforePoint = pd.point;
 	}
@@ -22,7 +22,7 @@ public class PointScript : MonoBehaviour
 	protected virtual void FixedUpdate () {
 		// Polled every physics step. Util.Gradually moves the shown value toward the stored points
 		// over successive steps, so a change counts up or down instead of jumping.
-		pd = PlayerData.GetData ();
+		pd = PlayerData.GetData () ?? new PlayerData ();
 		if (beforePoint != pd.point) {
 			CountUpdate (beforePoint, pd.point);
 		}

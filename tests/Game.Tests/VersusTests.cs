@@ -89,6 +89,15 @@ public class VersusTests
     }
 
     [Fact]
+    public void WithNoPlayerSavedTheMatchingScreenSendsBackToThePanelWithoutErrors()
+    {
+        var s = new Session();
+        var output = s.RunFrom("RandomMatching", "wait 1");
+        Assert.Contains("scene: MultiSelect", output);
+        Assert.DoesNotContain("exception", output);
+    }
+
+    [Fact]
     public void PanelNameAndPointsShowTheRegisteredPlayer()
     {
         var user = "{\\\"id\\\":7,\\\"name\\\":\\\"Hanako\\\",\\\"win\\\":3,\\\"lose\\\":1,\\\"point\\\":120}";
