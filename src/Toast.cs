@@ -63,10 +63,12 @@ public class Toast : MonoBehaviour {
     {
         if (isReleaseNotShow)
         {
-            // With the flag set, the toast is shown only in development builds, and in a release
-            // build it stays in the queue.
+            // With the flag set, the toast is shown only in development builds; in a release
+            // build it leaves the queue unshown.
             if (!Debug.isDebugBuild)
             {
+                toasts.Remove(this);
+                Destroy(this.gameObject);
                 return;
             }
         }

@@ -64,6 +64,15 @@ public class ZooTests
     }
 
     [Fact]
+    public void ARecordingToastNotShownInAReleaseBuildLetsTheMapsToastShow()
+    {
+        var s = new Session().WithPrefs("""{"STAGE_CLEAR_1_3": 1}""");
+        s.RunFrom("Stage", "call EveryplayCheck.OnClickButton Start", "call GameMgr.loadScene ZooMap", "call ZooMapScene.OnClickButton ChangeGorgeous", "wait 3", "show");
+        Assert.Contains("Toast(Clone)/messageText \"You have to buy Zoo!\"", s.After("call ZooMapScene"));
+        Assert.DoesNotContain("Toast", s.After("show"));
+    }
+
+    [Fact]
     public void CaptureOpensTheShareDialogWhoseShareWritesThePicture()
     {
         var s = Zoo("""{"STAGE_CLEAR_1_3": 1}""",
