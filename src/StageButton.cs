@@ -170,7 +170,12 @@ public class StageButton : MonoBehaviour {
 		// Fields are blanked first so a button reused for an empty slot shows no text, icon or
 		// model from its previous stage.
 		this.stageNumText.text = string.Empty;
+		this.stageNumTextLarge.text = string.Empty;
 		this.missionTitleText.text = string.Empty;
+		this.missionTitleTextLarge.text = string.Empty;
+		this.missionTextLarge.text = string.Empty;
+		this.clearTextLarge.text = string.Empty;
+		this.timeTextLarge.text = string.Empty;
 		this.button.image.color = MyColor.MainB;
 		this.stageNumText.color = MyColor.Black;
 		this.stageDifficultyText.text = string.Empty;
@@ -204,7 +209,7 @@ public class StageButton : MonoBehaviour {
 		// With no stage data the button keeps only the blanked state and skips every stageData
 		// read below.
 		if(stageData == null){
-			if(this.missionIconLarge.gameObject.transform.parent.gameObject.GetActive()){
+			if(this.missionIconLarge.gameObject.GetActive()){
 				this.missionIconLarge.gameObject.SetActive(false);
 			}
 			return;
@@ -234,7 +239,9 @@ public class StageButton : MonoBehaviour {
 			bgImage.rectTransform.sizeDelta = new Vector2(288f, 288f);
 			mask.rectTransform.sizeDelta = new Vector2(288f, 288f);
 			// An uncleared out_content stage whose first content model names a figure has its
-			// model image tinted black; other uncleared stages keep their previous tint.
+			// model image tinted black; other uncleared stages show it untinted.
+			this.modelImage.color = Color.white;
+			this.modelImageLarge.color = Color.white;
 			if(stageData.mission.Equals("out_content") && stageData.contents != null && stageData.contents.Count > 0){
 				for (int i = 0; i < Const.FIGURE_NAMES.Count; i++) {
 					if(stageData.contents[0].model.Contains(Const.FIGURE_NAMES[i])){
@@ -252,7 +259,7 @@ public class StageButton : MonoBehaviour {
 			string missionTitle = Const.MISSION_NAMES[stageData.mission];
 			this.missionTitleText.text = missionTitle;
 			this.missionTitleTextLarge.text = missionTitle;
-			if (!this.missionIconLarge.gameObject.transform.parent.gameObject.GetActive()) {
+			if (!this.missionIconLarge.gameObject.GetActive()) {
 				this.missionIconLarge.gameObject.SetActive(true);
 			}
 			this.missionIconLarge.sprite = getMissionIcon(stageData.mission, missionLargeSprites);
@@ -297,7 +304,7 @@ public class StageButton : MonoBehaviour {
 				this.modelImageLarge.sprite = modelSprites[jugdeData];
 			}
 		}else{
-			if(this.missionIconLarge.gameObject.transform.parent.gameObject.GetActive()){
+			if(this.missionIconLarge.gameObject.GetActive()){
 				this.missionIconLarge.gameObject.SetActive(false);
 			}
 		}
@@ -350,6 +357,7 @@ public class StageButton : MonoBehaviour {
 		// Type 0 hides both layouts at once and shrinks; any other type grows and reveals a layout
 		// partway through.
 		if(type == 0){
+			StopAllCoroutines();
 			smallLayout.SetActive(false);
 			largeLayout.SetActive(false);
 			iTween.ScaleTo(circle, iTween.Hash("scale", new Vector3(scale, scale, 1f), "time", time, "easeType", iTween.EaseType.easeOutBack, "oncomplete", "CompleteHandler", "oncompleteparams", "ScaleDown", "oncompletetarget", gameObject));

@@ -41,6 +41,15 @@ public class MenuTests
     }
 
     [Fact]
+    public void AnOpenCardKeepsItsMissionIconWhenTheAreaChangesAwayAndBack()
+    {
+        var s = Menu("""{"LOOK_TUTORIAL": 1, "AREA_RELEASE_2": 2, "AREA_RELEASE_3": 2, "Final_Playing_Area_Stage": "3,9"}""",
+            "wait 1", "click Canvas/StageButtonPanel/StageButton9", "wait 2", AreaButton + " 0", "wait 3", AreaButton + " 2", "wait 3", "show");
+        Assert.Contains("\"C9\"", s.After("show"));
+        Assert.Contains("Canvas/singleBG/StageButton9/largeLayout/missionIconLarge\n", s.After("show"));
+    }
+
+    [Fact]
     public void StartInAreaOneIsFreeAndLoadsTheStage()
     {
         var s = Menu("""{"LOOK_TUTORIAL": 1, "USER_LIFE": 3}""",
