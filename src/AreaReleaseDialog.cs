@@ -187,7 +187,9 @@ public class AreaReleaseDialog : AdfurikunMovieRewardBehaviour
 			messageText.text = areaAMessage;
 			goButtonText.text = areaABtnMes;
 
+			goButton.onClick.RemoveAllListeners();
 			goButton.onClick.AddListener (() => {
+				SoundMgr.playSE("SE_slct_btn");
 				OnClickButton("Go");
 			});
 			stayButton.image.enabled = false;
@@ -231,6 +233,9 @@ public class AreaReleaseDialog : AdfurikunMovieRewardBehaviour
 		// シェアボタンの表示制御
 		if (PlayerPrefs.GetInt ("AREA_RELEASE_" + releaseAreaNum) == 1) {
 			shareButtonObj.SetActive (false);
+		} else if (!shareButtonObj.activeSelf) {
+			shareButtonObj.SetActive (true);
+			iTweenEvent.GetEvent (shareButtonObj, "Open").Play ();
 		}
 
 

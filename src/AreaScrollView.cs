@@ -94,6 +94,7 @@ public class AreaScrollView : MonoBehaviour
 			{
 				button.button.image.sprite = onSprite;
 				button.button.image.color = GameData.areaColor(ad);
+				button.button.onClick.RemoveAllListeners();
 				button.button.onClick.AddListener(() =>
 					{
 					// 操作禁止中は、操作出来ない
