@@ -208,9 +208,11 @@ public class ShareDialog : DialogBase
                 shotTex = AppUtil.WriteTexture(AppUtil.GetRect(shareImageRectObj));
             }
         }
+        else
+        {
+            shotTex = (Texture2D)tex;
+        }
 
-        // When tex is passed, shotTex is not set from it here, so it must already hold a texture
-        // or the size code below throws.
         yield return new WaitForEndOfFrame();
 
         Vector2 size = shareView.shotImage.rectTransform.rect.size;

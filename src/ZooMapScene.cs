@@ -527,7 +527,10 @@ public class ZooMapScene : SceneBase
                         {
                             if (data.charactors.Count > 0)
                             {
-                                charactorDatas.Add(data.charactors[0]);
+                                if (!charactorDatas.Exists(charactorData => charactorData.model.Equals(data.charactors[0].model)))
+                                {
+                                    charactorDatas.Add(data.charactors[0]);
+                                }
 
                                 foreach (AnimalButton animalBtn in animalBtns)
                                 {
