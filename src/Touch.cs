@@ -85,6 +85,7 @@ public class DoubleTouch: MyTouch{
                 }
             }
         }else{
+            this.isMouse = false;
             if(Input.touchCount > 1){
                 // Uses only the first two touches, taking their midpoint, angle and separation.
                 // Any further touches are ignored.
@@ -109,7 +110,7 @@ public class DoubleTouch: MyTouch{
     }
 
     public bool Move(int index = 1){
-        if((!this.isMouse && Input.touchCount > 1 && Input.touches[1].phase == TouchPhase.Moved) || (this.isMouse && Input.GetMouseButton(index))){
+        if((!this.isMouse && Input.touchCount > 1 && (Input.touches[0].phase == TouchPhase.Moved || Input.touches[1].phase == TouchPhase.Moved)) || (this.isMouse && Input.GetMouseButton(index))){
             this.diffPos = this.pos - this.beforePos;
 
             this.beforePos = this.pos;
@@ -159,7 +160,7 @@ public class DoubleTouch: MyTouch{
 
     public bool Up(int index = 1){
 
-        if((!this.isMouse && Input.touchCount > 1 && Input.touches[1].phase == TouchPhase.Ended) || (this.isMouse && Input.GetMouseButtonUp(index))){
+        if((!this.isMouse && Input.touchCount > 1 && (Input.touches[0].phase == TouchPhase.Ended || Input.touches[1].phase == TouchPhase.Ended)) || (this.isMouse && Input.GetMouseButtonUp(index))){
             // Clearing both points makes the next gesture capture a fresh centre and start
             // position.
             this.centerPos = Vector2.zero;

@@ -123,14 +123,14 @@ public class TouchAdjustView : MonoBehaviour
 
 		if (singleTouch.Begin(0)) {							// タッチ開始
 															// 一回目のタッチ
-            if (firstTouchPos.Equals(Vector2.zero)) {						
+            if (status == Status.first) {						
 				// Offset = centre minus touch, with integer halves: on 1080x1920 a touch at
 				// (500,900) gives (40,60).
 				firstTouchPos = new Vector2(Screen.width / 2, Screen.height / 2) - singleTouch.pos;
                 Change(Status.second);
             }
             // 二回目のタッチ
-            else if (secondTouchPos.Equals(Vector2.zero)) {
+            else if (status == Status.second) {
                 secondTouchPos = new Vector2(Screen.width / 2, Screen.height / 2) - singleTouch.pos;
 				// The average of the two taps, e.g. (40,60) and (20,40) give (30,50).
 				checkPos = (firstTouchPos + secondTouchPos) / 2;
@@ -247,7 +247,7 @@ public class TouchAdjustView : MonoBehaviour
 				negativeButton.GetComponentInChildren<Text>().text = "閉じる";
 				fingerRectT.localPosition = Vector3.zero;
 				fingerRectT.gameObject.SetActive(false);
-				// Clearing these lets Touch take the next tap as the first one again.
+				// Both taps are cleared for the next measurement.
 				firstTouchPos = Vector2.zero;
 				secondTouchPos = Vector2.zero;
 				break;
