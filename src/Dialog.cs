@@ -19,8 +19,8 @@ public class Dialog : DialogBase
     public String dialogName = string.Empty;
 
     /// <summary>
-    /// Set by the positive and home buttons; the full-size back-button handling calls it without a
-    /// null check.
+    /// Set by the positive and home buttons; the full-size back-button handling calls it when one
+    /// was given.
     /// </summary>
     private UnityAction callAction;
 
@@ -224,7 +224,7 @@ public class Dialog : DialogBase
             {
                 AppUtil.DeviceBackButton(()=> {
                     DestroySelf();
-                    callAction();
+                    if (callAction != null) callAction();
                 });
             }
             else if (positiveButton.gameObject.activeSelf)
@@ -233,7 +233,7 @@ public class Dialog : DialogBase
                     // With the positive button showing, back only acts when no lives are left.
                     if (LifeMgr.lifeCount == 0) 
                     {
-                        callAction ();
+                        if (callAction != null) callAction ();
                     }
                 });
             }

@@ -36,6 +36,8 @@ public class LifeDialog : DialogBase {
 
 	private bool isPushed = false;
 
+	private bool isClosing = false;
+
 	/// <summary>
 	/// A default Color is all-zero, so passing no windowColor picks the window color from point;
 	/// points 2 to 4 keep the prefab color.
@@ -116,6 +118,10 @@ public class LifeDialog : DialogBase {
 	/// </summary>
 	/// <returns></returns>
 	public IEnumerator Close() {
+
+		// Only the first close runs; a later back press or tap while closing does nothing.
+		if (isClosing) { yield break; }
+		isClosing = true;
 
 		// Refresh only if Recovery has not already done it, so an early close still updates the
 		// life display.
@@ -224,8 +230,8 @@ public class LifeDialog : DialogBase {
 		// 戻るボタン
 		AppUtil.DeviceBackButton(() => {
 
-			// The back button may fire on several frames; the sound plays only on the first, but
-			// Close still starts each time.
+			// The back button may fire on several frames; the sound plays only on the first, and
+			// Close runs only once.
 			if (!isPushed) {
 				SoundMgr.playSE("SE_back_btn");
 				isPushed = true;

@@ -26,13 +26,13 @@ public class UIUtil {
 			// 色の指定([の場合)は、] までの文字数分表示しない
 			if (s.Equals("[")) {
 				// [-] は 3文字
-				if (len + 3 < st.Length) {
+				if (len + 3 <= st.Length) {
 					s = st.Substring(len, 3);
 					if (s.Equals("[-]")) {
 						sb.Append(s);
 						len += 3;
 					// [FF0000] は 8文字
-					} else if (len + 8 < st.Length) {
+					} else if (len + 8 <= st.Length) {
 						s = st.Substring(len, 8);
 
 						// If there is no match nothing is skipped, and the "[" is shown as an
