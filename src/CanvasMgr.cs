@@ -702,8 +702,8 @@ public class CanvasMgr : StageUser
 
 
 		// Times of 20 seconds or less bring up the share dialog built by SetShare in place of the
-		// menu button.
-		if(stageScene.everyplayCheck.IsCanChosenjo() && stageScene.timeMgr.GetPlayTime() <= 20)
+		// menu button; stages SetShare skips (tutorial, non-single) always get the menu button.
+		if(shareDialog != null && stageScene.everyplayCheck.IsCanChosenjo() && stageScene.timeMgr.GetPlayTime() <= 20)
 		{
 			shareDialog.SetUI(string.Empty,
 			"すごいタイムが出たよ！" + areaNameText.text + "ステージを" + stageScene.timeMgr.GetPlayTime().ToString() + "秒でクリア！このタイム抜けるかな？"

@@ -70,6 +70,8 @@ public class Cube : StageObject
 
     private bool isCreateWall;
 
+    private bool isDropWait;
+
     /// <summary>
     /// Called from Start, so every Awake has already run and the CubeToken fields sphere, col and
     /// rend are set. Both coroutines poll until their own condition holds.
@@ -105,9 +107,11 @@ public class Cube : StageObject
         base.Update();
         if (StageScene.stageState == StageScene.StageState.gameOver)
         {
-            // On game over, every cube not yet enclosed or dropped drops after a one-second wait.
-            if (cubeState != CubeState.enclose && cubeState != CubeState.drop && gameObject.GetActive())
+            // On game over, every cube not yet enclosed or dropped drops after a one-second wait,
+            // started once.
+            if (!isDropWait && cubeState != CubeState.enclose && cubeState != CubeState.drop && gameObject.GetActive())
             {
+                isDropWait = true;
                 StartCoroutine(DropCubeFromWait());
             }
         }
@@ -724,10 +728,10 @@ public class Cube : StageObject
 
     private IEnumerator checkSkullTouch()
     {
-        while (cubeState != CubeState.drop || cubeState != CubeState.enclose)
+        while (cubeState != CubeState.drop && cubeState != CubeState.enclose)
         {
             yield return new WaitForSeconds(0.1f);
-            // Activating a skull cube in any way switches the stage to game over.
+            // Activating a skull cube in any way switches the stage to game over, once.
             if (cubeState == CubeState.active || cubeState == CubeState.active_start || cubeState == CubeState.active_touch)
             {
                 
@@ -740,6 +744,7 @@ public class Cube : StageObject
                         stageScene.ChangeStageState(StageScene.StageState.gameOver);
                     }
                 }
+                yield break;
             }
         }
     }

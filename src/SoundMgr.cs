@@ -289,7 +289,7 @@ public class SoundMgr : MonoBehaviour {
      * サウンドのボリュームを変更する
      * @param vol
      */
-    private static void ChangeVolume(float vol = 0)
+    private static float ChangeVolume(float vol = 0)
     {
         GameObject soundObj = GameObject.FindGameObjectWithTag ("Sound");
         
@@ -297,10 +297,12 @@ public class SoundMgr : MonoBehaviour {
         {
             SoundMgr soundMgr = soundObj.GetComponent<SoundMgr>();
             // Adds to the current volume rather than setting it. AudioSource clamps volume to
-            // 0..1, so a +0.5 applied at 0.8 saturates at 1 and the later -0.5 leaves 0.5, not
-            // 0.8.
+            // 0..1, so a +0.5 applied at 0.8 only adds 0.2; the change made is returned.
+            float before = soundMgr.mAudios[BGM].volume;
             soundMgr.mAudios[BGM].volume += vol;
+            return soundMgr.mAudios[BGM].volume - before;
         }
+        return 0;
     }
     
     /**
@@ -310,9 +312,9 @@ public class SoundMgr : MonoBehaviour {
      */
     public static IEnumerator ChangeVolumeLimitTime(float vol = 0, float time = 0)
     {
-        // Raises the volume, waits, then reverses it. The caller must run this with
-        // StartCoroutine. If the object is destroyed mid-wait, the volume is never restored.
-        ChangeVolume(vol);
+        // Raises the volume, waits, then reverses the change it made. The caller must run this
+        // with StartCoroutine. If the object is destroyed mid-wait, the volume is never restored.
+        vol = ChangeVolume(vol);
         yield return new WaitForSeconds(time);
         ChangeVolume(-vol);
     }

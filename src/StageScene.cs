@@ -189,7 +189,10 @@ public class StageScene : PunBehaviour
             ChangeCurrentPlayer();
         }
 
-        timeMgr.userReady = true;
+        if (timeMgr != null)
+        {
+            timeMgr.userReady = true;
+        }
 
         GameMgr.SetJairo();
         GameMgr.SetDurationEnclose();
@@ -287,14 +290,15 @@ public class StageScene : PunBehaviour
                 {
                     if (gameMode != GameMode.multi)
                     {
-                        // The time extension offers 20 more seconds. Declining ends the game and
-                        // resumes the timer that was paused for the dialog.
+                        // The time extension offers 20 more seconds. Either answer resumes the
+                        // timer that was paused for the dialog; declining also ends the game.
                         if (GameData.stage.isTimeExtension)
                         {
                             cubeMgr.Miss();
                             timeMgr.Pause();
                             TimeUpDialog.Create (20, () => {
                                 timeMgr.StartUp(20f);
+                                timeMgr.Resume();
                                 StartCoroutine(StopShakeCube(1f, 1f));
                             }, () => {
                                 ChangeStageState(StageState.gameOver);

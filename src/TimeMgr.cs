@@ -154,11 +154,11 @@ public class TimeMgr : StageUser {
 
 
         // Any open object tagged "Dialog" freezes the clock. isOpenDialog ensures Resume is only
-        // called for a pause this code made itself.
+        // called for a pause this code made itself, not one already set when the dialog opened.
         GameObject dialog = GameObject.FindGameObjectWithTag("Dialog");
         if (dialog != null)
         {
-            isOpenDialog = true;
+            if (!paused) isOpenDialog = true;
             Pause();
         }
         else if(isOpenDialog)

@@ -147,4 +147,30 @@ public class StageTests
         Assert.Contains("scene: Menu", s.After("key Escape"));
         Assert.Single(s.After("key Escape").Split('\n'), l => l == "log: SceneFade is nothing");
     }
+
+    [Fact]
+    public void ASettingsDialogClosedBeforeTheCountdownLeavesTheClockWaitingForTheStart()
+    {
+        var s = new Session();
+        s.RunFrom("Stage", "call CanvasMgr.OnClickButton Setting", "key Escape", "wait 3.1", "wait 1");
+        Assert.Contains("SettingDialog/jairoButton/Text", s.After("call CanvasMgr.OnClickButton Setting"));
+        // The countdown waits for the stage to start, not for the dialog to close (the cubes are still being made).
+        Assert.DoesNotContain("CountText \"Go!!\"", s.After("wait 3.1"));
+        Assert.Contains("CountText \"Go!!\"", s.After("wait 1"));
+    }
+
+    [Fact]
+    public void ClearingAStageThatHasNoShareDialogHidesTheBannerAndShowsTheEndButton()
+    {
+        // The builder moves the tutorial stage (in_ball) to area F; the debug button clears it at once.
+        var s = new Session();
+        s.Run("call GameMgr.loadScene StageBuilder", "call GameController/typeDD:Dropdown.set_value 2", "call StageBuilder.OnValueChanged 0",
+            "call GameController/areaNumDD:Dropdown.set_value 5", "call StageBuilder.OnClickButton Stage", "wait 6",
+            "call CanvasMgr.OnClickButton StageClear", "wait 6", "show");
+        Assert.Contains("mTitleText \" チュートリアル\"", s.After("call StageBuilder.OnClickButton Stage"));
+        Assert.Contains("sound: SE_clear_single", s.After("call CanvasMgr.OnClickButton StageClear"));
+        Assert.DoesNotContain("exception", s.After("wait 6", 1));
+        Assert.Contains("MainCanvas/NextButton/Text \"Menu\"", s.After("show"));
+        Assert.DoesNotContain("MainCanvas/StageClear", s.After("show"));
+    }
 }
