@@ -123,9 +123,9 @@ public class DemoEdit : MonoBehaviour
         {
             List<Cube> deltaCubes = new List<Cube>();
 
-            // If the current step is an enclose step, collect its stored cubes. They are cleared
-            // when a new trace starts, so the old path does not stay lit.
-            if (datas[index].key.Equals("enclose"))
+            // If a step is selected and it is an enclose step, collect its stored cubes. They are
+            // cleared when a new trace starts, so the old path does not stay lit.
+            if (index >= 0 && datas[index].key.Equals("enclose"))
             {
                 foreach(var id in DemoData.SplitAndParse(datas[index].value))
                 {
@@ -250,8 +250,9 @@ public class DemoEdit : MonoBehaviour
                 isTouchCube = (editTypeDD.value == 0);
                 break;
             case "Remove":
-                // This expects index to point at an existing step. With index at -1 it would
-                // throw.
+                // With index at -1 no step is selected, so there is nothing to remove.
+                if (index < 0) return;
+
                 datas.RemoveAt(index);
 
                 // After removing the last step, selection moves to the new last step. On an empty
@@ -369,16 +370,22 @@ public class DemoEdit : MonoBehaviour
 
     private void Save()
     {
-        // データチェック
-        if(index < datas.Count)
+        float time, delay;
+        // データチェック: a step is selected and the time and delay fields hold numbers; else the
+        // step is left as it was.
+        if(index >= 0 && index < datas.Count && float.TryParse(editTimeField.text, out time) && float.TryParse(editDelayField.text, out delay))
         {
+            // An enclose step confirmed without a new trace keeps its stored path.
+            bool keepPath = touchCubes.Count == 0 && datas[index].key.Equals("enclose");
+
             datas[index].key = new List<string>(Const.DEMO_TYPE_NAMES.Keys)[editTypeDD.value];
-            // float.Parse throws on empty or non-numeric field text.
-            datas[index].time = float.Parse(editTimeField.text);
-            datas[index].delay = float.Parse(editDelayField.text);
+            datas[index].time = time;
+            datas[index].delay = delay;
             switch (datas[index].key)
             {
                 case "enclose":
+                    if (keepPath) break;
+
                     string[] ints = new string[touchCubes.Count];
 
                     for (int i = 0; i < touchCubes.Count; i++)
@@ -554,6 +561,6 @@ public class DemoEdit : MonoBehaviour
 
         // Each button press turns the stage 15 degrees in world space about the chosen axis.
         // Diagonal buttons use an unnormalized sum of two axes.
-        stage.gameObject.transform.rotation *= Quaternion.AngleAxis(15f, v);
+        stage.gameObject.transform.rotation = Quaternion.AngleAxis(15f, v) * stage.gameObject.transform.rotation;
     }
 }
