@@ -96,13 +96,15 @@ public class ModelEdit : MonoBehaviour
             Token token = editModel.GetComponent<Token>();
             if(token != null)
             {
-                // Remove the highlight material, which selection adds as the last slot.
+                // Remove the highlight material, which selection adds as the second and last slot.
+                // A figure model gets none, so its lone material is its own and stays.
                 var lengthSrc = token.rend.materials.Length;                    
-                if(lengthSrc > 0)
+                if(lengthSrc > 1)
                 {
-                    // Reading renderer.materials creates instances, and this destroys the last
-                    // one.
+                    // Reading renderer.materials creates instances: this destroys the highlight's
+                    // and leaves the base material alone in the renderer.
                     Object.Destroy(token.rend.materials[lengthSrc - 1]);
+                    token.rend.materials = new Material[] { token.rend.materials[0] };
                 }               
             }
 
