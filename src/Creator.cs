@@ -65,8 +65,8 @@ public class Creator<T>: MonoBehaviour {
 		for (var i = 0 ; i < prefab_names.Count; i++)
 		{
 			if (prefab_names[i].Equals(name)) {
-				// The last prefab wraps to the first, whatever isChange is.
-				if (i >= prefab_names.Count - 1) {
+				// A change from the last prefab wraps to the first; an add keeps the current one.
+				if (isChange && i >= prefab_names.Count - 1) {
 					name = prefab_names [0];
 				} else {
 					if (isChange) {
