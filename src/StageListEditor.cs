@@ -55,14 +55,14 @@ public class StageListEditor : SceneBase {
 	}
 
 	/// <summary>
-	/// Pages hold nine stages and only full pages are shown. An out-of-range page undoes the ++ or
+	/// Pages hold nine stages; the last one may hold fewer. An out-of-range page undoes the ++ or
 	/// -- on the field, so the shown page stays as it was.
 	/// </summary>
 	private void SetData(int page){
 		if(page < 0){
 			this.page++;
 			return;
-		} else if((page + 1) * 9 > GameData.stages.Count){
+		} else if(page * 9 >= GameData.stages.Count){
 			this.page--;
 			return;
 		}

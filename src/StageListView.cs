@@ -14,7 +14,8 @@ public class StageListView : MonoBehaviour
     private ScrollRect scrollRect;
     private List<StageRow> rows = new List<StageRow>();
 
-    void Start()
+    // Awake, so the scroll rect is there before any Start: StageListEditor.Start fills the rows.
+    void Awake()
     {
         scrollRect = GetComponent<ScrollRect>();
     }
@@ -36,8 +37,8 @@ public class StageListView : MonoBehaviour
 
     public void SetRows(List<StageData> datas)
     {
-        // This expects CreateRows to have made at least datas.Count rows. Extra rows are left
-        // unchanged.
+        // This expects CreateRows to have made at least datas.Count rows. Extra rows (a last page
+        // of fewer stages) are hidden below, and shown again by a fuller page.
         for (int i = 0; i < datas.Count; i++)
         {
             StageData data = datas[i];
@@ -46,6 +47,10 @@ public class StageListView : MonoBehaviour
 
             row.data = data;
             row.SetUI();
+        }
+        for (int i = 0; i < rows.Count; i++)
+        {
+            rows[i].gameObject.SetActive(i < datas.Count);
         }
 
         // Scroll back to the left end after filling the rows.
