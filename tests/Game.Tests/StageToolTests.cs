@@ -66,15 +66,52 @@ public class StageToolTests
     }
 
     [Fact]
+    public void TheDemoPanelLeavesStepsWholeWithNothingSelectedAnEmptyFieldOrNoNewTrace()
+    {
+        var s = new Session();
+        s.Run("call GameMgr.loadScene StageMaker", "wait 1", "call StageMaker.OnClickChangeStageBtn NextArea", "wait 1", "call StageMaker.OnClickButton EditDemo",
+            // The enclose step gets a new time only; the rotate step is made an enclose with its delay cleared.
+            "call DemoEdit.OnClickButton Next", "call DemoEdit.OnClickButton Edit", "call Canvas/DemoEdit/editTimeField:InputField.set_text 2", "call DemoEdit.OnClickButton EditConfirm",
+            "call DemoEdit.OnClickButton Next", "call DemoEdit.OnClickButton Edit", "call Canvas/DemoEdit/editTypeDD:Dropdown.set_value 0",
+            "call Canvas/DemoEdit/editDelayField:InputField.set_text", "call DemoEdit.OnClickButton EditConfirm",
+            // Next wraps to nothing selected: remove, confirm an edit, and trace a path.
+            "call DemoEdit.OnClickButton Next", "call DemoEdit.OnClickButton Remove", "call DemoEdit.OnClickButton Edit", "call DemoEdit.OnClickButton EditConfirm",
+            "call Canvas/DemoEdit/editTypeDD:Dropdown.set_value 0", "call DemoEdit.OnClickButton Edit", "down 540 1216", "wait 0.1", "up", "call DemoEdit.OnClickButton EditCancel",
+            "call DemoEdit.OnClickButton Close", "call StageMaker.OnClickButton Editor", "call StageBuilder.OnClickButton Build", "click Dialog/window/positiveButton");
+        Assert.DoesNotContain(s.Steps, step => step.output.Contains("error:") || step.output.Contains("exception"));
+        Assert.Contains("data2Text \"時間：2　遅延：0.5\"", s.After("call DemoEdit.OnClickButton EditConfirm"));
+        Assert.Contains("editTypeDD/Label \"回転\"", s.After("call DemoEdit.OnClickButton EditConfirm", 1));
+        var demos = JsonDocument.Parse(JsonDocument.Parse(s.Prefs).RootElement.GetProperty("APP_DATA").GetString()).RootElement.GetProperty("stages")[9].GetProperty("demos");
+        Assert.Equal(("enclose", "100,101,102,107,112,111,110,105", 2.0), (demos[0].GetProperty("key").GetString(), demos[0].GetProperty("value").GetString(), demos[0].GetProperty("time").GetDouble()));
+        Assert.Equal(("rotate", "0,90,0", 0.5), (demos[1].GetProperty("key").GetString(), demos[1].GetProperty("value").GetString(), demos[1].GetProperty("delay").GetDouble()));
+    }
+
+    [Fact]
+    public void AddModelAddsAnotherOfTheStagesLastModel()
+    {
+        var s = new Session();
+        s.Run("call GameMgr.loadScene StageMaker", "wait 1", "call StageMaker.OnClickChangeStageBtn BackArea", "wait 1", "call StageMaker.OnClickChangeStageBtn BackStage", "wait 1",
+            "call StageMaker.OnClickButton EditModel", "call ModelEdit.OnClickButton AddModel", "show");
+        Assert.Contains("stageDataText \"C6 レスキュー\"", s.After("call StageMaker.OnClickChangeStageBtn BackStage"));
+        // Pig is the last of the animal models: an add places a second pig, not the first model (Dog).
+        var show = s.After("show");
+        Assert.Equal(2, show.Split('\n').Count(l => l.StartsWith("Field/Stage/Pig #Charactor")));
+        Assert.DoesNotContain("Field/Stage/Dog", show);
+    }
+
+    [Fact]
     public void TheListPagesNineStagesAndChaptureWritesEveryThumbnail()
     {
         var s = new Session();
         s.Run("call GameMgr.loadScene StageListEditor", "call StageListEditor.OnClickBottom NextArea", "call StageListEditor.OnClickBottom NextArea",
-            "call StageListEditor.OnClickBottom BackArea", "call StageListEditor.OnClickBottom Chapture", "wait 13");
+            "call StageListEditor.OnClickBottom NextArea", "call StageListEditor.OnClickBottom BackArea", "call StageListEditor.OnClickBottom BackArea",
+            "call StageListEditor.OnClickBottom Chapture", "wait 13");
+        // The editor's Start fills the list before the list's own Start has run.
+        Assert.DoesNotContain("exception", s.After("call GameMgr.loadScene StageListEditor"));
         Assert.Contains("StageRow(Clone)/areaNameText 8 \"B\"", s.After("call GameMgr.loadScene StageListEditor"));
         Assert.Contains("StageRow(Clone)/areaNameText 8 \"C\"", s.After("call StageListEditor.OnClickBottom NextArea"));
-        Assert.DoesNotContain("text:", s.After("call StageListEditor.OnClickBottom NextArea", 1));
-        Assert.Contains("StageRow(Clone)/areaNameText 8 \"B\"", s.After("call StageListEditor.OnClickBottom BackArea"));
+        Assert.DoesNotContain("text:", s.After("call StageListEditor.OnClickBottom NextArea", 2));
+        Assert.Contains("StageRow(Clone)/areaNameText 8 \"B\"", s.After("call StageListEditor.OnClickBottom BackArea", 1));
         Assert.Contains("scene: Stage", s.After("call StageListEditor.OnClickBottom Chapture"));
         Assert.Contains("scene: StageListEditor", s.After("wait 13"));
         Assert.Equal(25, Directory.GetFiles(s.DataDir, "*.png").Length);
