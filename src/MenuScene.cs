@@ -660,8 +660,8 @@ public class MenuScene : SceneBase
       sb.SetStageDataAndStatus(stageNumber);
       sb.Setting(areaColor, missionIcons, missionLargeIcons, modelSprites);
 
-      // Listeners are added only for buttons that have a stage, and each call adds one more, so
-      // calling this again can stack handlers on a button.
+      // Listeners are added only for buttons that have a stage; SetStageDataAndStatus has dropped
+      // the earlier ones, so calling this again leaves one handler on a button.
       if (i <= GameData.area.stages.Count)
       {
         StageBtnAddListener(sb);
