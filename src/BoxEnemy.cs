@@ -335,8 +335,8 @@ public class BoxEnemy : Enemy
         }
 
         directionFlag = false;
-        SetDirection(moveType);
         reverseCount++;
+        SetDirection(moveType);
     }
 
     private void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
