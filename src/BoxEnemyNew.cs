@@ -87,8 +87,10 @@ public class BoxEnemyNew : Enemy
     private bool SetDirection()
     {
         transform.localPosition = targetPos;
-        // The target is one unit along Vector3.right here, while Move tweens along local z.
-        targetPos = transform.localPosition + Vector3.right;
+        SetStandPosition();
+        // The target is the next cell along local z, the way Move tweens (rounded as the rotation
+        // tweens leave it slightly off).
+        targetPos = Util.MathfRoundToVector3(transform.localPosition + transform.localRotation * Vector3.forward);
         Vector3 currentFloorPos = transform.localPosition + standPos;
         Vector3 targetFloorPos = targetPos + standPos;
         Debug.Log("targetPos: " + targetPos + "currentFloorPos: " + currentFloorPos + "targetFloorPos: " + targetFloorPos);
@@ -216,9 +218,9 @@ public class BoxEnemyNew : Enemy
     {
         Debug.Log("Corner");
         transform.localPosition = targetPos;
-        // Corner moves one unit down and rotates 90 degrees about x, so the enemy wraps onto the
-        // next face.
-        targetPos = transform.localPosition + Vector3.down;
+        // Corner moves one unit along local down and rotates 90 degrees about x, so the enemy wraps
+        // onto the next face.
+        targetPos = Util.MathfRoundToVector3(transform.localPosition + transform.localRotation * Vector3.down);
         iTween.RotateAdd(gameObject, iTween.Hash("x", 90, "time", speed, "isLocal", true, "easeType", iTween.EaseType.linear));
         iTween.MoveAdd(gameObject, iTween.Hash("x", 0, "y", -1, "z", 0, "time", speed, "isLocal", true, "easeType", iTween.EaseType.linear, "oncomplete", "CompleteHandler",
             "oncompleteparams", "Corner", "oncompletetarget", gameObject));
