@@ -92,7 +92,8 @@ public class Charactor : MoveStageObject {
 			moveDir = stageScene.stage.transform.worldToLocalMatrix.MultiplyVector (transform.forward);
 		} else if (collision.gameObject.tag == "Cage") {
 			transform.Rotate (new Vector3 (0f, 180f, 0f), Space.Self);
-			moveDir = targetObj.transform.worldToLocalMatrix.MultiplyVector (transform.forward);
+			// Move steps in the parent's space: the stage while walking, the target once cleared.
+			moveDir = transform.parent.worldToLocalMatrix.MultiplyVector (transform.forward);
 		} else if (state == State.hit) {
 			// targetObj is the grandparent of the struck collider; Restart takes its direction
 			// from it.
@@ -141,7 +142,8 @@ public class Charactor : MoveStageObject {
 		}
 		if (other.gameObject.tag == "Cage") {
 			ChangeState(State.clear);	
-			transform.SetParent (GameObject.FindGameObjectWithTag ("Target").transform);
+			targetObj = GameObject.FindGameObjectWithTag ("Target");
+			transform.SetParent (targetObj.transform);
 			StartCoroutine (Restart ());
 		}
 		if (other.gameObject.tag == "TargetFirst") {
