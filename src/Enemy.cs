@@ -174,18 +174,20 @@ public class Enemy : MoveStageObject
 
 	private void OnMouseDown()
 	{
-        if(deadType == 1){
+        if(deadType == 1 && enemyState != EnemyState.death){
             enemyState = EnemyState.hit;
         }
 	}
 
 	protected IEnumerator HurryUp() {
-		// Switches to hurry one second after the time limit enters hurry.
+		// Switches to hurry one second after the time limit enters hurry, unless already hit or dead.
 		while(stageScene.timeLimitState != StageScene.TimeLimitState.hurry) {
 			yield return new WaitForSeconds(0.2f);
 		}
 		yield return new WaitForSeconds(1f);
-		ChangeState(EnemyState.hurry);
+		if(enemyState == EnemyState.nomal) {
+			ChangeState(EnemyState.hurry);
+		}
     }
 
     public void ChangeState(EnemyState state)
