@@ -46,7 +46,10 @@ public class ContentCreator : Creator<ContentData>
             var data = datas[i];
             // The saved euler angles become the instance rotation; position and rotation are then
             // kept local to the parent because SetParent is called with false.
-            obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler))) as GameObject;
+            if (obj != null)
+            {
+                obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler))) as GameObject;
+            }
 
             if (obj != null)
             {
