@@ -68,8 +68,8 @@ public class ContentToken : Token
 			yield return new WaitForSeconds(0.02f);
 			
 			// For 0.5 s the body is kinematic and its colliders are off, so the pose change does
-			// not push nearby objects. Afterwards each collider gets its own earlier enabled state
-			// back.
+			// not push nearby objects. Afterwards each collider that was on is turned on again; one
+			// already off (e.g. by an earlier change still running) is left to that change.
 			var isKinematicChange = false;
             if (!this.rigid.isKinematic)
             {
@@ -91,7 +91,10 @@ public class ContentToken : Token
             for (int i = 0; i < cols.Length; i++) 
             {
                 Collider col = cols[i];
-                col.enabled = enables [i];
+                if (enables [i])
+                {
+                    col.enabled = true;
+                }
             }
 			
 			// Kinematic is turned off again only if this method turned it on.
@@ -156,9 +159,10 @@ public class ContentToken : Token
 
         if (this.setItemName.Length > 0)
         {
-            GameObject setItem = Instantiate(Resources.Load(ContentToken.ITEM_DIR + this.setItemName) as GameObject);
+            GameObject setItem = Resources.Load(ContentToken.ITEM_DIR + this.setItemName) as GameObject;
             if (setItem != null)
             {
+                setItem = Instantiate(setItem);
                 setItem.transform.localPosition = this.transform.localPosition;
                 setItem.transform.localRotation = this.transform.localRotation;
                 setItem.transform.localScale = this.transform.localScale;
