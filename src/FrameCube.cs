@@ -72,8 +72,8 @@ public class FrameCube : Token
 		Ray ray = Camera.main.ScreenPointToRay(singleTouch.pos);
 		RaycastHit hit;
 		hit = new RaycastHit ();
-		// Only checked while the touch is moving. The raycast uses mask, so layers outside it
-		// cannot block the hit.
+		// Checked while the touch is held, and its end restores the look. The raycast uses mask, so
+		// layers outside it cannot block the hit.
 		if (singleTouch.Move(0)) {
 			if (Physics.Raycast(ray, out hit, Mathf.Infinity, mask)) {
                 if(hit.collider.gameObject == gameObject) {
@@ -84,6 +84,8 @@ public class FrameCube : Token
 			} else {
                 IsTouch(false);
             }
+		} else if (singleTouch.Up(0)) {
+			IsTouch(false);
 		}
 	}
 }
