@@ -80,8 +80,9 @@ public class MoveStageObject : StageObject {
 
 		if (gravityFlag && baseToken.rigid != null) {
 			// ステージを軸に重力をかける
+			// Added every frame, so it is this frame's share of the acceleration, whatever the frame rate.
 			Vector3 gravity = onTheObj.transform.localRotation * gravityDir;
-			baseToken.rigid.AddForce (gravity, ForceMode.Acceleration);
+			baseToken.rigid.AddForce (gravity * Time.deltaTime, ForceMode.VelocityChange);
 		}
 
 	}
