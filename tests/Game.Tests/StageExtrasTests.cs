@@ -173,4 +173,110 @@ public class StageExtrasTests
         Assert.Contains("LifeDialog/title \"動画シェアボーナス\"", s.After("call Everyplay.Raise"));
         Assert.Contains("USER_LIFE = 13", s.After("prefs"));
     }
+
+    /// <summary>A session on stage n of this area as the stage data has it but with these fields (JSON) in place
+    /// (APP_DATA, which the game reads first, as the stage tools' Build writes it); `call GameMgr.loadStage n` past 1.</summary>
+    static Session WithStage(int area, int number, string fields)
+    {
+        var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Text/StageData/stageData.json")));
+        var stage = data["stages"].AsArray().First(x => (int)x["areaNum"] == area && (int)x["number"] == number).AsObject();
+        foreach (var field in JsonNode.Parse(fields).AsObject().ToList()) stage[field.Key] = field.Value.DeepClone();
+        var prefs = new JsonObject { ["Final_Playing_Area_Stage"] = area + ",1", ["USER_LIFE"] = 3, ["APP_DATA"] = data.ToJsonString() };
+        return new Session().WithPrefs(prefs.ToJsonString());
+    }
+
+    /// <summary>The screen point `show` printed for this object, or null when it is hidden.</summary>
+    static (int x, int y)? Point(string show, string name)
+    {
+        var line = show.Split('\n').First(l => l.Contains(name));
+        int at = line.IndexOf(" @ ");
+        if (at < 0) return null;
+        var xy = line.Substring(at + 3).Split(' ');
+        return (int.Parse(xy[0]), int.Parse(xy[1]));
+    }
+
+    [Fact]
+    public void AReverseEnemyWithNoCubeAheadOrBehindIsStuckAndFallsAway()
+    {
+        // F1's enemy walks the right column to the back edge and turns there; the cubes it has just left drop
+        // (a square under the finger), so at the edge both ways are closed.
+        var s = InArea(6);
+        s.RunFrom("Stage", "wait 6.9", "down 661 1216", "wait 0.1", "move 782 1216", "move 768 1258", "move 654 1258", "up", "wait 3", "show");
+        Assert.Contains("Field/Drops/BoxEnemy0 #Enemy", s.After("show"));
+        Assert.DoesNotContain("SE_stage_miss", s.After("wait 3"));
+    }
+
+    [Fact]
+    public void ATumblingEnemyStepsTheWayItFacesAndRollsOverTheEdgesOntoTheNextFace()
+    {
+        // One walks the top to the front edge and down the front face; one climbs the front face onto the top.
+        var s = WithStage(6, 1, "{\"balls\": [], \"enemies\": [{\"model\": \"BoxEnemyNew\", \"speed\": 1, \"position\": \"2,3,0\", \"euler\": \"0,180,0\"},"
+            + " {\"model\": \"BoxEnemyNew\", \"speed\": 1, \"position\": \"-2,0,-3\", \"euler\": \"-90,0,0\"}]}");
+        s.RunFrom("Stage", "wait 8.5", "show", "wait 3", "show");
+        // Rows of the cube on the screen: the top's front row at 1059, the front face's middle row at 835.
+        Assert.True(Point(s.After("show"), "BoxEnemyNew1 ")?.y > 1059, s.After("show"));
+        Assert.True(Point(s.After("show", 1), "BoxEnemyNew0 ")?.y < 835, s.After("show", 1));
+        Assert.DoesNotContain("exception", s.After("wait 8.5") + s.After("wait 3"));
+    }
+
+    [Fact]
+    public void ADogWalkingIntoTheCageFenceTurnsBackAndOneThatStepsOverItIsRescued()
+    {
+        var s = WithStage(6, 3, "{\"targets\": [{\"model\": \"Lawnandfence\", \"position\": \"4,0,0.5\"}]}");
+        s.RunFrom("Stage", "call GameMgr.loadStage 3", "wait 5", "show", "wait 1", "show");
+        Assert.True(Point(s.After("show", 1), "Dog0 ")?.x < Point(s.After("show"), "Dog0 ")?.x, s.After("show", 1));
+        Assert.DoesNotContain("exception", s.After("wait 5") + s.After("wait 1"));
+        // The cage set into the board: the dog's feet reach the top of its fence.
+        var set = WithStage(6, 3, "{\"targets\": [{\"model\": \"Lawnandfence\", \"position\": \"3,-0.55,0.5\"}]}");
+        set.RunFrom("Stage", "call GameMgr.loadStage 3", "wait 5", "show", "wait 2");
+        Assert.Contains("sound: SE_clear_single", set.After("wait 5"));
+        Assert.Contains("Field/Lawnandfence0/Dog0 #Charactor", set.After("show"));
+        Assert.DoesNotContain("exception", set.After("wait 5") + set.After("wait 2"));
+    }
+
+    [Fact]
+    public void ATappedEnemyCountsOnceThoughTappedAgainBeforeOrAfterTheHurry()
+    {
+        // An enemy stage (as F1 in WipingOutTheEnemiesClearsAnEnemyStage) with a time_add enemy in the middle of the top.
+        var s = WithStage(6, 1, "{\"mission\": \"enemy\", \"balls\": [], \"enemies\": [{\"model\": \"BoxEnemy\", \"speed\": 100, \"type\": \"reverse\", \"position\": \"2,3,-2\"},"
+            + " {\"model\": \"TimeEnemy\", \"position\": \"0,3,0\"}]}");
+        s.RunFrom("Stage", "wait 5", "down 540 1280", "up", "wait 2", "show", "down 592 1336", "up", "wait 20", "down 592 1316", "up", "wait 1", "prefs");
+        Assert.Contains("Field/Drops/TimeEnemy1 #Enemy @ 592 1344", s.After("show"));
+        Assert.Contains("Field/Stage/BoxEnemy0 #Enemy", s.After("show"));
+        Assert.DoesNotContain("SE_clear_single", string.Concat(s.Steps.Select(x => x.output)));
+        Assert.Contains("sound: bgm_ingame_aori", s.After("wait 20"));
+        Assert.DoesNotContain("STAGE_CLEAR_COUNT_6", s.After("prefs"));
+    }
+
+    [Fact]
+    public void AFigureWithoutItsModelIsLeftOutAndTheNextOneIsTakenOut()
+    {
+        // The second figure holds pose 12, whose item has no model either.
+        var s = WithStage(1, 2, "{\"contents\": [{\"model\": \"NoSuchFigure\", \"position\": \"-1.5,1.5,-1.5\"}, {\"model\": \"Satomi\", \"position\": \"0.5,1.5,0.5\", \"pose\": 12}]}");
+        s.RunFrom("Stage", new[] { "call GameMgr.loadStage 2" }.Concat(Drag("540 1004,653 1004,646 1055,540 1055", "prefs")).ToArray());
+        Assert.Contains("sound: SE_clear_single", s.After("wait 3"));
+        Assert.Contains("STAGE_CLEAR_1_2 = 1", s.After("prefs"));
+        Assert.DoesNotContain("exception", string.Concat(s.Steps.Select(x => x.output)));
+    }
+
+    [Fact]
+    public void AfterTwoQuickPoseChangesTheFigureCanStillBePickedAndMoved()
+    {
+        var s = new Session();
+        s.Run("call GameMgr.loadScene StageMaker", "wait 1", "call StageMaker.OnClickChangeStageBtn NextStage", "wait 1", "call StageMaker.OnClickButton EditModel",
+            "show", "call ModelEdit.OnClickButton ChangePose", "call ModelEdit.OnClickButton ChangePose", "wait 1", "down 597 1135", "up",
+            "call ModelEdit.OnClickMoveButton X", "show");
+        Assert.Contains("Field/Stage/Satomi #Content @ 597 1135", s.After("show"));
+        Assert.Contains("Field/Stage/Satomi #Content @ 710 1135", s.After("show", 1));
+    }
+
+    [Fact]
+    public void AnEnemySetAboveTheCubeFallsOntoItAtTheStagesGravity()
+    {
+        // Made a moment after the start, it falls 12 units from rest, which at 9.8 takes 1.56 s: it lands between the shows.
+        var s = WithStage(6, 1, "{\"balls\": [], \"enemies\": [{\"model\": \"BoxEnemy\", \"position\": \"0,15,0\"}]}");
+        s.RunFrom("Stage", "wait 1.7", "show", "wait 0.1", "show");
+        Assert.DoesNotContain("Field/Stage/BoxEnemy0 #Enemy @ 540 1280", s.After("show"));
+        Assert.Contains("Field/Stage/BoxEnemy0 #Enemy @ 540 1280", s.After("show", 1));
+    }
 }
