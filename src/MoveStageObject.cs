@@ -80,7 +80,7 @@ public class MoveStageObject : StageObject {
 
 		if (gravityFlag && baseToken.rigid != null) {
 			// ステージを軸に重力をかける
-			// Added every frame, so it is this frame's share of the acceleration, whatever the frame rate.
+			// Added every frame as the velocity this frame's time gives, so it is the same at any frame rate.
 			Vector3 gravity = onTheObj.transform.localRotation * gravityDir;
 			baseToken.rigid.AddForce (gravity * Time.deltaTime, ForceMode.VelocityChange);
 		}

@@ -174,8 +174,8 @@ public class StageExtrasTests
         Assert.Contains("USER_LIFE = 13", s.After("prefs"));
     }
 
-    /// <summary>A session on stage n of this area as the stage data has it but with these fields (JSON) in place
-    /// (APP_DATA, which the game reads first, as the stage tools' Build writes it); `call GameMgr.loadStage n` past 1.</summary>
+    /// <summary>A session in this area whose stage n has these fields (JSON) in place of the stage data's, through
+    /// APP_DATA (which the game reads first, as the stage tools' Build writes it). It starts on stage 1: `call GameMgr.loadStage n`.</summary>
     static Session WithStage(int area, int number, string fields)
     {
         var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Text/StageData/stageData.json")));
