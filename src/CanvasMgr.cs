@@ -75,7 +75,7 @@ public class CanvasMgr : StageUser
     private bool isShow;
 	private bool isPause;
 
-	private Text mTitleText2;
+	private Text mTitleTextCopy;
 	private Vector3 titleTextDefPos;
 
 	private ShareDialog shareDialog;
@@ -139,12 +139,11 @@ public class CanvasMgr : StageUser
             if(mTitleText.preferredWidth > 1080) {
                 titleTextDefPos = mTitleText.transform.localPosition;
                 titleTextDefPos.x += mTitleText.preferredWidth + 1080f;
-                GameObject mTitleText2_ = Instantiate(mTitleText.gameObject, mTitleText.transform.position, mTitleText.transform.rotation) as GameObject;
-                mTitleText2 = mTitleText2_.GetComponent<Text>();
-                mTitleText2.transform.SetParent(titleTextParent);
-                mTitleText2.transform.localPosition += titleTextDefPos;
-                mTitleText2.transform.localScale = Vector3.one;
-                mTitleText2.text = text;
+                mTitleTextCopy = Instantiate(mTitleText.gameObject, mTitleText.transform.position, mTitleText.transform.rotation).GetComponent<Text>();
+                mTitleTextCopy.transform.SetParent(titleTextParent);
+                mTitleTextCopy.transform.localPosition += titleTextDefPos;
+                mTitleTextCopy.transform.localScale = Vector3.one;
+                mTitleTextCopy.text = text;
                 StartCoroutine(ScrollTitleText());
             }
 
@@ -250,7 +249,7 @@ public class CanvasMgr : StageUser
         // Each move is 10 units left over missionScrollSpeed seconds; its completion calls
         // CompleteHandler, which wraps the texts and starts the next step.
         iTween.MoveAdd(mTitleText.gameObject, iTween.Hash("x", pos, "y", 0, "z", 0, "time", missionScrollSpeed,"isLocal",true,"easeType",iTween.EaseType.linear, "oncomplete", "CompleteHandler", "oncompleteparams", "ScrollTitleText", "oncompletetarget", gameObject));
-        iTween.MoveAdd(mTitleText2.gameObject, iTween.Hash("x", pos, "y", 0, "z", 0, "time", missionScrollSpeed, "isLocal", true, "easeType", iTween.EaseType.linear));
+        iTween.MoveAdd(mTitleTextCopy.gameObject, iTween.Hash("x", pos, "y", 0, "z", 0, "time", missionScrollSpeed, "isLocal", true, "easeType", iTween.EaseType.linear));
     }
 
     IEnumerator ChangeState()
@@ -391,12 +390,11 @@ public class CanvasMgr : StageUser
 	#endregion
 
     public void addAddCubeCount(int num) {
-        int cnt = getAddCubeCount();
-        int retnum = cnt + num ;
+        int count = getAddCubeCount() + num ;
         // The stored count never goes below zero.
-        retnum = retnum < 0 ? 0 : retnum;
-        setAddCubeCount(retnum);
-        PlayerPrefs.SetInt("ADD_CUBE_COUNT", retnum);
+        count = count < 0 ? 0 : count;
+        setAddCubeCount(count);
+        PlayerPrefs.SetInt("ADD_CUBE_COUNT", count);
     }
 
     private void setAddCubeCount(int num) {
@@ -424,8 +422,8 @@ public class CanvasMgr : StageUser
 						mTitleText.transform.localPosition = titleTextDefPos;
 					}
 
-					if(mTitleText2.transform.localPosition.x < -titleTextDefPos.x) {					
-						mTitleText2.transform.localPosition = titleTextDefPos;
+					if(mTitleTextCopy.transform.localPosition.x < -titleTextDefPos.x) {					
+						mTitleTextCopy.transform.localPosition = titleTextDefPos;
 					}
 					StartCoroutine(ScrollTitleText());	
 				}					
@@ -497,14 +495,14 @@ public class CanvasMgr : StageUser
         // 3 seconds.
         if (LifeMgr.lifeCount > 0 || GameData.stage.areaNum == 1 )
         {
-			int playCount = 1;
+			int failuresBeforeDemo = 1;
 			// In areas 1 and 2 the demo button shows after the first failure, elsewhere only after
 			// at least one earlier failure, and only when the stage has demos.
 			if(GameData.stage.areaNum <= 2) {
-				playCount = 0;
+				failuresBeforeDemo = 0;
 			}
 
-			if(StageScene.failureCount >= playCount && GameData.stage.demos.Count > 0) {
+			if(StageScene.failureCount >= failuresBeforeDemo && GameData.stage.demos.Count > 0) {
 				demoPlayButton.gameObject.SetActive(true);
 			}
 			
