@@ -48,9 +48,9 @@ public class MissionHand : StageUser
         iTween.Stop(gameObject);
 
         // ミッションタイプによって移動
-        switch ((int)type)
+        switch (type)
         {
-            case 0:
+            case Pattern.single:
                 // 移動準備
                 gameObject.transform.localPosition = START_POS_ONE;
                 gameObject.GetComponent<Image>().sprite = handSprites[0];
@@ -59,16 +59,16 @@ public class MissionHand : StageUser
                 int cubeId = tutorialMgr.firstCubes[moveNum];
                 stageScene.cubeMgr.AddActiveCubes(cubeId);
                 break;
-            case 1:
+            case Pattern.double_:
                 // 横に移動する
                 StartCoroutine(MissionMoveOne());
                 break;
-            case 2:
+            case Pattern.doubleS:
                 // 回転の移動準備
                 gameObject.transform.localPosition = START_POS_TWO;
                 gameObject.GetComponent<Image>().sprite = handSprites[1];
                 break;
-            case 3:
+            case Pattern.swipe:
                 // 回転して戻す
                 StartCoroutine(MissionMoveTwo());
                 break;
