@@ -49,9 +49,9 @@ public class MissionMgr : StageUser
 	        
 	        if (GameData.stage.mission.Equals("out_content"))
 	        {
-	            BoxCollider bc2 = collisionBoxObj.AddComponent<BoxCollider>();
-	            bc2.isTrigger = true;
-	            bc2.size = new Vector3(stageScene.cubeMgr.data.width, stageScene.cubeMgr.data.height, stageScene.cubeMgr.data.dipth);
+	            BoxCollider bc = collisionBoxObj.AddComponent<BoxCollider>();
+	            bc.isTrigger = true;
+	            bc.size = new Vector3(stageScene.cubeMgr.data.width, stageScene.cubeMgr.data.height, stageScene.cubeMgr.data.dipth);
 	        }
 		}
     }
