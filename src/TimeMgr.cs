@@ -28,11 +28,11 @@ public class TimeMgr : StageUser {
 	public  Text	timerText;
 	public  Text	countText;
 	public  Text    turnTimerText;
-	private float	timerBuf;
+	private float	lastPulseTime;
 
 	public Pausable pausable;
 
-    private bool    isShakeCube;
+    private bool    isFlashStarted;
     private Color   defalutColor;
 
     private bool isTimer = true;
@@ -201,16 +201,16 @@ public class TimeMgr : StageUser {
 			// timer back above 3 s.
 			if (timer <= 3.0f)
             {
-				if (!isShakeCube)
+				if (!isFlashStarted)
 				{
-					isShakeCube = true;
+					isFlashStarted = true;
 
 					stageScene.bgMgr.StartFlash(true, MyColor.Code("#FF4466"));
 				}
             }
 			else
 			{
-				isShakeCube = false;
+				isFlashStarted = false;
 			}
 
 			if (timer <= 0.0f)
@@ -286,11 +286,11 @@ public class TimeMgr : StageUser {
 	IEnumerator scaleChangeTimerText()
 	{
 		// Pulses once each time the timer drops 10 s below the last pulse. For example, with
-		// startTime 45, timerBuf starts at 50, so the pulses land at 39.x, 29.x and so on.
+		// startTime 45, lastPulseTime starts at 50, so the pulses land at 39.x, 29.x and so on.
 		if (timer > 0.0f && timerText != null &&
-		    timerBuf - timer > 10.0f)
+		    lastPulseTime - timer > 10.0f)
 		{
-			timerBuf = timer;
+			lastPulseTime = timer;
 
             iTween.PunchScale( timerText.gameObject, iTween.Hash( "amount", new Vector3( 1, 1, 1 ), "time", 2.0f ) );
 
@@ -362,10 +362,10 @@ public class TimeMgr : StageUser {
 	public void Reset()
 	{
 		timer = startTime;
-		timerBuf = startTime;
+		lastPulseTime = startTime;
 		// Rounds up to the next multiple of 10 above startTime. For example, 45 becomes 50, and 60
 		// becomes 70.
-		timerBuf += 10 - startTime % 10;
+		lastPulseTime += 10 - startTime % 10;
 		Pause();
 		finish = false;
 	}
@@ -391,8 +391,8 @@ public class TimeMgr : StageUser {
                 // Invariant culture guarantees a '.' separator, so that Split always yields two
                 // parts.
                 timerText.text = timer.ToString( "f2", CultureInfo.InvariantCulture );
-                string[] info = timerText.text.Split( '.' );
-                timerText.text = info[0] + ".<size=120>" + info[1] + "</size>";
+                string[] parts = timerText.text.Split( '.' );
+                timerText.text = parts[0] + ".<size=120>" + parts[1] + "</size>";
             }
         }
 		if (countText != null)
