@@ -16,11 +16,9 @@ public class Timer{
 	public static void Pause(float time){
         // A tick is 100 ns, so seconds are multiplied by 10,000,000. For example, 0.5 s adds
         // 5,000,000 ticks.
-        long startPause = DateTime.Now.Ticks + (long)(time*1000*1000*10);
+        long endPause = DateTime.Now.Ticks + (long)(time*1000*1000*10);
         //time秒するまで繰り返す
-        long endPause;
         do{
-			endPause = startPause;
     	}while(endPause > DateTime.Now.Ticks);
 	}
 }
