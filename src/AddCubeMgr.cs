@@ -93,18 +93,18 @@ public class AddCubeMgr : StageUser
 		if( stage.isMove ) { return; }
 
 		singleTouch.Set ();
-		var pos = Camera.main.ScreenPointToRay ( singleTouch.pos );
+		var ray = Camera.main.ScreenPointToRay ( singleTouch.pos );
 		var hit = new RaycastHit ();
 
 		if (singleTouch.Begin (MyTouch.SINGLE_TOUCH)) {
 			// A drag starts only with cubes left to add and a touch on the add-cube button.
-			if( stageScene.canvasMgr.getAddCubeCount() > 0 && Physics.Raycast ( pos, out hit, Mathf.Infinity, addCubeMask ) ) {
+			if( stageScene.canvasMgr.getAddCubeCount() > 0 && Physics.Raycast ( ray, out hit, Mathf.Infinity, addCubeMask ) ) {
 				isAddcube = true;
 				cubeMgr.creator.frame.SetActive (true);
 			}
 		} else if (singleTouch.Move (MyTouch.SINGLE_TOUCH)) {
 			if (isAddcube) {
-				if (Physics.Raycast (pos, out hit, Mathf.Infinity, cubeMask)) {
+				if (Physics.Raycast (ray, out hit, Mathf.Infinity, cubeMask)) {
 					var go = hit.collider.gameObject;
 					Cube cube = go.GetComponent<Cube> ();
 					if (cube != null) {
@@ -128,8 +128,7 @@ public class AddCubeMgr : StageUser
 
 							// Assumes at most four adjacent spots, the size of the pool.
 							for (var i = 0; i < cubeMgr.CheckAdjacentDropCube (cube).Count; ++i ) {
-								var pp = dropCubesPos[i];
-								frameCubes [i].transform.localPosition = pp;
+								frameCubes [i].transform.localPosition = dropCubesPos[i];
 								frameCubes [i].SetActive (true);
 							}
 
@@ -146,7 +145,7 @@ public class AddCubeMgr : StageUser
 			}
 		} else if (singleTouch.Up (MyTouch.SINGLE_TOUCH)) {
 			if (isAddcube) {
-				if (Physics.Raycast (pos, out hit, Mathf.Infinity, cubeMask)) {
+				if (Physics.Raycast (ray, out hit, Mathf.Infinity, cubeMask)) {
 					var go = hit.collider.gameObject;
 					var frameCube = go.GetComponent<FrameCube> ();
 					if (frameCube != null) {
