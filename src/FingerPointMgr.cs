@@ -91,8 +91,8 @@ public class FingerPointMgr : MonoBehaviour
                 // The angle change is scaled by 7 twice (49 times in all), then Slerp from zero by
                 // deltaTime cuts it to the frame's share.
                 Vector3 euler = new Vector3 (0f, 0f, doubleTouch.diffAngle * 7f) * 7f;
-				Vector3 euler2 = Vector3.Slerp (Vector3.zero, euler, Time.deltaTime);
-				fingerRectT.Rotate (euler2);
+				Vector3 frameEuler = Vector3.Slerp (Vector3.zero, euler, Time.deltaTime);
+				fingerRectT.Rotate (frameEuler);
                 MoveFinger(doubleTouch.pos.x, doubleTouch.pos.y);
             }
         }

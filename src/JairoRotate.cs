@@ -19,8 +19,8 @@ public class JairoRotate : MonoBehaviour
 			var y = isMoveY ? -Input.gyro.rotationRate.y : 0;
 			var z = isMoveZ ? Input.gyro.rotationRate.z : 0;
 
-			var pos = new Vector3 (x, y, z);
-			gameObject.transform.Rotate (pos);
+			var euler = new Vector3 (x, y, z);
+			gameObject.transform.Rotate (euler);
 		}
 	}
 }
