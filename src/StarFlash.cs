@@ -27,7 +27,7 @@ public class StarFlash : MonoBehaviour
     public static StarFlash CreateParticle( string name, string fireFlowerType="")
 	{
 		var prefab = Resources.Load(Dir + name) as GameObject;
-		GameObject obj = (GameObject)Instantiate(prefab);
+		GameObject obj = Instantiate(prefab);
 		var ff = obj.GetComponent<StarFlash> ();
 		ff.particleSys = obj.GetComponent<ParticleSystem> ();
 
@@ -51,10 +51,10 @@ public class StarFlash : MonoBehaviour
             if (FFTYPE_HEART == fireFlowerType)
             {
                 ff.particleSys.subEmitters.death0.startRotation = 0;
-                var _roL = ff.particleSys.subEmitters.death0.rotationOverLifetime;
+                var rotationOverLifetime = ff.particleSys.subEmitters.death0.rotationOverLifetime;
                 // Heart sparks spin between -30 and 30 degrees, given in radians (about -0.52 to
                 // 0.52).
-                _roL.z = new ParticleSystem.MinMaxCurve(-30.0f / 180.0f * Mathf.PI, 30.0f / 180.0f * Mathf.PI);
+                rotationOverLifetime.z = new ParticleSystem.MinMaxCurve(-30.0f / 180.0f * Mathf.PI, 30.0f / 180.0f * Mathf.PI);
             }
         }
 
