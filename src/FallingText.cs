@@ -54,16 +54,16 @@ public class FallingText : MonoBehaviour
 		StartCoroutine (StartFallCoroutine (yPos, fallTime, order, waitTimes));
 	}
 
-	private IEnumerator StartFallCoroutine(int yPos, float fallTime, int [] order, float [] timer)
+	private IEnumerator StartFallCoroutine(int yPos, float fallTime, int [] order, float [] waitTimes)
 	{
 		fallCount = 0;
 		for (var i = 0; i < objs.Count; ++i) {
 			// Per-letter delay defaults to 0.1 seconds when waitTimes is null or too short.
-			var t = (timer != null && i < timer.Length) ? timer [i] : 0.1F;
-			yield return new WaitForSeconds (t);
+			var waitTime = (waitTimes != null && i < waitTimes.Length) ? waitTimes [i] : 0.1F;
+			yield return new WaitForSeconds (waitTime);
 			// order maps step to child index; it must hold valid indices below the child count.
-			var o = (order != null && i < order.Length) ? order [i] : i;
-			iTween.MoveTo (objs[o], 
+			var index = (order != null && i < order.Length) ? order [i] : i;
+			iTween.MoveTo (objs[index], 
 				iTween.Hash("y", yPos, 
 					"time", fallTime, 
 					"isLocal" , true,
