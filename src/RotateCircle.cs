@@ -82,7 +82,7 @@ public class RotateCircle : MonoBehaviour
     {
         touch.Set();
 
-        if (touch.Begin(0))
+        if (touch.Begin(MyTouch.SINGLE_TOUCH))
         {
             diffZ = 0;
             if (0 < iTween.Count(gameObject))
@@ -90,11 +90,11 @@ public class RotateCircle : MonoBehaviour
                 iTween.Stop(gameObject);
             }
         }
-        else if (touch.Move(0))
+        else if (touch.Move(MyTouch.SINGLE_TOUCH))
         {
             diffZ += touch.diffPos.y * 0.2f * speed;
         }
-        else if (touch.Up(0))
+        else if (touch.Up(MyTouch.SINGLE_TOUCH))
         {
             // The release adds 1.5 times the last movement instead of 0.2, which makes the dial
             // fling.
