@@ -126,7 +126,7 @@ public class DemoHand : StageUser
 
         yield return new WaitForSeconds(data.delay);
 
-        Coroutine c = StartCoroutine(UIUtil.Flash(arrow, 0.5f));
+        Coroutine flash = StartCoroutine(UIUtil.Flash(arrow, 0.5f));
 
         Vector3 v = VectorBuilder.BuildV3(data.value); 
         stageScene.stage.gameObject.transform.DOLocalRotate(v, data.time, RotateMode.Fast).SetEase(Ease.Linear).Play();
@@ -135,7 +135,7 @@ public class DemoHand : StageUser
 
         // The flash coroutine loops, so it must be stopped here and the arrow hidden, or it keeps
         // blinking.
-        StopCoroutine(c);
+        StopCoroutine(flash);
         arrow.enabled = false;
         oneFinger.enabled = false;
         twoFinger.enabled = false;
