@@ -149,7 +149,7 @@ public class GameMgr : MonoBehaviour
         GameObject sound = GameObject.FindGameObjectWithTag("Sound");
         if( sound != null ) {
 			SoundMgr soundMgr = sound.GetComponent <SoundMgr> ();
-			soundMgr.mAudios [1].PlayOneShot (soundMgr.ses_def [se]);				
+			soundMgr.mAudios [SoundMgr.SE].PlayOneShot (soundMgr.ses_def [se]);				
 		}else{
 			Debug.Log("サウンドマネージャー null");
 		}
