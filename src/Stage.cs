@@ -112,7 +112,7 @@ public class Stage : MonoBehaviour
 
     private void MoveCamera()
     {
-        float diffZ = Camera.main.gameObject.transform.localPosition.z;
+        float cameraZ = Camera.main.gameObject.transform.localPosition.z;
 
         if (cameraPos == Vector3.zero)
         {
@@ -121,10 +121,10 @@ public class Stage : MonoBehaviour
 
         float diffPosZ = touch.diffDistance;
 
-        if (diffZ > cameraPos.z + zoomLimit && diffPosZ < 0)
+        if (cameraZ > cameraPos.z + zoomLimit && diffPosZ < 0)
         {
         }
-        else if (diffZ < cameraPos.z - zoomLimit && diffPosZ > 0)
+        else if (cameraZ < cameraPos.z - zoomLimit && diffPosZ > 0)
         {
         }
         else
