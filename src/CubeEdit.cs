@@ -56,7 +56,7 @@ public class CubeEdit : MonoBehaviour {
 		RaycastHit hit = new RaycastHit();
 
 		// タッチ開始時
-		if (singleTouch.Begin(0)){
+		if (singleTouch.Begin(MyTouch.SINGLE_TOUCH)){
 			if (Physics.Raycast(ray, out hit, Mathf.Infinity, maker.touchMask)) {//Rayが当たったオブジェクトの情報を入れる箱
 				GameObject go = hit.collider.gameObject;
 				firstTouchCube = go.GetComponent<Cube>();
@@ -64,7 +64,7 @@ public class CubeEdit : MonoBehaviour {
 			}
 
 		// タッチ中
-		}else if (singleTouch.Move(0)) {
+		}else if (singleTouch.Move(MyTouch.SINGLE_TOUCH)) {
 			// 初めてタッチしたキューブ以外に触れた時の処理
 			if (firstTouchCube != null && Physics.Raycast(ray, out hit, Mathf.Infinity, maker.touchMask)) {
 				GameObject go = hit.collider.gameObject;
@@ -77,7 +77,7 @@ public class CubeEdit : MonoBehaviour {
 			}
 
 		// タッチ終了時
-		}else if (singleTouch.Up(0)){ 
+		}else if (singleTouch.Up(MyTouch.SINGLE_TOUCH)){ 
 			firstTouchCube = null;
 		}
 	}
