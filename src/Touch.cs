@@ -183,7 +183,7 @@ public class MyTouch{
 	public static bool IsSingleTouch(){
 		// Counts the mouse only when there are no touches. The release frame is included so that
 		// letting go still reads as a single touch.
-		if(Input.touchCount == 1 || (Input.touchCount == 0 && (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)))){
+		if(Input.touchCount == 1 || (Input.touchCount == 0 && (Input.GetMouseButton(SINGLE_TOUCH) || Input.GetMouseButtonUp(SINGLE_TOUCH)))){
             return true;
 		}else{
             return false;
