@@ -98,7 +98,7 @@ public class SoundMgr : MonoBehaviour {
             setSoundsDef ();
             
             //先にBGMを読み込み
-            mAudios[0].Play ();
+            mAudios[BGM].Play ();
 
             // Passing the component, not the GameObject, still keeps the whole object alive across
             // scene loads.
@@ -192,9 +192,9 @@ public class SoundMgr : MonoBehaviour {
                 return;
             }
 
-            soundMgr.mAudios[0].Stop ();
-            soundMgr.mAudios[0].clip = c;
-            soundMgr.mAudios[0].Play ();
+            soundMgr.mAudios[BGM].Stop ();
+            soundMgr.mAudios[BGM].clip = c;
+            soundMgr.mAudios[BGM].Play ();
 
         }
     }
@@ -243,7 +243,7 @@ public class SoundMgr : MonoBehaviour {
             // Replays the current clip. It only works after setSounds has filled bgms.
             if (soundMgr.bgms != null && soundMgr.mAudios != null)
             {
-                soundMgr.mAudios[0].Play ();
+                soundMgr.mAudios[BGM].Play ();
             }
         }
     }
