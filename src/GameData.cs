@@ -193,7 +193,7 @@ public class GameData {
             sd.type = st.type;
             sd.areaNum = st.areaNum;
             sd.number = st.number + 1;
-            if (st.type.Equals("single") && sd.number > 9) {
+            if (st.type.Equals("single") && sd.number > PAGE_STAGE_SIZE) {
                 sd.areaNum++;
                 sd.number = 1;
             }
