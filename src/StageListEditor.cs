@@ -19,7 +19,7 @@ public class StageListEditor : SceneBase {
 	protected override void Start () {
 		base.Start();
 		gameMgr.setPlayerSize(1);
-		listView.CreateRows(9);
+		listView.CreateRows(GameData.PAGE_STAGE_SIZE);
 		SetData(page);
 	}
 	
@@ -62,13 +62,13 @@ public class StageListEditor : SceneBase {
 		if(page < 0){
 			this.page++;
 			return;
-		} else if(page * 9 >= GameData.stages.Count){
+		} else if(page * GameData.PAGE_STAGE_SIZE >= GameData.stages.Count){
 			this.page--;
 			return;
 		}
 		datas = new List<StageData>();
-		for(int i = 0; i < 9; i++) {
-			int stagNum = i + 9 * page;
+		for(int i = 0; i < GameData.PAGE_STAGE_SIZE; i++) {
+			int stagNum = i + GameData.PAGE_STAGE_SIZE * page;
 			if(stagNum >= GameData.stages.Count) break;
 			datas.Add(GameData.stages[stagNum]);
 		}
