@@ -71,7 +71,7 @@ public class StageBuilder : SceneBase
 		gameMgr.setPlayerSize(1);
 
 		// 番号の表示設定
-		for(int i = 1; i <= 9; i++) {
+		for(int i = 1; i <= GameData.PAGE_STAGE_SIZE; i++) {
 			numbers.Add(i.ToString());
 		}
 
@@ -233,13 +233,13 @@ public class StageBuilder : SceneBase
 				break;
 			case "NextArea":
 				// Nine stages make one area, so an area step moves the index by nine.
-				moveValue = 9;
+				moveValue = GameData.PAGE_STAGE_SIZE;
 				break;
 			case "BackStage":
 				moveValue = -1;
 				break;
 			case "BackArea":
-				moveValue = -9;
+				moveValue = -GameData.PAGE_STAGE_SIZE;
 				break;
 			}
 			SetStageData(GameData.stageIndex + moveValue);
@@ -300,7 +300,7 @@ public class StageBuilder : SceneBase
 	/// </summary>
 	private void SetUI() {
 		// Area paging needs at least nine stages.
-		if(GameData.stages.Count < 9) {
+		if(GameData.stages.Count < GameData.PAGE_STAGE_SIZE) {
 			this.backAreaButtonObj.SetActive(false);
 			this.nextAreaButtonObj.SetActive(false);
 		} else if(!this.backAreaButtonObj.GetActive()) {
@@ -428,12 +428,12 @@ public class StageBuilder : SceneBase
 			sortAreas[data.areaNum - 1].stages.Add(data);
 		}
 
-		foreach(AreaData DATA in sortAreas) {
-			DATA.stages.Sort((data1, data2) => {
+		foreach(AreaData areaData in sortAreas) {
+			areaData.stages.Sort((data1, data2) => {
 				// Subtraction is used to compare, which is fine for small stage numbers.
 				return data1.number - data2.number;	
 			});
-			sortStage.AddRange(DATA.stages);
+			sortStage.AddRange(areaData.stages);
 		}
 		GameData.appData.stages = sortStage;
 		
