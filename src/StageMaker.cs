@@ -99,7 +99,7 @@ public class StageMaker : SceneBase
             canvasObj.SetActive(true);
 
             // 前後area切り替えボタンを表示
-            if (GameData.stages.Count < 9)
+            if (GameData.stages.Count < GameData.PAGE_STAGE_SIZE)
             {
                 backAreaButtonObj.SetActive(false);
                 nextAreaButtonObj.SetActive(false);
@@ -215,33 +215,33 @@ public class StageMaker : SceneBase
         // missionの初期化
         missionName = string.Empty;
 
-        int i = 0;
+        int moveValue = 0;
         switch (moveType)
         {
             case "NextStage":
-                i = 1;
+                moveValue = 1;
                 break;
             case "NextArea":
                 // An area spans 9 stage slots, so ±9 jumps one area.
-                i = 9;
+                moveValue = GameData.PAGE_STAGE_SIZE;
                 break;
             case "BackStage":
-                i = -1;
+                moveValue = -1;
                 break;
             case "BackArea":
-                i = -9;
+                moveValue = -GameData.PAGE_STAGE_SIZE;
                 break;
 
             // MISSION Change
             case "NextMission":
-                i = 1;
+                moveValue = 1;
                 // 現在のmissionを格納
                 missionName = GameData.stage.mission;
                 isNext = true;
                 break;
 
             case "BackMission":
-                i = -1;
+                moveValue = -1;
                 // 現在のmissionを格納
                 missionName = GameData.stage.mission;
                 isNext = false;
@@ -250,7 +250,7 @@ public class StageMaker : SceneBase
 
         // Reloading through "Reload" forces StageMaker to be rebuilt from the updated
         // GameData.stage.
-        SetStageData(GameData.stageIndex + i);
+        SetStageData(GameData.stageIndex + moveValue);
         gameMgr.loadScene("Reload");
         gameMgr.loadScene("StageMaker");
     }
