@@ -98,12 +98,12 @@ public class ModelEdit : MonoBehaviour
             {
                 // Remove the highlight material, which selection adds as the second and last slot.
                 // A figure model gets none, so its lone material is its own and stays.
-                var lengthSrc = token.rend.materials.Length;                    
-                if(lengthSrc > 1)
+                var materialCount = token.rend.materials.Length;                    
+                if(materialCount > 1)
                 {
                     // Reading renderer.materials creates instances: this destroys the highlight's
                     // and leaves the base material alone in the renderer.
-                    Object.Destroy(token.rend.materials[lengthSrc - 1]);
+                    Object.Destroy(token.rend.materials[materialCount - 1]);
                     token.rend.materials = new Material[] { token.rend.materials[0] };
                 }               
             }
@@ -164,8 +164,8 @@ public class ModelEdit : MonoBehaviour
                 {
                     if (editModelCube != null)
                     {
-                        var previewCube = editModelCube.GetComponent<Cube>();
-                        previewCube.ChangeMaterial(previewCube.defaultMaterialName);
+                        var preCube = editModelCube.GetComponent<Cube>();
+                        preCube.ChangeMaterial(preCube.defaultMaterialName);
                     }
 
                     if (editModel != null)
@@ -266,7 +266,7 @@ public class ModelEdit : MonoBehaviour
 
         float min = 0;
         float max = 0;
-        float pos2 = 0;
+        float faceDistance = 0;
 
         // On ties there is no strict largest or smallest axis, so max or min stays 0. For example,
         // (2,2,1) gives max 0 and min 1.
@@ -300,11 +300,11 @@ public class ModelEdit : MonoBehaviour
         // negated. For example, (1,-3,0) gives 3.
         if (max < -min)
         {
-            pos2 = -min;
+            faceDistance = -min;
         }
         else
         {
-            pos2 = max;
+            faceDistance = max;
         }
 
         var cubeData = GameData.stage.cube;
@@ -315,49 +315,49 @@ public class ModelEdit : MonoBehaviour
 
         if (cube != null)
         {
-            int[] ints = cube.GetIndexesToName();
+            int[] indexes = cube.GetIndexesToName();
 
             // The width, height and depth edges are checked first, then the zero edges. So a cube
             // on a corner takes the first face that matches.
-            if (ints[0] >= cubeData.width - 1)
+            if (indexes[0] >= cubeData.width - 1)
             {
                 resultPosition = new Vector3
-                    (pos2, resultPosition.y, resultPosition.z);
+                    (faceDistance, resultPosition.y, resultPosition.z);
 
                 editModel.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 90));
             }
-            else if (ints[1] >= cubeData.height - 1)
+            else if (indexes[1] >= cubeData.height - 1)
             {
                 resultPosition = new Vector3
-                    (resultPosition.x, pos2, resultPosition.z);
+                    (resultPosition.x, faceDistance, resultPosition.z);
 
                 editModel.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 0));
             }
-            else if (ints[2] >= cubeData.dipth - 1)
+            else if (indexes[2] >= cubeData.dipth - 1)
             {
                 resultPosition = new Vector3
-                    (resultPosition.x, resultPosition.y, pos2);
+                    (resultPosition.x, resultPosition.y, faceDistance);
 
                 editModel.transform.localRotation = Quaternion.Euler(new Vector3(270, 0, 180));
             }
-            else if (ints[0] <= 0)
+            else if (indexes[0] <= 0)
             {
                 resultPosition = new Vector3
-                    (-pos2, resultPosition.y, resultPosition.z);
+                    (-faceDistance, resultPosition.y, resultPosition.z);
 
                 editModel.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 270));
             }
-            else if (ints[1] <= 0)
+            else if (indexes[1] <= 0)
             {
                 resultPosition = new Vector3
-                    (resultPosition.x, -pos2, resultPosition.z);
+                    (resultPosition.x, -faceDistance, resultPosition.z);
 
                 editModel.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 180));
             }
-            else if (ints[2] <= 0)
+            else if (indexes[2] <= 0)
             {
                 resultPosition = new Vector3
-                    (resultPosition.x, resultPosition.y, -pos2);
+                    (resultPosition.x, resultPosition.y, -faceDistance);
 
                 editModel.transform.localRotation = Quaternion.Euler(new Vector3(90, 180, 0));
             }
@@ -379,10 +379,10 @@ public class ModelEdit : MonoBehaviour
         else
         {
             Transform parent = obj.transform.parent;
-            GameObject s = parent != null ? parent.gameObject : null;
-            if (s != null)
+            GameObject parentObj = parent != null ? parent.gameObject : null;
+            if (parentObj != null)
             {
-                return GetParentObject(s);
+                return GetParentObject(parentObj);
             }
             else
             {
