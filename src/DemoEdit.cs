@@ -121,7 +121,7 @@ public class DemoEdit : MonoBehaviour
 
         if (singleTouch.Begin())
         {
-            List<Cube> deltaCubes = new List<Cube>();
+            List<Cube> storedCubes = new List<Cube>();
 
             // If a step is selected and it is an enclose step, collect its stored cubes. They are
             // cleared when a new trace starts, so the old path does not stay lit.
@@ -136,7 +136,7 @@ public class DemoEdit : MonoBehaviour
                         var cube = maker.cubeCreator.cubes[id];
                         if(cube != null)
                         {
-                            deltaCubes.Add(cube);
+                            storedCubes.Add(cube);
                         }
                     }
                 }
@@ -166,7 +166,7 @@ public class DemoEdit : MonoBehaviour
                 {
                     // The old cubes are cleared only when starting a fresh path, before the start
                     // cube is marked.
-                    foreach (var cube in deltaCubes)
+                    foreach (var cube in storedCubes)
                     {
                         if (cube != null)
                         {
@@ -386,17 +386,17 @@ public class DemoEdit : MonoBehaviour
                 case "enclose":
                     if (keepPath) break;
 
-                    string[] ints = new string[touchCubes.Count];
+                    string[] cubeIds = new string[touchCubes.Count];
 
                     for (int i = 0; i < touchCubes.Count; i++)
                     {
                         var cube = touchCubes[i];
                         // Each traced cube is stored as its index in the creator's list. This
                         // keeps the path order, and the ids are joined as comma-separated values.
-                        ints[i] = maker.cubeCreator.GetIndexToName(cube.GetIndexesToName()).ToString();
+                        cubeIds[i] = maker.cubeCreator.GetIndexToName(cube.GetIndexesToName()).ToString();
                     }
 
-                    datas[index].value = string.Join(",", ints);
+                    datas[index].value = string.Join(",", cubeIds);
                     break;
                 case "rotate":
                     // A rotate step stores the stage's current local rotation as text.
