@@ -29,9 +29,9 @@ public class StageListView : MonoBehaviour
             // instead of keeping its world position.
             row.SetParent(content.transform, false);
 
-            StageRow drow = row.GetComponent<StageRow>();
+            StageRow stageRow = row.GetComponent<StageRow>();
 
-            rows.Add(drow);
+            rows.Add(stageRow);
         }
     }
 
