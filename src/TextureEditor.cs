@@ -29,9 +29,9 @@ public class TextureEditor{
 			for (int h = copyTex.height - 1; h >= 0; h--) {
                 for (int w = 0; w < copyTex.width; w++) {
                     p = tex.GetPixel (w, h);
-                    for (int kl = 0; kl < degree; kl++) {
-                        for (int l = degree-1; l >= 0; l--) {
-                            copyTex.SetPixel(w+kl, h-l, p);
+                    for (int dx = 0; dx < degree; dx++) {
+                        for (int dy = degree-1; dy >= 0; dy--) {
+                            copyTex.SetPixel(w+dx, h-dy, p);
                         }
                     }
                     w += degree-1;
