@@ -419,12 +419,12 @@ public class ModelEdit : MonoBehaviour
                     {
                         // Pick the material after the ball's current one, matched by the name of
                         // its first material.
-                        Material texture = creator.NextMaterial(BallCreator.materials, ball.rend.materials[0].name);
+                        Material material = creator.NextMaterial(BallCreator.materials, ball.rend.materials[0].name);
 
-                        if (texture != null)
+                        if (material != null)
                         {
-                            Debug.Log("isSelect: " + texture.name);
-                            ball.rend.material = texture;
+                            Debug.Log("isSelect: " + material.name);
+                            ball.rend.material = material;
                         }
                     }
                 }
