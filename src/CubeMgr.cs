@@ -228,8 +228,8 @@ public class CubeMgr : StageUser
 
 		if (this.isDropLimit)
 		{
-			int v = GameData.stage.cube.dropLimit - this.dropCount;
-			if (v <= 0)
+			int dropsLeft = GameData.stage.cube.dropLimit - this.dropCount;
+			if (dropsLeft <= 0)
 			{
         ServiveCubeCount ();
 				if (StageScene.stageState == StageScene.StageState.play)
@@ -380,7 +380,7 @@ public class CubeMgr : StageUser
 		Ray ray = Camera.main.ScreenPointToRay(singleTouch.pos);
 		RaycastHit hit = new RaycastHit();
 
-    if (singleTouch.Begin(0))
+    if (singleTouch.Begin(MyTouch.SINGLE_TOUCH))
     {
       if (Physics.Raycast(ray, out hit, Mathf.Infinity, this.touchMask))
       {
@@ -392,7 +392,7 @@ public class CubeMgr : StageUser
 				RotateCube();
       }
     }
-    else if (singleTouch.Move(0))
+    else if (singleTouch.Move(MyTouch.SINGLE_TOUCH))
     {
 			if (!isRotate && Physics.Raycast(ray, out hit, Mathf.Infinity, this.touchMask))
 			{
@@ -500,7 +500,7 @@ public class CubeMgr : StageUser
 				RotateCube();
 			}
 		}
-		else if (singleTouch.Up(0))
+		else if (singleTouch.Up(MyTouch.SINGLE_TOUCH))
 		{
 			bool isFaild = false;
 			if (EncloseJudgment(this.firstTouchCube, this.lastTouchCube, true) == null)
@@ -676,7 +676,7 @@ public class CubeMgr : StageUser
 			int[] firstIndexs = first.GetIndexesToName();
 			int[] lastIndexs = last.GetIndexesToName();
 
-			List<int> sameIndexs = new List<int>();
+			List<int> oneStepAxes = new List<int>();
 			for (int i = 0; i < firstIndexs.Length; i++)
 			{
 				if (firstIndexs[i] != lastIndexs[i])
@@ -693,16 +693,16 @@ public class CubeMgr : StageUser
 
 					if (sub < 2)
 					{
-						sameIndexs.Add(i);
+						oneStepAxes.Add(i);
 					}
 				}
 			}
 
 			// mb_hallow_2
 			// mb_min_tips_2
-			if (2 <= sameIndexs.Count)
+			if (2 <= oneStepAxes.Count)
 			{
-				foreach (int sameIndex in sameIndexs)
+				foreach (int oneStepAxis in oneStepAxes)
 				{
           int[] checkIndexes = new int[] {
             lastIndexs[0],
@@ -710,7 +710,7 @@ public class CubeMgr : StageUser
             lastIndexs[2]
           };
 
-					checkIndexes[sameIndex] = firstIndexs[sameIndex];
+					checkIndexes[oneStepAxis] = firstIndexs[oneStepAxis];
 
 					int holoowCubeIndex = this.creator.GetIndexToName(checkIndexes);
 					if (this.statuses[holoowCubeIndex] == 0
