@@ -171,10 +171,10 @@ public class Cube : StageObject
         // The material name is split on '_'. For example, "CantDrop_Clear" selects physic material
         // "CubeClear". A name without '_', such as "Default", leaves the collider material
         // unchanged.
-        string[] str = defaultMaterialName.Split("_" [0]);
-        if (str.Length > 1)
+        string[] nameParts = defaultMaterialName.Split("_" [0]);
+        if (nameParts.Length > 1)
         {
-            string cubeName = "Cube" + str [1];
+            string cubeName = "Cube" + nameParts [1];
             if (CubeCreator.cubePhysicMaterials.ContainsKey(cubeName))
             {
                 token.col.material = CubeCreator.cubePhysicMaterials [cubeName];
@@ -413,8 +413,7 @@ public class Cube : StageObject
         // Expects a name like "X_a_b_c" with integer parts. Fewer parts throw an index error, and
         // non-numeric parts make int.Parse throw.
         int[] result = new int[3];
-        string name = gameObject.name;
-        string[] names = name.Split("_" [0]);
+        string[] names = gameObject.name.Split("_" [0]);
 
         if (names [1] != null)
         {
@@ -499,7 +498,7 @@ public class Cube : StageObject
     private void CreateWall(GameObject prefab, Vector3 diff)
     {
 
-        GameObject obj = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject obj = Instantiate(prefab, Vector3.zero, Quaternion.identity);
         
         obj.transform.SetParent(cubeCreator.cubeHolder.transform);
         // Placed in cubeHolder local space so it lines up with pos.
@@ -526,7 +525,7 @@ public class Cube : StageObject
         {
             // Compares material names without Unity's " (Instance)" suffix, so only cubes showing
             // CubeClear fall.
-            if (((Material)CubeCreator.cubeMaterials["CubeClear"]).name.Split("(" [0])[0].Equals(((Material)token.rend.material).name.Split("(" [0])[0]))
+            if (CubeCreator.cubeMaterials["CubeClear"].name.Split("(" [0])[0].Equals(token.rend.material.name.Split("(" [0])[0]))
             {
                 StartCoroutine(AddGravity());
             }
@@ -755,8 +754,7 @@ public class Cube : StageObject
     {
         // Tilts the cube 2 degrees about one random axis so it tumbles as it falls.
         float rotAmount = 2f;
-        int ind = Random.Range(0, 3);
-        switch (ind)
+        switch (Random.Range(0, 3))
         {
             case 0:
                 transform.Rotate(new Vector3(rotAmount, 0, 0));
