@@ -92,14 +92,14 @@ public class CubeCreator : Creator<CubeData>
                 if(prefab != null)
                 {
                     Debug.Log("プレハブを利用します。プレハブ名："+data.prefabName);
-                    Transform t = cubeHolder.transform.parent.transform;
+                    Transform holderParent = cubeHolder.transform.parent.transform;
 
                     DestroyObject(cubeHolder);
-                    cubeHolder = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+                    cubeHolder = Instantiate(prefab, Vector3.zero, Quaternion.identity);
                     // Strips the "(Clone)" suffix so name checks such as Contains("Cube") and the
                     // saved prefab name still match.
                     cubeHolder.name = cubeHolder.name.Split('(')[0];
-                    cubeHolder.transform.SetParent(t);
+                    cubeHolder.transform.SetParent(holderParent);
 
                     ChangeCubeSizeData();
                 }else{
@@ -257,7 +257,7 @@ public class CubeCreator : Creator<CubeData>
 				// names; SetCubes renames them from it.
 				obj = PhotonNetwork.InstantiateSceneObject("Prefabs/Tokens/Cube", cubePos, Quaternion.identity, 0, new object[] { objName });
             }else{
-                obj = Instantiate(prefab,cubePos,Quaternion.identity) as GameObject;
+                obj = Instantiate(prefab,cubePos,Quaternion.identity);
             }
             obj.name = objName;
         }
@@ -307,10 +307,10 @@ public class CubeCreator : Creator<CubeData>
         {
             for(int i = 0; i < cubeHolder.transform.childCount; i++)
             {
-                GameObject c = cubeHolder.transform.GetChild(i).gameObject;
-                if (c.name.Contains("Cube"))
+                GameObject child = cubeHolder.transform.GetChild(i).gameObject;
+                if (child.name.Contains("Cube"))
                 {
-                    parent = c;
+                    parent = child;
                 }
             }
         }
@@ -322,43 +322,43 @@ public class CubeCreator : Creator<CubeData>
         float posD = (data.dipth / 2.0f)+(0.5f);
 
         //前の上のYの壁
-        GameObject obj = Instantiate(prefab,new Vector3(0,posH,posD),Quaternion.identity) as GameObject;
+        GameObject obj = Instantiate(prefab,new Vector3(0,posH,posD),Quaternion.identity);
         obj.name = "wall_top_front";
         obj.transform.localScale = new Vector3(data.width,1,1);
         obj.transform.SetParent(parent.transform, false);
         //奥の上のYの壁
-        obj = Instantiate(prefab,new Vector3(0,posH,-posD),Quaternion.identity) as GameObject;
+        obj = Instantiate(prefab,new Vector3(0,posH,-posD),Quaternion.identity);
         obj.name = "wall_top_back";
         obj.transform.localScale = new Vector3(data.width,1,1);
         obj.transform.SetParent(parent.transform, false);
         //左の上のXの壁
-        obj = Instantiate(prefab,new Vector3(-posW,posH,0),Quaternion.identity) as GameObject;
+        obj = Instantiate(prefab,new Vector3(-posW,posH,0),Quaternion.identity);
         obj.name = "wall_top_left";
         obj.transform.localScale = new Vector3(1,1,data.dipth);
         obj.transform.SetParent(parent.transform, false);
         //右の上のXの壁
-        obj = Instantiate(prefab,new Vector3(posW,posH,0),Quaternion.identity) as GameObject;
+        obj = Instantiate(prefab,new Vector3(posW,posH,0),Quaternion.identity);
         obj.name = "wall_top_right";
         obj.transform.localScale = new Vector3(1,1,data.dipth);
         obj.transform.SetParent(parent.transform, false);
 
         //左の手前の壁
-        obj = Instantiate(prefab,new Vector3(-posW,0,posD),Quaternion.identity) as GameObject;
+        obj = Instantiate(prefab,new Vector3(-posW,0,posD),Quaternion.identity);
         obj.name = "wall_front_left";
         obj.transform.localScale = new Vector3(1,data.height,1);
         obj.transform.SetParent(parent.transform, false);
         //右の手前の壁
-        obj = Instantiate(prefab,new Vector3(posW,0,posD),Quaternion.identity) as GameObject;
+        obj = Instantiate(prefab,new Vector3(posW,0,posD),Quaternion.identity);
         obj.name = "wall_front_right";
         obj.transform.localScale = new Vector3(1,data.height,1);
         obj.transform.SetParent(parent.transform, false);
         //左の奥の壁
-        obj = Instantiate(prefab,new Vector3(-posW,0,-posD),Quaternion.identity) as GameObject;
+        obj = Instantiate(prefab,new Vector3(-posW,0,-posD),Quaternion.identity);
         obj.name = "wall_back_left";
         obj.transform.localScale = new Vector3(1,data.height,1);
         obj.transform.SetParent(parent.transform, false);
         //右の奥の壁
-        obj = Instantiate(prefab,new Vector3(posW,0,-posD),Quaternion.identity) as GameObject;
+        obj = Instantiate(prefab,new Vector3(posW,0,-posD),Quaternion.identity);
         obj.name = "wall_back_right";
         obj.transform.localScale = new Vector3(1,data.height,1);
         obj.transform.SetParent(parent.transform, false);
@@ -368,22 +368,22 @@ public class CubeCreator : Creator<CubeData>
         if (data.height > 1)
         {
             //前の下のYの壁
-            obj = Instantiate(prefab,new Vector3(0,-posH,posD),Quaternion.identity) as GameObject;
+            obj = Instantiate(prefab,new Vector3(0,-posH,posD),Quaternion.identity);
             obj.name = "wall_botom_front";
             obj.transform.localScale = new Vector3(data.width,1,1);
             obj.transform.SetParent(parent.transform, false);
             //奥の下のYの壁
-            obj = Instantiate(prefab,new Vector3(0,-posH,-posD),Quaternion.identity) as GameObject;
+            obj = Instantiate(prefab,new Vector3(0,-posH,-posD),Quaternion.identity);
             obj.name = "wall_botom_back";
             obj.transform.localScale = new Vector3(data.width,1,1);
             obj.transform.SetParent(parent.transform, false);
             //左の下のXの壁
-            obj = Instantiate(prefab,new Vector3(-posW,-posH,0),Quaternion.identity) as GameObject;
+            obj = Instantiate(prefab,new Vector3(-posW,-posH,0),Quaternion.identity);
             obj.name = "wall_botom_left";
             obj.transform.localScale = new Vector3(1,1,data.dipth);
             obj.transform.SetParent(parent.transform, false);
             //右の下のXの壁
-            obj = Instantiate(prefab,new Vector3(posW,-posH,0),Quaternion.identity) as GameObject;
+            obj = Instantiate(prefab,new Vector3(posW,-posH,0),Quaternion.identity);
             obj.name = "wall_botom_right";
             obj.transform.localScale = new Vector3(1,1,data.dipth);
             obj.transform.SetParent(parent.transform, false);
@@ -521,13 +521,13 @@ public class CubeCreator : Creator<CubeData>
         {
             if (cube == null) continue;
 
-            int[] name = cube.GetIndexesToName();
-            setAdjcentCube(cube, name[0] - 1, name[1], name[2]);
-            setAdjcentCube(cube, name[0] + 1, name[1], name[2]);
-            setAdjcentCube(cube, name[0], name[1] - 1, name[2]);
-            setAdjcentCube(cube, name[0], name[1] + 1, name[2]);
-            setAdjcentCube(cube, name[0], name[1], name[2] - 1);
-            setAdjcentCube(cube, name[0], name[1], name[2] + 1);
+            int[] indexes = cube.GetIndexesToName();
+            setAdjcentCube(cube, indexes[0] - 1, indexes[1], indexes[2]);
+            setAdjcentCube(cube, indexes[0] + 1, indexes[1], indexes[2]);
+            setAdjcentCube(cube, indexes[0], indexes[1] - 1, indexes[2]);
+            setAdjcentCube(cube, indexes[0], indexes[1] + 1, indexes[2]);
+            setAdjcentCube(cube, indexes[0], indexes[1], indexes[2] - 1);
+            setAdjcentCube(cube, indexes[0], indexes[1], indexes[2] + 1);
         }
     }
 
@@ -760,14 +760,14 @@ public class CubeCreator : Creator<CubeData>
     {
         // The camera moves back for small stages and forward for large ones; any other size, such
         // as largest 7 or 8, keeps it as it is.
-        float bg = Mathf.Max(data.width, data.height, data.dipth);
-        float sm = Mathf.Min(data.width, data.height, data.dipth);
-        if (bg < 7)
+        float largest = Mathf.Max(data.width, data.height, data.dipth);
+        float smallest = Mathf.Min(data.width, data.height, data.dipth);
+        if (largest < 7)
         {
             Camera.main.transform.localPosition += new Vector3(0, 0, -5);
-        }else if (10 <= bg && 7 <= sm){
+        }else if (10 <= largest && 7 <= smallest){
             Camera.main.transform.localPosition += new Vector3(0, 0, 10);
-        }else if (9 <= bg) {
+        }else if (9 <= largest) {
             Camera.main.transform.localPosition += new Vector3(0, 0, 5);
         }
     }
