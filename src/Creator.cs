@@ -22,10 +22,10 @@ public class Creator<T>: MonoBehaviour {
 
 	protected virtual void Awake()
 	{
-        var gamectr = GameObject.FindGameObjectWithTag ("GameController");
+        var gameController = GameObject.FindGameObjectWithTag ("GameController");
 		// The editor is detected by a StageMaker on the GameController; without one, pieces are
 		// built for play.
-		if (gamectr != null && gamectr.GetComponent<StageMaker> () != null) {
+		if (gameController != null && gameController.GetComponent<StageMaker> () != null) {
 			isStageMaker = true;
 		}
 	}
@@ -85,24 +85,24 @@ public class Creator<T>: MonoBehaviour {
 		if (isChange && objects.Length > 0) {
 			foreach (GameObject obj in objects)
 			{
-				var obj2 = Instantiate(Resources.Load(dirName + name) as GameObject);
+				var newObj = Instantiate(Resources.Load(dirName + name) as GameObject);
 				// Content and Target replacements keep their prefab pose instead of copying the
 				// old object's.
-				if (!new List<string>(){"Content", "Target"}.Contains(obj2.tag))
+				if (!new List<string>(){"Content", "Target"}.Contains(newObj.tag))
 				{
-					obj2.transform.localPosition = obj.transform.localPosition;
-					obj2.transform.localRotation = obj.transform.localRotation;
+					newObj.transform.localPosition = obj.transform.localPosition;
+					newObj.transform.localRotation = obj.transform.localRotation;
 				}
-				obj2.name = obj2.name.Split ('(')[0];
-				obj2.transform.SetParent(parentObj.transform, false);
+				newObj.name = newObj.name.Split ('(')[0];
+				newObj.transform.SetParent(parentObj.transform, false);
 				Destroy (obj);
 			}
 		} else {
 			// With isChange false or nothing to replace, a new object is added and no existing one
 			// is removed.
-			var obj2 = Instantiate(Resources.Load(dirName + name) as GameObject);
-			obj2.name = obj2.name.Split ('(')[0];
-			obj2.transform.SetParent(parentObj.transform, false);
+			var newObj = Instantiate(Resources.Load(dirName + name) as GameObject);
+			newObj.name = newObj.name.Split ('(')[0];
+			newObj.transform.SetParent(parentObj.transform, false);
 		}
 	}
 
