@@ -120,34 +120,34 @@ public class MoveStageObject : StageObject {
 		
 	////////////////// 重力を計算して、一番近い方向をstandPosに返す //////////////////
 	protected void SetStandPosition() {
-		Vector3 scale = new Vector3 (cubeCreator.data.width / 2.0f,
+		Vector3 halfSize = new Vector3 (cubeCreator.data.width / 2.0f,
 			                 cubeCreator.data.height / 2.0f,
 			                 cubeCreator.data.dipth / 2.0f);
 		// プラスかマイナスか取得
-		bool xBool = transform.localPosition.x < 0;
-		bool yBool = transform.localPosition.y < 0;
-		bool zBool = transform.localPosition.z < 0;
+		bool xNegative = transform.localPosition.x < 0;
+		bool yNegative = transform.localPosition.y < 0;
+		bool zNegative = transform.localPosition.z < 0;
 		// プラスに変換
-		Vector3 pos = new Vector3 (xBool ? -transform.localPosition.x : transform.localPosition.x, 
-			          yBool ? -transform.localPosition.y : transform.localPosition.y, 
-			          zBool ? -transform.localPosition.z : transform.localPosition.z);
+		Vector3 pos = new Vector3 (xNegative ? -transform.localPosition.x : transform.localPosition.x, 
+			          yNegative ? -transform.localPosition.y : transform.localPosition.y, 
+			          zNegative ? -transform.localPosition.z : transform.localPosition.z);
 
-		Vector3 addPos = pos - scale;
+		Vector3 overhang = pos - halfSize;
 
-		if (addPos.x > 0) {
-			if (!xBool) {
+		if (overhang.x > 0) {
+			if (!xNegative) {
 				standPos = Vector3.left;
 			} else {
 				standPos = Vector3.right;
 			}
-		} else if (addPos.y > 0) {
-			if (!yBool) {
+		} else if (overhang.y > 0) {
+			if (!yNegative) {
 				standPos = Vector3.down;
 			} else {
 				standPos = Vector3.up;
 			}			
-		} else if (addPos.z > 0) {
-			if (!zBool) {
+		} else if (overhang.z > 0) {
+			if (!zNegative) {
 				standPos = Vector3.back;
 			} else {
 				standPos = Vector3.forward;
