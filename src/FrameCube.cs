@@ -74,7 +74,7 @@ public class FrameCube : Token
 		hit = new RaycastHit ();
 		// Checked while the touch is held, and its end restores the look. The raycast uses mask, so
 		// layers outside it cannot block the hit.
-		if (singleTouch.Move(0)) {
+		if (singleTouch.Move(MyTouch.SINGLE_TOUCH)) {
 			if (Physics.Raycast(ray, out hit, Mathf.Infinity, mask)) {
                 if(hit.collider.gameObject == gameObject) {
                     IsTouch(true);
@@ -84,7 +84,7 @@ public class FrameCube : Token
 			} else {
                 IsTouch(false);
             }
-		} else if (singleTouch.Up(0)) {
+		} else if (singleTouch.Up(MyTouch.SINGLE_TOUCH)) {
 			IsTouch(false);
 		}
 	}
