@@ -68,7 +68,7 @@ public class BallCreator : Creator<BallData>
             var data = datas[i];
             // Indexes objs and datas together, so both lists must be the same length and order; a
             // missing prefab gives a null here and a null entry in objs.
-            obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler))) as GameObject;
+            obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler)));
 
             if (obj != null)
             {

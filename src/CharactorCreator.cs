@@ -48,7 +48,7 @@ public class CharactorCreator : Creator<CharactorData>
             var data = datas[i];
             // objs and datas are paired by index, so Init must fill them in the same order and
             // count.
-            obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler))) as GameObject;
+            obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler)));
 
             if (obj != null)
             {

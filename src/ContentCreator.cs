@@ -48,7 +48,7 @@ public class ContentCreator : Creator<ContentData>
             // kept local to the parent because SetParent is called with false.
             if (obj != null)
             {
-                obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler))) as GameObject;
+                obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler)));
             }
 
             if (obj != null)

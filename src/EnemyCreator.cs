@@ -43,7 +43,7 @@ public class EnemyCreator : Creator<EnemyData>
             GameObject obj = objs [i];
             EnemyData data = datas [i];
 
-            obj = Instantiate (obj, VectorBuilder.BuildV3 (data.position), Quaternion.Euler (VectorBuilder.BuildV3 (data.euler))) as GameObject;
+            obj = Instantiate (obj, VectorBuilder.BuildV3 (data.position), Quaternion.Euler (VectorBuilder.BuildV3 (data.euler)));
             if (obj != null) {
                 obj.name = obj.name.Split ('(') [0];//末尾に(clone)がついてくるので消す
                 obj.transform.SetParent (parentObj.transform, false);

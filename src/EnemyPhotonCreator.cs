@@ -48,7 +48,7 @@ public class EnemyPhotonCreator : PhotonCreator<EnemyData>{
                     obj = PhotonNetwork.InstantiateSceneObject(DIR + obj.name, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler)), 0, new object[] { i });
                 }
             } else {
-                obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler))) as GameObject;
+                obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler)));
             }
 
             if (obj != null) {

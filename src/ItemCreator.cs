@@ -36,7 +36,7 @@ public class ItemCreator : Creator<ItemData> {
         for (int i = 0; i < objs.Count; i++) {
             GameObject obj = objs[i];
             ItemData data = datas[i];
-            obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler))) as GameObject;
+            obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler)));
 
             if (obj != null) {
                 obj.name = obj.name.Split('(')[0];
@@ -64,12 +64,12 @@ public class ItemCreator : Creator<ItemData> {
         List<ItemData> datas = new List<ItemData>();
         GameObject[] tokens = GameObject.FindGameObjectsWithTag(TAG);
         foreach (GameObject token in tokens) {
-            ItemToken enemy = token.GetComponent<ItemToken>();
-            if (enemy == null) {
-                enemy = token.AddComponent<ItemToken>();
+            ItemToken item = token.GetComponent<ItemToken>();
+            if (item == null) {
+                item = token.AddComponent<ItemToken>();
             }
-            enemy.SetObjectData();
-            datas.Add(enemy.data);
+            item.SetObjectData();
+            datas.Add(item.data);
         }
         return datas;
     }

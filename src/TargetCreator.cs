@@ -35,7 +35,7 @@ public class TargetCreator : Creator<TargetData> {
         for (int i = 0; i < objs.Count; i++) {
             GameObject obj = objs[i];
             TargetData data = datas[i];
-            obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler))) as GameObject;
+            obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler)));
 
             if (obj != null) {
                 obj.name = obj.name.Split('(')[0];
