@@ -13,7 +13,7 @@ public class BallToken : Token {
 		// as placed.
 		if (data != null) {	//初期化
 			gameObject.transform.localScale = VectorBuilder.BuildV3 (data.scale);
-			rigid.mass = (float)data.mass;
+			rigid.mass = data.mass;
 			if (data.type != null && BallCreator.CHANGE_MATERIAL_MODELS.Contains (data.model))
 				rend.material = BallCreator.materials [data.type];	
 			else if (data.color != null)

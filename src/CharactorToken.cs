@@ -32,7 +32,7 @@ public class CharactorToken : Token
 	public void SetObjectData()
 	{
         // The name is cut at " (", so an object named "Lion (2)" gives the model "Lion".
-        string _name = this.gameObject.name.Split(" ("[0])[0];
+        string model = this.gameObject.name.Split(" ("[0])[0];
 
         // The speed table applies only to new data. Existing data keeps its speed, but its
         // transform fields are overwritten.
@@ -40,7 +40,7 @@ public class CharactorToken : Token
         {
             this.data = new CharactorData();
             
-            switch (_name)
+            switch (model)
             {
                 case "Flamingo":
                 case "Elephant":
@@ -65,7 +65,7 @@ public class CharactorToken : Token
             }
         }
 
-        this.data.model = _name;
+        this.data.model = model;
         this.data.position = VectorBuilder.ToString(this.gameObject.transform.localPosition);
         this.data.euler = VectorBuilder.ToString(this.gameObject.transform.localRotation.eulerAngles);
         this.data.scale = VectorBuilder.ToString(this.gameObject.transform.localScale);
@@ -73,7 +73,7 @@ public class CharactorToken : Token
         if (this.rigid != null)
         {
             // Mass is stored as an int, so a mass of 2.6 is saved as 3.
-            this.data.mass = (int)Mathf.RoundToInt(this.rigid.mass);
+            this.data.mass = Mathf.RoundToInt(this.rigid.mass);
         }
 	}
 }

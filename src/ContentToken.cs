@@ -119,7 +119,7 @@ public class ContentToken : Token
 
         if (this.rigid != null)
         {
-            this.data.mass = (int)Mathf.RoundToInt(this.rigid.mass);
+            this.data.mass = Mathf.RoundToInt(this.rigid.mass);
         }
 		
 		foreach(string figureName in Const.FIGURE_NAMES)
