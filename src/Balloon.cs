@@ -85,7 +85,7 @@ public class Balloon : Item
 		// Destroy takes effect at the end of the frame, so transform is still readable for the
 		// explosion position.
 		Destroy(gameObject);
-		GameObject explosion = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/BalloonExplosion"), transform.position + Vector3.up * 2, transform.rotation) as GameObject;
+		GameObject explosion = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/BalloonExplosion"), transform.position + Vector3.up * 2, transform.rotation);
 		Destroy(explosion, 2f);
 		yield break;
 	}

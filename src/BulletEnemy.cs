@@ -64,7 +64,7 @@ public class BulletEnemy : BoxEnemy
 					// Each direction is converted to stage-local space because the bullet is
 					// parented to the stage with worldPositionStays false.
 					Quaternion quat = Quaternion.LookRotation(stageScene.stage.transform.worldToLocalMatrix.MultiplyVector(dir));
-					GameObject go = GameObject.Instantiate(bulletPrefab, transform.localPosition, quat) as GameObject;
+					GameObject go = GameObject.Instantiate(bulletPrefab, transform.localPosition, quat);
 					go.transform.SetParent(stageScene.stage.transform, false);
 				}
 			}

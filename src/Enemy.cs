@@ -174,7 +174,7 @@ public class Enemy : MoveStageObject
 
 	private void OnMouseDown()
 	{
-        if(deadType == 1 && enemyState != EnemyState.death){
+        if(deadType == (int)DEAD_TYPE.time_add && enemyState != EnemyState.death){
             enemyState = EnemyState.hit;
         }
 	}
@@ -263,7 +263,7 @@ public class Enemy : MoveStageObject
     {
         isHit = true;
         if(effectObj != null && transform != null) {
-            GameObject effect = Instantiate(effectObj, transform.position, transform.rotation) as GameObject;
+            GameObject effect = Instantiate(effectObj, transform.position, transform.rotation);
             effect.transform.SetParent(transform, true);
             yield return new WaitForSeconds(3.0f);
             Destroy(effect);
