@@ -154,19 +154,19 @@ public class BoxEnemy : Enemy
                 moveDir = stageScene.stage.transform.worldToLocalMatrix.MultiplyVector(dirs[this.moveType]);
                 targetPos = transform.localPosition + moveDir;
 
-                // vec3 is the cell under the enemy, and hereVec3 below is the cell under the
-                // target.
-                Vector3 vec3 = transform.localPosition + standPos; 
-                vec3 = new Vector3(Util.MathfRoundToFloat(vec3.x), Util.MathfRoundToFloat(vec3.y), Util.MathfRoundToFloat(vec3.z));
+                // currentFloorPos is the cell under the enemy, and targetFloorPos below is the cell
+                // under the target.
+                Vector3 currentFloorPos = transform.localPosition + standPos; 
+                currentFloorPos = new Vector3(Util.MathfRoundToFloat(currentFloorPos.x), Util.MathfRoundToFloat(currentFloorPos.y), Util.MathfRoundToFloat(currentFloorPos.z));
                 
                 if(moveType != MOVE_TYPE_REPEART)
                 {
-                    Vector3 hereVec3 = targetPos + standPos;
-                    hereVec3 = new Vector3(Util.MathfRoundToFloat(hereVec3.x), Util.MathfRoundToFloat(hereVec3.y), Util.MathfRoundToFloat(hereVec3.z));
+                    Vector3 targetFloorPos = targetPos + standPos;
+                    targetFloorPos = new Vector3(Util.MathfRoundToFloat(targetFloorPos.x), Util.MathfRoundToFloat(targetFloorPos.y), Util.MathfRoundToFloat(targetFloorPos.z));
                     // A target cell outside the stage box means stepping past an edge. Reverse
                     // types turn back; others go round the corner.
-                    if (hereVec3.x > stageScene.cubeMgr.data.width / 2|| hereVec3.y > stageScene.cubeMgr.data.height / 2|| hereVec3.z > stageScene.cubeMgr.data.dipth / 2
-                        || -hereVec3.x > stageScene.cubeMgr.data.width / 2|| -hereVec3.y > stageScene.cubeMgr.data.height / 2|| -hereVec3.z > stageScene.cubeMgr.data.dipth / 2)
+                    if (targetFloorPos.x > stageScene.cubeMgr.data.width / 2|| targetFloorPos.y > stageScene.cubeMgr.data.height / 2|| targetFloorPos.z > stageScene.cubeMgr.data.dipth / 2
+                        || -targetFloorPos.x > stageScene.cubeMgr.data.width / 2|| -targetFloorPos.y > stageScene.cubeMgr.data.height / 2|| -targetFloorPos.z > stageScene.cubeMgr.data.dipth / 2)
                     {
                         if (enemyType == EnemyType.reverse)
                         {
@@ -181,22 +181,22 @@ public class BoxEnemy : Enemy
                     else if (stageScene.cubeMgr.creator.cubes != null)
                     {
                         // If no standing cube remains under the enemy, it is hit.
-                        bool stack = true;
+                        bool noFloorHere = true;
                         for (int i = 0; i < stageScene.cubeMgr.creator.cubes.Count; i++)
                         {
 
                             Cube cube = stageScene.cubeMgr.creator.cubes[i];
-                            if (cube != null && vec3 == cube.pos)
+                            if (cube != null && currentFloorPos == cube.pos)
                             {
                                 if (cube.cubeState != Cube.CubeState.enclose && cube.cubeState != Cube.CubeState.drop)
                                 {
-                                    stack = false;
+                                    noFloorHere = false;
                                     break;
                                 }
                             }
                         }
 
-                        if (stack)
+                        if (noFloorHere)
                         {
                             ChangeState(EnemyState.hit);
                             return;
@@ -208,7 +208,7 @@ public class BoxEnemy : Enemy
                         {
 
                             Cube cube = stageScene.cubeMgr.creator.cubes[i];
-                            if (cube != null && hereVec3 == cube.pos)
+                            if (cube != null && targetFloorPos == cube.pos)
                             {
                                 if (cube.cubeState != Cube.CubeState.enclose && cube.cubeState != Cube.CubeState.drop)
                                 {
