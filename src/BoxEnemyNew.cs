@@ -115,49 +115,49 @@ public class BoxEnemyNew : Enemy
             }
             else if (stageScene.cubeMgr.creator.cubes != null)
             {
-                // flag1 stays true unless a cube that is neither enclosed nor dropping sits under
+                // noFloorHere stays true unless a cube that is neither enclosed nor dropping sits under
                 // the current cell. With no such floor the enemy counts as hit.
-                bool flag1 = true;
+                bool noFloorHere = true;
                 for (int i = 0; i < stageScene.cubeMgr.creator.cubes.Count; i++)
                 {
                     Cube cube = stageScene.cubeMgr.creator.cubes[i];
                     if (cube != null)
                     {
-                        if (currentFloorPos == (Vector3)cube.pos)
+                        if (currentFloorPos == cube.pos)
                         {
                             if (cube.cubeState != Cube.CubeState.enclose && cube.cubeState != Cube.CubeState.drop)
                             {
-                                flag1 = false;
+                                noFloorHere = false;
                                 break;
                             }
                         }
                     }
                 }
-                if (flag1)
+                if (noFloorHere)
                 {
 					ChangeState(EnemyState.hit);
 					return false;
                 }
 
-                // flag2 is true when the next cell has no usable floor, so the enemy turns back.
-                bool flag2 = true;
+                // noFloorAhead is true when the next cell has no usable floor, so the enemy turns back.
+                bool noFloorAhead = true;
                 for (int i = 0; i < stageScene.cubeMgr.creator.cubes.Count; i++)
                 {
                     Cube cube = stageScene.cubeMgr.creator.cubes[i];
                     if (cube != null)
                     {
-                        if (targetFloorPos == (Vector3)cube.pos)
+                        if (targetFloorPos == cube.pos)
                         {
                             if (cube.cubeState != Cube.CubeState.enclose && cube.cubeState != Cube.CubeState.drop)
                             {
-                                flag2 = false;
+                                noFloorAhead = false;
                                 break;
                             }
                         }
                     }
                 }
 
-                if (flag2)
+                if (noFloorAhead)
                 {
                     Reverse();
                     return false;
