@@ -5,8 +5,8 @@ public class EnemyMgr : StageUser
 
     public EnemyPhotonCreator creator;
 
-    private bool onceFlag;
-    private bool onceFlag2 = true;
+    private bool isWarningShown;
+    private bool isWarningHidden = true;
 
 	public int deathCount = 0;
 
@@ -33,13 +33,13 @@ public class EnemyMgr : StageUser
         // The two flags make the warning background switch only on a change, so it is not set
         // again every frame.
         bool warningFlag = checkWarning();
-        if (warningFlag && onceFlag2) {
+        if (warningFlag && isWarningHidden) {
             stageScene.bgMgr.DisplayWarningBG(true);
-            onceFlag = true;
-            onceFlag2 = false;
-        }else if(!warningFlag && onceFlag){
-            onceFlag = false;
-            onceFlag2 = true;
+            isWarningShown = true;
+            isWarningHidden = false;
+        }else if(!warningFlag && isWarningShown){
+            isWarningShown = false;
+            isWarningHidden = true;
             stageScene.bgMgr.DisplayWarningBG(false);
         }
 	}
