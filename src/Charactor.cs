@@ -225,7 +225,7 @@ public class Charactor : MoveStageObject {
 		yield return new WaitForSeconds (0.5f);
 
 		// The new heading is a random whole number of degrees from 0 to 359.
-		transform.localRotation = Quaternion.Euler (new Vector3 (0, (float)UnityEngine.Random.Range (0, 360), 0f));
+		transform.localRotation = Quaternion.Euler (new Vector3 (0, UnityEngine.Random.Range (0, 360), 0f));
 		token.rigid.freezeRotation = true;
 
 		moveDir = targetObj.transform.worldToLocalMatrix.MultiplyVector (transform.forward);
@@ -242,21 +242,21 @@ public class Charactor : MoveStageObject {
 		animator.SetInteger (AC_TYPE_CHANGE, AC_IDLE);
 
 		// WhiteBear takes 1.5 s to get up and Penguin 0.75 s. The wait below uses the same value.
-		float speed = 1.5f;
+		float getUpTime = 1.5f;
 		switch (token.data.model) {
 		case "WhiteBear":
 			break;
 		case "Penguin":
-			speed = 3f / 4f;
+			getUpTime = 3f / 4f;
 			break;
 		}
 
 		// If the character leaves the hole trigger during the tween, isOnStage becomes false and
 		// the result is a miss.
 		isOnStage = true;
-		iTween.RotateTo (gameObject, iTween.Hash("x", 0, "z", 0, "time", speed, "isLocal", true, "easeType", iTween.EaseType.linear));
+		iTween.RotateTo (gameObject, iTween.Hash("x", 0, "z", 0, "time", getUpTime, "isLocal", true, "easeType", iTween.EaseType.linear));
 
-		yield return new WaitForSeconds (speed);
+		yield return new WaitForSeconds (getUpTime);
 
 		if (isOnStage) {
 			ChangeState(State.clear);

@@ -313,10 +313,10 @@ public class Charactor2 : StageObject
         switch (this.token.data.type)
         {
             case "nomal":
-                float _speed = Time.deltaTime * this.speed * 0.01f;
+                float movePower = Time.deltaTime * this.speed * 0.01f;
                 // The forward direction is converted into stage-local space because the animal is
                 // moved through localPosition under a rotating parent.
-                this.transform.localPosition = this.transform.localPosition + this.stageScene.stage.transform.worldToLocalMatrix.MultiplyVector(this.transform.forward) * _speed;
+                this.transform.localPosition = this.transform.localPosition + this.stageScene.stage.transform.worldToLocalMatrix.MultiplyVector(this.transform.forward) * movePower;
                 break;
         }
     }
@@ -351,16 +351,16 @@ public class Charactor2 : StageObject
 
         // Get-up time in seconds is 1.5 for WhiteBear, 0.75 for Penguin and 0.5 for any other
         // model.
-        float speed = 1.5f;
+        float getUpTime = 1.5f;
         switch (this.token.data.model)
         {
             case "WhiteBear":
                 break;
             case "Penguin":
-                speed = 0.75f;
+                getUpTime = 0.75f;
                 break;
             default:
-                speed = 0.5f;
+                getUpTime = 0.5f;
                 break;
         }
 
@@ -371,12 +371,12 @@ public class Charactor2 : StageObject
         iTween.RotateTo(this.gameObject, iTween.Hash(
             "x", 0,
             "z", 0,
-            "time", speed,
+            "time", getUpTime,
             "isLocal", true,
             "easeType", iTween.EaseType.linear
             ));
 
-        yield return new WaitForSeconds(speed);
+        yield return new WaitForSeconds(getUpTime);
         
         if (this.isOnStage)
         {
