@@ -176,8 +176,7 @@ public class CharactorMgr : CubeUser
     {
         for (int i = 0; i < creator.objs.Count; i++)
         {
-            GameObject obj2 = creator.objs[i];
-            if (obj == obj2)
+            if (obj == creator.objs[i])
             {
                 onStageOrder.Add(i);
             }

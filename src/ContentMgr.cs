@@ -37,16 +37,16 @@ public class ContentMgr : CubeUser
             Vector3 lookAtPos = Vector3.zero;
             // Aims at the Spine bone under PelvisRoot/Hips when the rig has one, and at the
             // object's root otherwise.
-            Transform transform1 = lastObj.transform.FindChild("PelvisRoot");
-            if (transform1 != null)
+            Transform bone = lastObj.transform.FindChild("PelvisRoot");
+            if (bone != null)
             {
-                transform1 = transform1.gameObject.transform.FindChild("Hips");
-                if (transform1 != null) transform1 = transform1.gameObject.transform.FindChild("Spine");
+                bone = bone.gameObject.transform.FindChild("Hips");
+                if (bone != null) bone = bone.gameObject.transform.FindChild("Spine");
             }
-            if (transform1 != null)
+            if (bone != null)
             {
 
-                lookAtPos = transform1.gameObject.transform.position;
+                lookAtPos = bone.gameObject.transform.position;
             }
             else
             {
@@ -83,28 +83,28 @@ public class ContentMgr : CubeUser
         // Throws if no cube was recorded through OutCube before the clear.
         lastObj = creator.objs[outCubeOrder[outCubeOrder.Count - 1]];
 
-        Content LOCont = lastObj.GetComponent<Content>();
+        Content lastContent = lastObj.GetComponent<Content>();
 
-        if (LOCont != null)
+        if (lastContent != null)
         {
             // Holds the camera until the content has landed, so the tween targets where it comes
             // to rest.
-            while (!LOCont.isOnGround)
+            while (!lastContent.isOnGround)
             {
                 yield return new WaitForSeconds(0.2f);
             }
         }
-        bool bl = false;
+        bool isFigure = false;
         // A match on any substring of the object name counts; if nothing matches, the camera
         // neither moves nor rotates and no dialog is shown.
         foreach(string name in Const.FIGURE_NAMES)
         {
             if(lastObj.name.Contains(name))
             {
-                bl = true;
+                isFigure = true;
             }
         }
-        if (bl)
+        if (isFigure)
         {
             isRotate = true;
             
@@ -185,8 +185,7 @@ public class ContentMgr : CubeUser
     {
         for (int i = 0; i < creator.objs.Count; i++)
         {
-            GameObject obj2 = creator.objs[i];
-            if (obj == obj2)
+            if (obj == creator.objs[i])
             {
                 outCubeOrder.Add(i);
             }
