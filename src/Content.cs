@@ -118,20 +118,20 @@ public class Content : StageObject
 
     IEnumerator GetUpContent()
     {
-        float speed = 0.5f;
+        float time = 0.5f;
 
         iTween.RotateTo(this.gameObject, iTween.Hash(
             "x", 0,
             "y", 130,
             "z", 0,
-            "time", speed,
+            "time", time,
             "easeType", iTween.EaseType.linear,
             "oncomplete", "CompleteHandler",
             "oncompleteparams", "GetUp",
             "oncompletetarget", this.gameObject
         ));
 
-        yield return new WaitForSeconds(speed);
+        yield return new WaitForSeconds(time);
     }
 
     /// <summary>
