@@ -29,9 +29,9 @@ public class TargetToken : Token {
 
 	// データセット
 	public void SetObjectData() {
-		bool initFlag = false;
+		bool isNewData = false;
 		if (data == null) {
-			initFlag = true;
+			isNewData = true;
 			data = new TargetData ();
 		}
 
@@ -39,7 +39,7 @@ public class TargetToken : Token {
 		data.model = gameObject.name.Split(" ("[0])[0];
 		// Defaults are applied only when the data was created here, so loaded data keeps its type
 		// and speed.
-		if (initFlag) {
+		if (isNewData) {
 			switch (data.model) {
 			case "Truck":
 				data.speed = 5;
