@@ -48,7 +48,7 @@ public class IceFloeTarget : MonoBehaviour {
 		case "return":
 			// moveTime is distance over speed×0.1. For example, with speed 5 the value is 5/0.5 =
 			// 10 seconds; the first leg uses half, and later legs use the full time.
-			moveTime = returnDir / (float)(token.data.speed * 0.1f);
+			moveTime = returnDir / (token.data.speed * 0.1f);
 			returnDir = -returnDir;
 			Move (returnDir, moveTime/2, iTween.EaseType.easeInOutSine);
 
@@ -57,7 +57,7 @@ public class IceFloeTarget : MonoBehaviour {
 		case "oneway":
 			// One-way travel time depends on the current x. The sign flips so the first leg heads
 			// to x = -17.
-			moveTime = (onewayDir + transform.localPosition.x) / (float)(token.data.speed * 0.1f);
+			moveTime = (onewayDir + transform.localPosition.x) / (token.data.speed * 0.1f);
 			onewayDir = -onewayDir;
 			Move (onewayDir, moveTime/moveMagnification, iTween.EaseType.linear);
 			break;
@@ -98,7 +98,7 @@ public class IceFloeTarget : MonoBehaviour {
 				// Jumps back across the path by twice the end x in world space, then starts the
 				// next linear leg.
 				gameObject.transform.Translate (-onewayDir * 2, 0, 0, Space.World);
-				moveTime = (Mathf.Abs(onewayDir) + transform.localPosition.x) / (float)(token.data.speed * 0.1f);
+				moveTime = (Mathf.Abs(onewayDir) + transform.localPosition.x) / (token.data.speed * 0.1f);
 				Move (onewayDir, moveTime/moveMagnification, iTween.EaseType.linear);
 				break;
 			}

@@ -50,14 +50,14 @@ public class Truck : MonoBehaviour {
 		switch (token.data.type) {
 		case "return":
 			// Unlike IceFloeTarget, the first leg's time includes the current x.
-			moveTime = (returnDir + transform.localPosition.x) / (float)(token.data.speed * 0.1f);
+			moveTime = (returnDir + transform.localPosition.x) / (token.data.speed * 0.1f);
 			returnDir = -returnDir;
 			Move (returnDir, moveTime/2, iTween.EaseType.easeInOutSine);
 
 			break;
 
 		case "oneway":
-			moveTime = (onewayDir + transform.localPosition.x) / (float)(token.data.speed * 0.1f);
+			moveTime = (onewayDir + transform.localPosition.x) / (token.data.speed * 0.1f);
 			onewayDir = -onewayDir;
 			Move (onewayDir, moveTime/2, iTween.EaseType.linear);
 			break;
