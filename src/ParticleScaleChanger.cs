@@ -13,7 +13,7 @@ public class ParticleScaleChanger : MonoBehaviour {
 
     private float defaultSize;
 
-    private bool graduallyFlag;
+    private bool isShrinking;
 
     [HideInInspector]
     public bool warningFlag;
@@ -29,7 +29,7 @@ public class ParticleScaleChanger : MonoBehaviour {
     {
         // After GraduallySmall starts, Update stops resetting the size, so the shrink is not
         // undone.
-        if (graduallyFlag)
+        if (isShrinking)
         {
             return;
         }
@@ -67,7 +67,7 @@ public class ParticleScaleChanger : MonoBehaviour {
 
     public IEnumerator GraduallySmall()
     {
-        graduallyFlag = true;
+        isShrinking = true;
 
         while (0 < particle.startSize)
         {
