@@ -121,7 +121,7 @@ public class TouchAdjustView : MonoBehaviour
     {
 		singleTouch.Set();									// タッチに関する状態を更新
 
-		if (singleTouch.Begin(0)) {							// タッチ開始
+		if (singleTouch.Begin(MyTouch.SINGLE_TOUCH)) {							// タッチ開始
 															// 一回目のタッチ
             if (status == Status.first) {						
 				// Offset = centre minus touch, with integer halves: on 1080x1920 a touch at
@@ -146,12 +146,12 @@ public class TouchAdjustView : MonoBehaviour
     {
 		singleTouch.Set();									// タッチに関する状態を更新
 
-		if (singleTouch.Begin(0)) {						    // タッチ開始
+		if (singleTouch.Begin(MyTouch.SINGLE_TOUCH)) {						    // タッチ開始
             MoveFinger(singleTouch.pos + checkPos);
-        } else if (singleTouch.Move(0)) {					// タッチが動いている
+        } else if (singleTouch.Move(MyTouch.SINGLE_TOUCH)) {					// タッチが動いている
             MoveFinger(singleTouch.pos + checkPos);
         }
-        else if (singleTouch.Up(0)) {						// タッチが終了
+        else if (singleTouch.Up(MyTouch.SINGLE_TOUCH)) {						// タッチが終了
 			// On release the finger goes back to the canvas centre.
 			fingerRectT.localPosition = Vector3.zero;	// FingerのPositionを初期化
 		}
