@@ -23,7 +23,7 @@ public class Toast : MonoBehaviour {
     public static Toast Create(string message, float time = 2.0f)
     {
         GameObject obj = Resources.Load("Prefabs/UI/Dialog/Toast") as GameObject;
-        obj = Instantiate(obj) as GameObject;
+        obj = Instantiate(obj);
         Toast toast = obj.GetComponent<Toast>();
         toast.messageText.text = message;
         toast.time = time;

@@ -48,7 +48,7 @@ public class TutorialDialog : DialogBase {
         }
 
         GameObject obj = Resources.Load("Prefabs/UI/Dialog/TutorialDialog") as GameObject;
-        obj = Instantiate(obj) as GameObject;
+        obj = Instantiate(obj);
         TutorialDialog dialog = obj.GetComponent<TutorialDialog>();
         dialog.title.text = Const.MISSION_NAMES[stage.mission] + " ミッション";
         // The sprite path comes from the area and stage numbers; if there is no such resource, the
