@@ -195,7 +195,7 @@ public class AreaScrollView : MonoBehaviour
 			}
 		}
 		// This uses the highest released area number, not how many areas are released.
-		float result = (float)maxReleaseAreaNum / (float)buttonNumForOnePage;
+		float result = (float)maxReleaseAreaNum / buttonNumForOnePage;
 		maxPageNum = Mathf.CeilToInt (result);
 	}
 
@@ -212,7 +212,7 @@ public class AreaScrollView : MonoBehaviour
 	//ページのIndex調整.
 	public void SetPageIndex(int areaNum){
 		// Area 3 at 3 per page gives page 0, and area 4 gives page 1.
-		float result = (float)areaNum / (float)buttonNumForOnePage;
+		float result = (float)areaNum / buttonNumForOnePage;
 		MenuScene.areaPageIndex = Mathf.CeilToInt (result) - 1;
 	}
 		
