@@ -128,19 +128,15 @@ public class AreaReleaseDialog : AdfurikunMovieRewardBehaviour
 		stayButton.image.color = GameData.areaColor(GameData.area);
 		stayButton.GetComponentInChildren<Text>().text = GameData.area.name + "を\n続ける";
 
-		iTweenEvent circleEvent = iTweenEvent.GetEvent (circleObj, "CircleOpen");
-		circleEvent.Play ();
+		iTweenEvent.GetEvent (circleObj, "CircleOpen").Play ();
 
-		iTweenEvent tapStartEvent = iTweenEvent.GetEvent (goButtonObj, "Open");
-		tapStartEvent.Play ();
+		iTweenEvent.GetEvent (goButtonObj, "Open").Play ();
 
-		iTweenEvent stayEvent = iTweenEvent.GetEvent (stayButtonObj, "Open");
-		stayEvent.Play ();
+		iTweenEvent.GetEvent (stayButtonObj, "Open").Play ();
 
 		if(shareButtonObj.activeSelf)
 		{
-			iTweenEvent shareEvent = iTweenEvent.GetEvent (shareButtonObj, "Open");
-			shareEvent.Play ();
+			iTweenEvent.GetEvent (shareButtonObj, "Open").Play ();
 		}
 
 		titleText.text = "Let's play next Area!";
