@@ -136,7 +136,7 @@ public class MenuScene : SceneBase
     rotateCircle = this.stageButtonPanelObj.GetComponent<RotateCircle>();
 
     //ステージボタンを作成
-    for (int i = 0; i < 9; i++)
+    for (int i = 0; i < GameData.PAGE_STAGE_SIZE; i++)
     {
       GameObject button = Instantiate(stageButton);
       button.name = STAGE_BUTTON_NAME + (i + 1);
@@ -264,19 +264,19 @@ public class MenuScene : SceneBase
     {
       for (int i = 0; i < GameData.appData.areas.Count; i++)
       {
-        // t is the 1-based number of the area after area i + 1, so t - 1 is the last area known to
-        // have stages.
-        int t = i + 1 + 1; ;
-        if (t > GameData.appData.areas.Count)
+        // nextAreaNumber is the 1-based number of the area after area i + 1, so nextAreaNumber - 1
+        // is the last area known to have stages.
+        int nextAreaNumber = i + 1 + 1;
+        if (nextAreaNumber > GameData.appData.areas.Count)
         {
-          lastAreaNumber = t - 1;
+          lastAreaNumber = nextAreaNumber - 1;
           break;
         }
 
-        if (GameData.appData.areas[t - 1].stages == null ||
-            0 >= GameData.appData.areas[t - 1].stages.Count)
+        if (GameData.appData.areas[nextAreaNumber - 1].stages == null ||
+            0 >= GameData.appData.areas[nextAreaNumber - 1].stages.Count)
         {
-          lastAreaNumber = t - 1;
+          lastAreaNumber = nextAreaNumber - 1;
           break;
         }
       }
@@ -333,8 +333,8 @@ public class MenuScene : SceneBase
     if (newReleaseAreaNumber != 0)
     {
       Debug.Log("新しいエリアを開放");
-      int num = newReleaseAreaNumber;
-      switch (num)
+      int releaseAreaNumber = newReleaseAreaNumber;
+      switch (releaseAreaNumber)
       {
         // エリアＺだったら
         case -1:
@@ -375,7 +375,7 @@ public class MenuScene : SceneBase
                lifeDialog.SetCloseCallback(() =>
                                            {
                                              OpenAreaReleaseDialog(
-                                               num, true);
+                                               releaseAreaNumber, true);
 
                                              if (lifeObj != null)
                                              {
@@ -398,7 +398,7 @@ public class MenuScene : SceneBase
           break;
 
         default:
-          OpenAreaReleaseDialog(num, true);
+          OpenAreaReleaseDialog(releaseAreaNumber, true);
           break;
       }
 
@@ -501,20 +501,20 @@ public class MenuScene : SceneBase
     dialog.Open(0.5f);
   }
 
-  void OpenAreaReleaseDialog(int num, bool isLookReward = true)
+  void OpenAreaReleaseDialog(int areaNumber, bool isLookReward = true)
   {
     // The callback gets isSkip; when it is false the menu switches to the released area and turns
     // the wheel away to reload its stages.
-    areaReleaseDialog.Open(num, (isSkip) =>
+    areaReleaseDialog.Open(areaNumber, (isSkip) =>
                            {
-                             areaScrollView.SetRows(num);
+                             areaScrollView.SetRows(areaNumber);
                              if (!isSkip)
                              {
-                               GameData.selectAreaNumber = num;
-                               GameData.area = GameData.appData.areas[num - 1];
+                               GameData.selectAreaNumber = areaNumber;
+                               GameData.area = GameData.appData.areas[areaNumber - 1];
                                RotateCircleMenu(false);
 
-                               areaScrollView.SetPageIndex(num);
+                               areaScrollView.SetPageIndex(areaNumber);
                                areaScrollView.OnClickPageChangeButton(0);
                              }
 
