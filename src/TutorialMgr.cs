@@ -193,14 +193,14 @@ public class TutorialMgr : StageUser
 
             StartCoroutine(ImageSwitcher());
 
-            string st = messages[page];
-            yield return StartCoroutine(UIUtil.textWriter(fukidashiText, st));
+            string message = messages[page];
+            yield return StartCoroutine(UIUtil.textWriter(fukidashiText, message));
 
             // Stops the mouth animation. ImageSwitcher then closes the mouth on its next tick.
             isSwitchFace = false;
 
             // ボタンの押下を待つ
-            if (st.Contains("▼"))
+            if (message.Contains("▼"))
             {
                 button.gameObject.SetActive(true);
             }
