@@ -33,15 +33,15 @@ public class TitleScene : SceneBase {
         // version is set so it does not repeat.
         if (!PlayerPrefs.HasKey("VERSION"))
         {
-            PlayerPrefs.SetString("VERSION", "1.0.0");
+            PlayerPrefs.SetString("VERSION", Const.APPLI_VERSION);
         }
-        else if ("1.0.0" != PlayerPrefs.GetString("VERSION"))
+        else if (Const.APPLI_VERSION != PlayerPrefs.GetString("VERSION"))
         {
             Dialog dialog = Dialog.Create ("アプリ更新", "アプリのバージョンが新しくなりました", true, "Dialog");
             dialog.SetPositiveButton("Ok");
             dialog.Open (0.5f);
 
-            PlayerPrefs.SetString("VERSION", "1.0.0");
+            PlayerPrefs.SetString("VERSION", Const.APPLI_VERSION);
 
             MenuScene.isUpdate = true;
         }
