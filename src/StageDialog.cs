@@ -19,8 +19,8 @@ public class StageDialog : MonoBehaviour {
 	public static StageDialog Create(string title, string subTitle, string message, Button button){
 		// Needs the prefab at Resources/Prefabs/UI/StageDialog with a StageDialog component on its
 		// root.
-		GameObject prefab = Instantiate(Resources.Load("Prefabs/UI/StageDialog")) as GameObject;
-		StageDialog dialog = prefab.GetComponent<StageDialog>();
+		GameObject dialogObj = Instantiate(Resources.Load("Prefabs/UI/StageDialog")) as GameObject;
+		StageDialog dialog = dialogObj.GetComponent<StageDialog>();
 
 		dialog.titleText.text = title;
 		dialog.subTitleText.text = subTitle;
