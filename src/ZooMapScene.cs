@@ -612,7 +612,7 @@ public class ZooMapScene : SceneBase
                         GameObject obj = objs[i];
                         CharactorData data = charactorDatas[i];
 
-                        obj = Instantiate(obj, new Vector3(i * 10, 0, 0), Quaternion.identity) as GameObject;
+                        obj = Instantiate(obj, new Vector3(i * 10, 0, 0), Quaternion.identity);
                         if (obj != null)
                         {
                             obj.name = obj.name.Split('(')[0];
@@ -696,7 +696,7 @@ public class ZooMapScene : SceneBase
 
     private void MoveCamera()
     {
-        float diffZ = Camera.main.gameObject.transform.localPosition.z;
+        float cameraZ = Camera.main.gameObject.transform.localPosition.z;
         float anotherZoomValue = 1;
 
         if (showObj.name.Equals("Elephant"))
@@ -711,10 +711,10 @@ public class ZooMapScene : SceneBase
 
         float diffPosZ = doubleTouch.diffDistance / 3f * anotherZoomValue;
 
-        if (diffZ > cameraPos.z + zoomLimitMax * anotherZoomValue && diffPosZ > 0)
+        if (cameraZ > cameraPos.z + zoomLimitMax * anotherZoomValue && diffPosZ > 0)
         {
         }
-        else if (diffZ < cameraPos.z - zoomLimitMin * anotherZoomValue && diffPosZ < 0)
+        else if (cameraZ < cameraPos.z - zoomLimitMin * anotherZoomValue && diffPosZ < 0)
         {
         }
         else
