@@ -31,14 +31,14 @@ public class Dialog : DialogBase
     public static Dialog Create(string title, string message, bool closeBtn = true, string dialogName = "Dialog")
     {
         var prefab = Resources.Load(PREFAB_PATH + dialogName) as GameObject;
-        var obj = Instantiate(prefab) as GameObject;
-        var js = obj.GetComponent<Dialog>();
-        js.dialogName = dialogName;
-        js.Init(title, message, closeBtn);
+        var obj = Instantiate(prefab);
+        var dialog = obj.GetComponent<Dialog>();
+        dialog.dialogName = dialogName;
+        dialog.Init(title, message, closeBtn);
         // Starts at zero scale; Open must be called to scale the window up, or the dialog stays
         // invisible.
-        js.window.gameObject.transform.localScale = Vector3.zero;
-        return js;
+        dialog.window.gameObject.transform.localScale = Vector3.zero;
+        return dialog;
     }
 
     /// <summary>

@@ -73,11 +73,11 @@ public class FinalAreaDialog : DialogBase
     public static FinalAreaDialog Create(int num = 1)
     {
         var prefab = Resources.Load("Prefabs/UI/Dialog/FinalAreaDialog") as GameObject;
-        var obj = Instantiate(prefab) as GameObject;
-        var js = obj.GetComponent<FinalAreaDialog>();
+        var obj = Instantiate(prefab);
+        var dialog = obj.GetComponent<FinalAreaDialog>();
 
         // num is 1-based; 0 or a value past the area count throws here.
-        js.area = GameData.appData.areas[num - 1];
+        dialog.area = GameData.appData.areas[num - 1];
 
         // From 26 on, none of the texts below are set, so the prefab's defaults show.
         if(num < 26)
@@ -86,41 +86,41 @@ public class FinalAreaDialog : DialogBase
             // Five areas per level: counts 1–5 give level 1, 6–10 give level 2.
             int level = Mathf.CeilToInt(count / 5.0f);
 
-            js.areaNameText.gameObject.SetActive (false);
-            js.titleTextLarge.gameObject.SetActive (true);
-            js.titleTextSmall.gameObject.SetActive (true);
-            js.titleTextSmall.text = ("レベル" + level).ToString();
+            dialog.areaNameText.gameObject.SetActive (false);
+            dialog.titleTextLarge.gameObject.SetActive (true);
+            dialog.titleTextSmall.gameObject.SetActive (true);
+            dialog.titleTextSmall.text = "レベル" + level;
             // Counts 3 and 6 show fixed messages and hide the rate row; exit becomes a plain close
             // button with default colors.
             if(count == 3)
             {
-                js.message.text = AREA_C_MESSAGE;
+                dialog.message.text = AREA_C_MESSAGE;
 
-                js.rateButton.transform.parent.gameObject.SetActive(false);
+                dialog.rateButton.transform.parent.gameObject.SetActive(false);
 
-                js.exitButton.gameObject.GetComponentInChildren<Text>().text = "閉じる";
-                js.exitButton.colors = ColorBlock.defaultColorBlock;
+                dialog.exitButton.gameObject.GetComponentInChildren<Text>().text = "閉じる";
+                dialog.exitButton.colors = ColorBlock.defaultColorBlock;
             }
             else if(count == 6)
             {
-                js.message.text = AREA_F_MESSAGE;
+                dialog.message.text = AREA_F_MESSAGE;
                 
-                js.rateButton.transform.parent.gameObject.SetActive(false);
+                dialog.rateButton.transform.parent.gameObject.SetActive(false);
 
-                js.exitButton.gameObject.GetComponentInChildren<Text>().text = "閉じる";
-                js.exitButton.colors = ColorBlock.defaultColorBlock;
+                dialog.exitButton.gameObject.GetComponentInChildren<Text>().text = "閉じる";
+                dialog.exitButton.colors = ColorBlock.defaultColorBlock;
             }
             else
             {
-                js.message.text = AREA_KY_MESSAGE;
+                dialog.message.text = AREA_KY_MESSAGE;
             }
         }
 
         // Hidden until Open enables the canvas and plays the board tween from zero scale.
-        js.canvasWindow.enabled = false;
-        js.boardObj.transform.localScale = Vector3.zero;
+        dialog.canvasWindow.enabled = false;
+        dialog.boardObj.transform.localScale = Vector3.zero;
 
-        return js;
+        return dialog;
     }
 
     public void Open()

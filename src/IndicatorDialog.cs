@@ -33,7 +33,7 @@ public class IndicatorDialog : DialogBase
         {
             // ローディングを出す
             var prefab = Resources.Load("Prefabs/UI/Dialog/Indicator") as GameObject;
-            obj = Instantiate(prefab) as GameObject;
+            obj = Instantiate(prefab);
         }
 
         IndicatorDialog dialog = obj.GetComponent<IndicatorDialog>();
