@@ -84,8 +84,8 @@ public class ShareDialog : DialogBase
     {
         // Each call loads and instantiates a new dialog prefab; the caller owns the result and it
         // is removed through DestroySelf or the close handlers.
-        GameObject tmp = (GameObject)Instantiate(Resources.Load("Prefabs/UI/Dialog/ShareDialog"));
-        ShareDialog dialog = tmp.GetComponent<ShareDialog>();
+        GameObject dialogObj = (GameObject)Instantiate(Resources.Load("Prefabs/UI/Dialog/ShareDialog"));
+        ShareDialog dialog = dialogObj.GetComponent<ShareDialog>();
 
         // The permission button starts hidden for every type; nothing in Create turns it back on.
         dialog.permissionButton.gameObject.SetActive(false);
@@ -321,10 +321,10 @@ public class ShareDialog : DialogBase
 
             case "Back":
                 closeButton.image.sprite = backSprite;
-                Text adjust = closeButton.gameObject.GetComponentInChildren<Text>();
-                if (adjust != null)
+                Text label = closeButton.gameObject.GetComponentInChildren<Text>();
+                if (label != null)
                 {
-                    adjust.gameObject.SetActive(false);
+                    label.gameObject.SetActive(false);
                 }
                 break;
         }

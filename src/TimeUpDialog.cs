@@ -12,8 +12,8 @@ public class TimeUpDialog : AdfurikunMovieRewardBehaviour
 
     public static TimeUpDialog Create(int time, UnityAction finishCallback = null, UnityAction skipCallback = null)
     {
-        GameObject tmp = (GameObject)Instantiate(Resources.Load("Prefabs/UI/Dialog/TimeUpDialog"));
-        TimeUpDialog dialog = tmp.GetComponent<TimeUpDialog>();
+        GameObject dialogObj = (GameObject)Instantiate(Resources.Load("Prefabs/UI/Dialog/TimeUpDialog"));
+        TimeUpDialog dialog = dialogObj.GetComponent<TimeUpDialog>();
         dialog.messageText.text = "動画を見ると残り時間が\n" + time + "秒延長されます";
         dialog.finishCallback = finishCallback;
         dialog.skipCallback = skipCallback;
