@@ -36,10 +36,10 @@ public class UserRegistrationDialog : DialogBase {
 			return;
 
 		// ユーザIDは 時間から設定
-		string st = System.DateTime.Now.ToString("yyyyMMddHHmmss");
+		string timeString = System.DateTime.Now.ToString("yyyyMMddHHmmss");
 		// The 14-digit time value is larger than int, so the (int) casts keep only its low 32
 		// bits. Two sign-ups in the same second get the same id.
-		long id = long.Parse(st);
+		long id = long.Parse(timeString);
 
 		// ユーザデータの作成
 		PlayerData data = PlayerData.GetData();
@@ -64,9 +64,9 @@ public class UserRegistrationDialog : DialogBase {
 		GameData.SetPlayer(data, 0);
 
 		// 他のシーン上のPlayerStatusも修正
-		GameObject pPanel = GameObject.Find("PlayerStatusPanel");
-		if (pPanel != null) {
-			PlayerStatusPanel panel = pPanel.GetComponent<PlayerStatusPanel>();
+		GameObject panelObj = GameObject.Find("PlayerStatusPanel");
+		if (panelObj != null) {
+			PlayerStatusPanel panel = panelObj.GetComponent<PlayerStatusPanel>();
 			panel.isReset = true;
 		}
 
