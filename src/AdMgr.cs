@@ -6,8 +6,7 @@ public class AdMgr
 	{
 		var go = GameObject.Find ("AdfurikunUtility");
 		if (go != null) {
-			var aUtil = go.GetComponent<AdfurikunUtility> ();
-			return aUtil;
+			return go.GetComponent<AdfurikunUtility> ();
 		}
 		return null;
 	}
