@@ -61,14 +61,14 @@ public class Mamechishiki : MonoBehaviour
                     firstData = false;
                     // Indices are stored as one comma-joined string per character, for example
                     // "0,2,5".
-                    List<string> placeList = new List<string>(md.ids.Split(new[] { "," }, System.StringSplitOptions.None));
+                    List<string> idList = new List<string>(md.ids.Split(new[] { "," }, System.StringSplitOptions.None));
 					// IDが履歴にない場合だけ追加する
-					if (!placeList.Contains (randomIndex.ToString ())) {
-						placeList.Add (randomIndex.ToString ());
+					if (!idList.Contains (randomIndex.ToString ())) {
+						idList.Add (randomIndex.ToString ());
 						// Sorting is by string, so "10" comes before "2"; the order shown by
 						// ShowAndChange follows this.
-						placeList.Sort ();
-						md.ids = string.Join (",", placeList.ToArray ());
+						idList.Sort ();
+						md.ids = string.Join (",", idList.ToArray ());
 					}
                 }
             }
@@ -103,12 +103,12 @@ public class Mamechishiki : MonoBehaviour
             {
                 if (md.name.Equals(charactorName))
                 {
-                    string[] idsTemp = md.ids.Split(new[] { "," }, System.StringSplitOptions.None);
+                    string[] ids = md.ids.Split(new[] { "," }, System.StringSplitOptions.None);
 
-                    for (int i = 0; i < idsTemp.Length; i++)
+                    for (int i = 0; i < ids.Length; i++)
                     {
                         // Parsing throws if the stored string holds an empty or non-numeric item.
-                        indexList.Add(int.Parse(idsTemp[i]));
+                        indexList.Add(int.Parse(ids[i]));
                     }
                 }
             }
@@ -150,20 +150,20 @@ public class Mamechishiki : MonoBehaviour
     }
     
     // 吹き出しのカウンターを表示
-    public void SetCounterTextEnable(bool bl)
+    public void SetCounterTextEnable(bool isEnabled)
     {
         // Counter parts are optional in the inspector, so each one is checked before use.
         if (counterText != null)
         {
-            counterText.enabled = bl;
+            counterText.enabled = isEnabled;
         }
         if (counterBG != null)
         {
-            counterBG.enabled = bl;
+            counterBG.enabled = isEnabled;
         }
         if (counterTextBG != null)
         {
-            counterTextBG.enabled = bl;
+            counterTextBG.enabled = isEnabled;
         }
     }
 }
