@@ -86,13 +86,13 @@ public class PageScroll : MonoBehaviour
 
         // タッチ開始
 
-        if (singleTouch.Begin(0)) { return; }
+        if (singleTouch.Begin(MyTouch.SINGLE_TOUCH)) { return; }
 
         // ドラッグ中
-        if (singleTouch.Move(0)) { return; }
+        if (singleTouch.Move(MyTouch.SINGLE_TOUCH)) { return; }
 
         // 終了
-        if (singleTouch.Up(0)) { return; }
+        if (singleTouch.Up(MyTouch.SINGLE_TOUCH)) { return; }
 
     }
 }
