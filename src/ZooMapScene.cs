@@ -848,9 +848,9 @@ public class ZooMapScene : SceneBase
         }
     }
 
-    public void ChangeMap(int num)
+    public void ChangeMap(int mapNum)
     {
-        switch (num)
+        switch (mapNum)
         {
             case 0:
                 {
