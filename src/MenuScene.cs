@@ -355,7 +355,7 @@ public class MenuScene : SceneBase
             lifeObj.GetComponent<Life>().FirstOpen();
           }
 
-          int point = 10;
+          int point = LifeMgr.START_LIFE_SIZE;
 
           Dialog dialog =
           Dialog.Create(
