@@ -49,10 +49,6 @@ public class ContentCreator : Creator<ContentData>
             if (obj != null)
             {
                 obj = Instantiate(obj, VectorBuilder.BuildV3(data.position), Quaternion.Euler(VectorBuilder.BuildV3(data.euler)));
-            }
-
-            if (obj != null)
-            {
                 obj.name = obj.name.Split('(')[0];
                 obj.transform.SetParent(parentObj.transform, false);
                 ContentToken content = obj.AddComponent<ContentToken>();
